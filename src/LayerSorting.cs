@@ -1,0 +1,38 @@
+using UnityEngine;
+//sorts FTUE popup layers in front
+public class LayerSorting : MonoBehaviour
+{
+    private Canvas canvas;
+
+    private int FTUESortLayer;
+
+    private bool isSortable;
+    public void Open()
+    {
+        // If sortable, just change the sorting order, else add
+        // another Canvas component.
+        canvas = gameObject.AddComponent<Canvas>();
+        canvas.overrideSorting = true;
+        isSortable = canvas.overrideSorting;
+        Debug.Log(isSortable);
+        if (isSortable)
+        {
+            canvas.sortingOrder = FTUESortLayer;
+        }
+        else
+        {        
+            gameObject.AddComponent<Canvas>();
+        }
+    }
+    public void Enable()
+    {
+        FTUESortLayer = 1;
+    }
+    public void Disable()
+    {
+        FTUESortLayer = 0;
+        Destroy(gameObject.GetComponent<Canvas>());
+        canvas.enabled = false;
+    }
+    
+}

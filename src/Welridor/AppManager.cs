@@ -1,0 +1,396 @@
+using System;
+using UnityEngine;
+using Welridor.Auth;
+using Welridor.Avatar;
+using Welridor.Clothes;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+using Welridor.Desires;
+using Welridor.Items;
+using Newtonsoft.Json;
+using System.IO;
+
+namespace Welridor
+{
+    public class AppManager : MonoBehaviour
+    {
+        #region Fields
+        [Header("Onboarding")]
+        [SerializeField] GenderScreen m_GenderScreen;
+        [SerializeField] UserCaptureScreen m_UserCaptureScreen;
+        [SerializeField] CustomizationScreen m_CustomizationScreen;
+        [SerializeField] BlipSequence m_FTUESequence;
+        [SerializeField] GoogleVisionResultPopulator m_GoogleVisionResultPopulator;
+        [SerializeField] ItemManager m_ItemManager;
+
+        [Header("Test User")]
+        public bool testMode;
+        public string testEmail;
+        public string testPassword;
+        public string testUsename;
+        public bool testNew;
+        public bool testFemale;
+        public bool needHead;
+        public int height;
+        [Header("ClothCreation")]
+        public ClothCreatorScreen clothCreatorScreen;
+        public ModifyLobby modifyScreen;
+
+        [Header("Default Avatar")]
+        public GameObject MalePrefab;
+        public GameObject FemalePrefab;
+
+        AvatarAnimator animator;
+        [SerializeField]
+        AvatarScreenshotHelper screenshotHelper;
+        #endregion
+
+        #region Unity-Methods
+        void Start()
+        {
+            if (testMode)
+            {
+                Auth.Auth.Init(() =>
+                {
+                    Auth.Auth.Instance.SignIn(testEmail, testPassword, (success, response) =>
+                     {
+                         MainThreadDispatcher.Instance.Enqueue(() =>
+                         {
+                             User.Current.email = testEmail;
+                             if (!testUsename.IsNullOrEmpty())
+                             {
+                                 User.Current.username = testUsename;
+                             }
+                             User.Current.isFemale = testFemale;
+                             User.Current.height = height;
+                             Color col;
+                             ColorUtility.TryParseHtmlString("#7E631EFF", out col);
+                             User.Current.hairColor = col;
+                             User.isNew = testNew;
+                             Config.Token = "COGNIT " + response;
+                             BlipSystem.Publish("got-access-token");
+                             AvatarManager.Instance.Activate();
+                             Begin();
+                             API.SetGender(testFemale, User.Current.email, null);
+                             animator = User.Current.isFemale ? FemalePrefab.GetComponent<AvatarAnimator>() : MalePrefab.GetComponent<AvatarAnimator>();
+                             Debug.Log(Config.Token);
+                         });
+                     });
+                });
+            }
+            else
+            {
+                API.GetUserInfo((success, res) =>
+                {
+                    if (success && res.IsNullOrEmpty() == false)
+                    {
+                        UserInfo info = JsonUtility.FromJson<UserInfo>(res);
+                        User.isNew = info.isNew;
+                        if (!User.isNew)
+                        {
+                            User.Current.username = info.avatarName;
+                            User.Current.height = (int)info.height;
+                            User.Current.isFemale = info.genderByte == 0 ? true : false;
+                            API.SetGender(User.Current.isFemale, User.Current.email, null);
+                        }
+
+                    }
+                    Begin();
+                    animator = User.Current.isFemale ? FemalePrefab.GetComponent<AvatarAnimator>() : MalePrefab.GetComponent<AvatarAnimator>();
+                });
+            }
+
+        } 
+        #endregion
+
+        #region  Private Methods
+
+        void Begin()
+        {
+
+            CameraSetup.Instance.EnablePrimaryCamera();
+            MainThreadDispatcher.Instance.Init();
+            PersistenceManager.Instance.Init(User.Current.email);
+            //check if new user
+            if (User.isNew)
+            {
+                CameraSetup.Instance.EnableSecondaryCamera();
+                //avater customization
+                m_CustomizationScreen.Init();
+                //Onboarding
+                m_GenderScreen.Open();
+                m_GenderScreen.OnDone.AddListener(m_UserCaptureScreen.Open);
+
+                m_GenderScreen.OnDone.AddListener(() =>
+                {
+                    Debug.Log("starting up ftue");
+                    string mascotText = User.Current.isFemale ? "Hi! Welcome to Lyflike. I’m Meliké but you can call me Like. I’m your personal assistant. Now, let’s check out your outfits." : "Hi! Welcome to Lyflike. I’m Lyf and I’m your personal assistant. Now, let’s check out your outfits.";
+                });
+                MascotConfig.Init();
+                Closet.Read();
+            }
+            else
+            {
+                AvatarManager.Instance.Activate();
+                AvatarManager.Dresser.WearDefaults();
+                AvatarManager.Dresser.SetHead(User.Current.email);
+                Debug.Log("closet reading");
+                Closet.Read();
+                Debug.Log("closet reading finished");
+
+                BlipSystem.Publish("Initialized");
+                if (File.Exists(LocalPaths.LastWornClothes(User.Current.email)))
+                {
+                    HandleLastWornClothes();
+                }
+                TipsLoadingPanel.Instance.Close();
+            }
+            HandleGlobalEvents();
+            if (File.Exists(LocalPaths.LastWornItems(User.Current.email)))
+            {
+                ItemManager.Instance.HandleLastUsedItems();
+            }
+        }
+
+        void HandleGlobalEvents()
+        {
+            ItemManager.Instance.InitItems();
+            HandleWardrobeEvents();
+            HandleClothEvents();
+            HandleShopClicks();
+            ClothPopulator.OnTileClick += ClothPopulator_OnTileClick;
+            HandleLogout();
+        }
+
+        void ClothPopulator_OnTileClick(string id)
+        {
+            AudioManager.Instance.PlaySfx(0);
+            clothCreatorScreen.OpenForCreate(id);
+        }
+
+        void HandleGlobalEventDeinitializing()
+        {
+            ItemManager.Instance.DeinitItems();
+            ClothPopulator.OnTileClick -= ClothPopulator_OnTileClick;
+            CartPopulator.OnTileClick -= (entry) => { };
+            FittingRoomScreen.OnTileClick -= (clothId, genId) => { };
+            WardrobePopulator.OnTileClick -= (entry) => { };
+            WardrobePopulator.OnDefaultTileClick -= (partialClothId) => { };
+            ClothCreatorScreen.OnCreate -= (result, @params) => { };
+        }
+
+        void HandleLogout()
+        {
+            ProfileScreen.OnLogout += ProfileScreen_OnLogout;
+        }
+
+        private void ProfileScreen_OnLogout()
+        {
+            HandleGlobalEventDeinitializing();
+        }
+
+
+
+        void HandleLastWornClothes()
+        {
+            string read = AssetReader.ReadLastWornClothes(User.Current.email);
+            Dictionary<AvatarClothType, LastWornClothModel> dict = new Dictionary<AvatarClothType, LastWornClothModel>();
+            dict = JsonConvert.DeserializeObject<Dictionary<AvatarClothType, LastWornClothModel>>(read);
+
+            foreach (var type in dict.Keys)
+            {
+                if (type == AvatarClothType.Tops && dict[type].clothId == "default")
+                {
+                    AvatarManager.Dresser.WearDefaultTop();
+                }
+                else if (type == AvatarClothType.Bottoms && dict[type].clothId == "default")
+                {
+                    AvatarManager.Dresser.WearDefaultBottom();
+                }
+
+                AssetFetcher.FetchClothBundle(dict[type].clothId, (bundle) =>
+                {
+                    if (bundle == null) return;
+                    var go = bundle.LoadObject(dict[type].clothId, true);
+
+                    if (go == null) return;
+
+                    AssetFetcher.FetchGeneratedClothTexture(User.Current.email, dict[type].genClothId, (res) =>
+                    {
+                        if (res == null) return;
+
+                        AvatarManager.Dresser.WearCloth(dict[type].clothId, dict[type].genClothId, Instantiate((GameObject)go));
+                        AvatarManager.Dresser.SetTexture(res, type);
+
+                    });
+                });
+            }
+
+
+        }
+
+        void HandleModifyScreenEvent(WardrobeEntry entry)
+        {
+            var defaultClothId = entry.defaultClothId;
+            var genClothId = entry.genClothId;
+            var materialName = entry.materialName;
+
+            bool isDefaultTop = defaultClothId.Contains("_bottoms") ? false : true;
+            modifyScreen.OpenWindow();
+            modifyScreen.Open(entry, isDefaultTop, (cb) =>
+            {
+                Debug.Log(cb);
+
+            });
+        }
+        void HandleWardrobeEvents()
+        {
+            WardrobePopulator.OnTileClick += (entry) =>
+            {
+                ItemLoadingScreen.Instance.Open();
+                AudioManager.Instance.PlaySfx(0);
+                HandleModifyScreenEvent(entry);
+                var clothId = ClosetHelper.GetClothIDFromGenID(entry.genClothId);
+
+                AssetFetcher.FetchClothBundle(clothId, (bundle) =>
+                {
+                    if (bundle == null)
+                    {
+                        AlertBox.Instance.Show("Could not load the cloth", () => { });
+                        return;
+                    }
+
+                    UnityEngine.Object bundleObject = bundle.LoadObject(clothId, true);
+
+                    if (bundleObject == null)
+                    {
+                        AlertBox.Instance.Show("Could not load the cloth", () => { });
+                        return;
+                    }
+
+                    AssetFetcher.FetchGeneratedClothTexture(User.Current.email, entry.genClothId, (tex) =>
+                    {
+                        if (tex == null)
+                        {
+                            AlertBox.Instance.Show("Could not load the cloth", () => { });
+                            return;
+                        }
+
+                        GameObject go = (GameObject)bundleObject;
+                        GameObject instance = UnityEngine.Object.Instantiate(go);
+
+                        if (AvatarManager.Dresser.WearCloth(clothId, entry.genClothId, instance))
+                        {
+                            AvatarManager.Dresser.SetTexture(tex, clothId);
+                            var clothType = ClosetHelper.GetMaterialNameFromGenClothId(entry.genClothId);
+                            var materialName = clothType.Contains("_") ? clothType.Split('_')[1] : clothType;
+                            AvatarManager.Dresser.SetMaterial(materialName, clothId);
+                            ItemLoadingScreen.Instance.Close();
+                        }
+                    });
+
+                });
+            };
+
+            WardrobePopulator.OnDefaultTileClick += (partialClothId) =>
+            {
+                AudioManager.Instance.PlaySfx(0);
+
+                if (partialClothId.Contains("tops"))
+                {
+                    AvatarManager.Dresser.WearDefaultTop();
+
+                }
+                else if (partialClothId.Contains("bottoms"))
+                {
+                    AvatarManager.Dresser.WearDefaultBottom();
+
+                }
+
+            };
+
+
+        }
+
+        void HandleClothEvents()
+        {
+            ClothCreatorScreen.OnCreate += (result, @params) =>
+             {
+                 if (result == null)
+                 {
+                     return;
+                 }
+                 AppsFlyerEvents.Instance.InvokeClothCreateEvent(result.clothId, User.Current.username.IsNullOrEmpty() ? "none":User.Current.username);
+
+                 Closet.AddToCart(new CartEntry
+                 {
+                     clothId = result.clothId,
+                     genId = result.generatedClothId,
+                     darkness = @params.darkness,
+                     material = @params.materialName,
+                     isUsingGraphic = @params.graphicsName == string.Empty ? false : true,
+                     isUsingPattern = @params.patternName == "black" ? false : true,
+                 });
+                 AppsFlyerEvents.Instance.InvokeClothCreateEvent(result.clothId,User.Current.email);
+                 if (result == null || string.IsNullOrEmpty(result.iconBytes) || string.IsNullOrEmpty(result.textureBytes))
+                 {
+                     AlertBox.Instance.Show("Created cloth could not be downloaded.", () => { });
+                     return;
+                 }
+
+                 AppsFlyerEvents.Instance.InvokeClothEvent(result.clothId,@params.darkness.ToString(),@params.graphicsName,@params.patternName);
+                 AssetWriter.WriteCustomTexture(User.Current.email, result.generatedClothId, Convert.FromBase64String(result.textureBytes));
+                 AssetWriter.WriteCustomIcon(User.Current.email, result.generatedClothId, Convert.FromBase64String(result.iconBytes));
+
+                 AssetFetcher.FetchClothBundle(result.clothId, (bundle) =>
+                 {
+                     if (bundle == null)
+                     {
+
+                         DialogBox.Instance.Show("Can not load the dress on your avatar", () => { });
+                         return;
+
+                     }
+
+                     UnityEngine.Object bundleObject = bundle.LoadObject(result.clothId, true);
+
+                     if (bundleObject == null)
+                     {
+
+                         DialogBox.Instance.Show("Can not load the dress on your avatar", () => { });
+                         return;
+                     }
+
+                     AssetFetcher.FetchGeneratedClothTexture(User.Current.email, result.generatedClothId, (tex) =>
+                     {
+                         if (tex == null)
+                         {
+                             DialogBox.Instance.Show("Can not load the dress on your avatar", () => { });
+                             return;
+                         }
+                         var clothType = Parser.GetAvatarClothTypeFromId(result.clothId);
+                         GameObject go = (GameObject)bundleObject;
+                         if (AvatarManager.Dresser.WearCloth(result.clothId, result.generatedClothId, Instantiate(go)))
+                         {
+                             AvatarManager.Dresser.SetTexture(tex, result.clothId);
+                             AvatarManager.Dresser.SetMaterial(@params.materialName, result.clothId);
+                            
+                         }
+                     });
+
+                 });
+
+             };
+        }
+
+
+        void HandleShopClicks()
+        {
+            GoogleVisionResultPopulator.OnTileClickEvent += (url) =>
+            {
+                Application.OpenURL(url);
+            };
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+
+
+namespace Welridor.Avatar.Welridor.Avatar
+{
+    /// <summary>
+    /// Editor hook that runs the default physique files through the referenced AvatarPhysique
+    /// component.
+    /// </summary>
+    public class AvatarPhysiqueTest : MonoBehaviour
+    {
+        public AvatarPhysique physique;
+
+        [ContextMenu("Test")]
+        void Test()
+        {
+            TextAsset frontPhysique = Resources.Load("Avatar/defaultFrontPhysique") as TextAsset;
+            if (frontPhysique == null)
+            {
+                Debug.LogError("Add defaultPhysique.json in resources folder");
+                return;
+            }
+            FrontPhysiqueModel fphysique = JsonUtility.FromJson<FrontPhysiqueModel>(frontPhysique.text);
+
+            // Loads from the Resources root, unlike the front file, which is loaded from the
+            // Avatar folder.
+            TextAsset sidePhysique = Resources.Load("defaultSidePhysique") as TextAsset;
+            if (sidePhysique == null)
+            {
+                Debug.LogError("Add defaultPhysique.json in resources folder");
+                return;
+            }
+            SidePhysiqueModel sphysique = JsonUtility.FromJson<SidePhysiqueModel>(frontPhysique.text);
+            Debug.Log(frontPhysique.ToString());
+            physique.SetCharacterPhysique(false, frontPhysique.ToString(), sidePhysique.ToString());
+        }
+    }
+}

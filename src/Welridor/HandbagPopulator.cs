@@ -1,0 +1,72 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Purchasing;
+
+namespace Welridor
+{
+    /// <summary>
+    /// PopulatorBase builds the tiles; this window only chooses which ids to show.
+    /// </summary>
+    [RequireComponent(typeof(PopulatorBase))]
+    public class HandbagPopulator : Window
+    {
+
+        PopulatorBase m_Base;
+        PopulatorBase Base
+        {
+            get
+            {
+                if (m_Base == null)
+                    m_Base = GetComponent<PopulatorBase>();
+                return m_Base;
+            }
+        }
+
+        public UnityEvent onAddButtonClick;
+        public static event Action<GameObject,string, bool> OnTileClick;
+
+        void Start()
+        {
+            Base.onTileClicked.AddListener((id, owned) =>
+            {
+                Debug.Log(this.gameObject.name + "---" + id+ "---" +owned);
+                // Throws if no listener is subscribed to OnTileClick.
+                OnTileClick(this.gameObject,id,owned);
+            });
+        }
+
+        public override void OnWindowClose()
+        {
+            Base.Deinit();
+        }
+
+        public override void OnWindowOpen()
+        {
+
+
+            // Needs an active object because PopulatorBase starts a coroutine.
+            if (!this.gameObject.activeInHierarchy)
+                return;
+
+            AssetLookup.GetAllHandbagsIds((list) =>
+            {
+                if (list == null || list.Count == 0)
+                {
+                    AlertBox.Instance.Show("There are no Hangbags", () => { });
+                    return;
+                }
+
+                string filter = User.Current.isFemale ? "female" : "male";
+
+                // Handbags are filtered by the gender prefix of their id, owned first, then not
+                // owned.
+                var Owned = list.Where(x => x.id.StartsWith(filter)).Where(x => x.isOwned == true).Select(x => x.id).ToArray();
+                var Not_Owned = list.Where(x => x.id.StartsWith(filter)).Where(x => x.isOwned == false).Select(x => x.id).ToArray();
+
+                Base.CreateTiles(Owned, Not_Owned);
+            });
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using Welridor.Avatar;
+using UnityEngine;
+
+namespace Welridor.Items
+{
+    /// <summary>
+    /// Loads the left and right shoe models and wears them together.
+    /// </summary>
+    public class ShoeManager
+    {
+        /// <summary>
+        /// Raised on every tile click before the fetch, whatever the outcome.
+        /// </summary>
+        public static event System.Action<bool> HeelShoes;
+
+        #region Subscription
+
+        public void Init()
+        {
+            ShoePopulator.OnTileClick += ShoePopulator_OnTileClick;
+        }
+
+        public void Deinit()
+        {
+            ShoePopulator.OnTileClick -= ShoePopulator_OnTileClick;
+        }
+        #endregion
+
+
+
+        #region Setters
+
+        private void ShoePopulator_OnTileClick(GameObject gameObject, string id, bool isOwned, bool isHeeled)
+        {
+            ItemLoadingScreen.Instance.Open();
+            AudioManager.Instance.PlaySfx(SfxType.ClickButton);
+            // Throws if nothing has subscribed to HeelShoes.
+            HeelShoes(isHeeled);
+            // Needs a shoe already worn, since the indexer is used without a key check.
+            var oldId = AvatarManager.Dresser.Worn[AvatarClothType.Shoes].id;
+            Debug.Log(id);
+            FetchAndApplyShoe(id, (applied) =>
+            {
+                if (!applied)
+                {
+                    AlertBox.Instance.Show("Cannot load Shoes", () => { });
+                    return;
+                }
+                // Owned shoes are worn but neither recorded as last worn nor given a heel
+                // animation change.
+                if (isOwned) return;
+                // Stored as id and heel flag joined by '+', for example "shoeA+true".
+                LastWorn.Instance.WriteToItemJson(AvatarClothType.Shoes, id + "+" + (isHeeled ? "true" : "false"));
+                
+                SetIsHeeled(isHeeled);
+
+            });
+            
+        }
+
+        public void SetIsHeeled(bool isHeeled)
+        {
+            if (isHeeled)
+            {
+                AvatarManager.Animator.SetisHeeled(true);
+            }
+            else
+            {
+                AvatarManager.Animator.SetisHeeled(false);
+            }
+        }
+
+        #endregion
+        public void FetchAndApplyShoe(string sid, System.Action<bool> applied = null)
+        {
+            Debug.Log(sid);
+            AssetFetcher.FetchShoeBundle(sid, (bundle) =>
+            {
+                GameObject shoe1 = null;
+                GameObject shoe2 = null;
+                try
+                {
+                    if (bundle == null)
+                    {
+                        throw new System.Exception("Bundle not found");
+                    }
+
+                    // The asset names are the id with "_left" and "_right" added, and the order is
+                    // assumed to be left then right.
+                    var objects = bundle.LoadObjects(sid + "_left", sid + "_right");
+                    if (objects == null || objects.Length != 2)
+                    {
+                        throw new System.Exception("Left or/and right shoe prefabs not found");
+                    }
+
+                    GameObject prefabGO1 = (GameObject)objects[0];
+                    GameObject prefabGO2 = (GameObject)objects[1];
+                    shoe1 = Object.Instantiate(prefabGO1);
+                    shoe2 = Object.Instantiate(prefabGO2);
+                    AvatarManager.Dresser.WearShoes(sid, shoe1, shoe2);
+                    applied?.Invoke(true);
+                    AudioManager.Instance.PlaySfx(SfxType.ShoesEquipped);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogError(e);
+                    // A half-loaded pair is destroyed so no single shoe stays in the scene.
+                    if (shoe1 != null)
+                    {
+                        Object.Destroy(shoe1);
+                    }
+                    if (shoe2 != null)
+                    {
+                        Object.Destroy(shoe2);
+                    }
+                    applied?.Invoke(false);
+                }
+                // Closes on both success and failure, since it runs after the try and catch.
+                ItemLoadingScreen.Instance.Close();
+            });
+
+        }
+
+        #region FetchAndApply
+
+
+        #endregion
+    }
+
+}
