@@ -24,5 +24,6 @@ public class Config
         }
     }
     public static bool isLocal = false;
+    public static string LocalServer = "http://10.0.0.14:8081";
     private static string m_Token = string.Empty;
 }

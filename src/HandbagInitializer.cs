@@ -1,4 +1,3 @@
-using Welridor.Avatar.Garments;
 using System.Collections.Generic;
 using UnityEngine;
 

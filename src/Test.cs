@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Welridor;
 using Welridor.Avatar;
-using Welridor.Avatar.Garments;
 using Ionic.Zip;
 
 public class Test : MonoBehaviour

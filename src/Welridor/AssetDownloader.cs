@@ -1,3 +1,4 @@
+using Welridor.Cog;
 using System.Collections.Generic;
 using UnityEngine;
 using System;

@@ -12,7 +12,7 @@ namespace Welridor
         {
             get
             {
-                return Config.isLocal ? "http://10.0.0.14:8081" : "https://app.outfitstudio.example";
+                return Config.isLocal ? Config.LocalServer : "https://app.outfitstudio.example";
             }
         }
 

@@ -1,3 +1,4 @@
+using Welridor.Cog;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Welridor.Avatar;
-using Welridor.Avatar.Garments;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -132,7 +132,7 @@ namespace Welridor
 			}
 		}
 
-		string api = "https://referral.example/api/referral/add";
+		string api => Config.isLocal ? Config.LocalServer + "/api/referral/add" : "https://referral.example/api/referral/add";
 
 		IEnumerator SendRequest()
 		{

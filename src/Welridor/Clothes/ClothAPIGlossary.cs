@@ -17,7 +17,7 @@ namespace Welridor.Clothes
 				// Config.isLocal is read on every access, so each URL follows the current setting
 				// rather than the one at startup.
 				if (Config.isLocal)
-					return "http://10.0.0.14:8081";
+					return Config.LocalServer;
 				else
 					return "https://app-server.example";
 			}

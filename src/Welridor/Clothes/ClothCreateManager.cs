@@ -1,5 +1,4 @@
 using UnityEngine;
-using Welridor.Controls;
 using Welridor;
 using Welridor.Clothes;
 

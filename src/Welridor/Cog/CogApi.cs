@@ -12,7 +12,7 @@ namespace Welridor.Cog
     /// </summary>
     public class CogApi
     {
-        private const string k_Url = "https://vision.googleapis.com/v1/images:annotate?key=";
+        private static string k_Url => Config.isLocal ? Config.LocalServer + "/v1/images:annotate?key=" : "https://vision.googleapis.com/v1/images:annotate?key=";
 
         private const string k_ApiKey = "YOUR_API_KEY";
 

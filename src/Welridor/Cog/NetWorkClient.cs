@@ -49,6 +49,8 @@ namespace Welridor.Cog
             coroutine = StartCoroutine(PostCo(url, data, response, headers));
         }
 
+        public void Post(string url, Dictionary<string, string> headers, byte[] data, Action<bool, byte[]> response) => Post(url, data, response, headers);
+
         private IEnumerator PostCo(string url, byte[] data, Action<bool, byte[]> response, Dictionary<string, string> headers)
         {
             var request = new WWW(url, data, headers);

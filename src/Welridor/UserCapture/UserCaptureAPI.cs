@@ -1,3 +1,4 @@
+using Welridor.Cog;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -14,7 +14,7 @@ namespace Welridor.UserCapture
             {
                 if (Config.isLocal)
                 {
-                    return "http://10.0.0.14:8081";
+                    return Config.LocalServer;
                 }
                 else
                 {

@@ -1,0 +1,9 @@
+namespace Welridor
+{
+    public enum AddClothMode
+    {
+        Upload,
+        Create,
+        None
+    }
+}

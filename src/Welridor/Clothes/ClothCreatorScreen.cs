@@ -1,0 +1,99 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Welridor.Clothes
+{
+    /// <summary>
+    /// Runs one cloth creation: the variations, graphics and patterns lobbies open in turn, each
+    /// setting its choice here, and after the last one the cloth is created on the server with the
+    /// colour and darkness picked on this screen.
+    /// </summary>
+    public class ClothCreatorScreen : Window
+    {
+        public static event Action<ClothCreationResult, ClothCreationParams> OnCreate;
+
+        public VariationsLobby variationsLobby;
+        public GraphicsLobby graphicsLobby;
+        public PatternsLobby patternsLobby;
+        public ColorWheelUI colorWheel;
+        public Slider darknessSlider;
+
+        ClothCreator m_Creator;
+        int m_Lobby;
+
+        public string Id { get; private set; }
+
+        Window[] Lobbies => new Window[] { variationsLobby, graphicsLobby, patternsLobby };
+
+        public void OpenForCreate(string id)
+        {
+            Id = id;
+            m_Creator = new ClothCreator();
+            m_Creator.SetClothId(id);
+            // The cloth starts in its default fabric, which the bill does not charge for.
+            m_Creator.SetMaterial(MaterialUtility.GetDefaultMaterial(id));
+            OpenWindow();
+
+            // Set before opening, since a lobby with nothing to offer moves on from its open hook.
+            m_Lobby = 0;
+            Lobbies[m_Lobby].OpenWindow();
+        }
+
+        public void OpenNextLobby()
+        {
+            Lobbies[m_Lobby].CloseWindow();
+            m_Lobby++;
+
+            if (m_Lobby < Lobbies.Length)
+            {
+                Lobbies[m_Lobby].OpenWindow();
+                return;
+            }
+
+            Create();
+        }
+
+        public void SetSleves(string sleeves)
+        {
+            m_Creator.SetSleeves(sleeves);
+        }
+
+        public void SetNeck(string neck)
+        {
+            m_Creator.SetNeck(neck);
+        }
+
+        public void SetLength(string length)
+        {
+            m_Creator.SetLength(length);
+        }
+
+        public void SetGraphic(string graphic)
+        {
+            m_Creator.SetGraphic(graphic);
+        }
+
+        public void SetPattern(string pattern)
+        {
+            m_Creator.SetPattern(pattern);
+        }
+
+        void Create()
+        {
+            // The colour goes as RGB hex without '#'; darkness is sent on its own, not mixed in.
+            m_Creator.SetColor(ColorUtility.ToHtmlStringRGB(colorWheel.Col));
+            m_Creator.Parameters.darkness = darknessSlider.value;
+
+            m_Creator.Create((result, @params) =>
+            {
+                CloseWindow();
+                if (result == null)
+                {
+                    AlertBox.Instance.Show("Could not create the cloth");
+                }
+                OnCreate?.Invoke(result, @params);
+            });
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Welridor.Clothes
+{
+    public enum VariationTypes
+    {
+        Sleeve,
+        Neck,
+        Length
+    }
+}

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using UnityEngine;
+using Welridor.Avatar;
+
+namespace Welridor
+{
+    /// <summary>
+    /// Records what the current user wears: the cloths in lastWorn.json and the items (hair,
+    /// shoes, backdrop) in lastWornItem.json, both keyed by AvatarClothType.
+    /// </summary>
+    public class LastWorn : MonoBehaviour
+    {
+        public static LastWorn Instance { get; private set; }
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        public void WriteToJson(Dictionary<AvatarClothType, LastWornClothModel> clothes)
+        {
+            File.WriteAllText(LocalPaths.LastWornClothes(User.Current.email), JsonConvert.SerializeObject(clothes));
+        }
+
+        /// <summary>
+        /// Replaces the entry of that type and keeps the others.
+        /// </summary>
+        public void WriteToItemJson(AvatarClothType type, string id)
+        {
+            var read = AssetReader.ReadLastUsedItems(User.Current.email);
+            var items = read == null ? new Dictionary<AvatarClothType, string>() : JsonConvert.DeserializeObject<Dictionary<AvatarClothType, string>>(read);
+
+            items[type] = id;
+
+            File.WriteAllText(LocalPaths.LastWornItems(User.Current.email), JsonConvert.SerializeObject(items));
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Welridor
+{
+    public enum LoginType
+    {
+        AWS
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine.Events;
+
+namespace Welridor
+{
+    [Serializable]
+    public class StringBoolUnityEvent : UnityEvent<string, bool> { }
+}
