@@ -185,9 +185,17 @@ namespace Welridor.Example
 
         // ---- finding objects
 
+        // Every live object, in the order show prints them (each root, then its children depth first).
         static IEnumerable<Transform> AllObjects()
         {
-            return UnityEngine.Object.FindObjectsOfType<Transform>(true);
+            return UnityEngine.Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null).SelectMany(Tree);
+        }
+
+        static IEnumerable<Transform> Tree(Transform t)
+        {
+            yield return t;
+            foreach (Transform child in t)
+                foreach (var x in Tree(child)) yield return x;
         }
 
         /// <summary>
@@ -228,7 +236,7 @@ namespace Welridor.Example
         public static string Show(string under = null)
         {
             var sb = new StringBuilder();
-            var tops = string.IsNullOrEmpty(under) ? AllObjects().Where(t => t.parent == null) : new[] { Find(under, true).transform };
+            var tops = string.IsNullOrEmpty(under) ? UnityEngine.Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null) : new[] { Find(under, true).transform };
             foreach (var t in tops) Print(t, 0, sb);
             return sb.ToString();
         }
@@ -264,7 +272,7 @@ namespace Welridor.Example
             if (dresser != null)
                 sb.Append(" wears: " + (dresser.Worn.Count == 0 ? "nothing" : string.Join(", ", dresser.Worn
                     .Where(w => w.Value.gameObjects.Any(x => x != null))
-                    .Select(w => w.Key + "=" + w.Value.id + (w.Value.genId != null && w.Value.genId != w.Value.id ? " (" + w.Value.genId + ")" : "")))));
+                    .Select(w => w.Key + "=" + (w.Value.id ?? "null") + (w.Value.genId != null && w.Value.genId != w.Value.id ? " (" + w.Value.genId + ")" : "")))));
             return sb.ToString();
         }
     }

@@ -24,7 +24,7 @@ namespace Welridor.Example
         public static void Register()
         {
             SceneManager.Register("Account", Account);
-            SceneManager.Register("MainScene", Main);
+            SceneManager.Register("MainScene", MainScene);
             SceneManager.Register("GifLyf", GifLyf);
         }
 
@@ -50,7 +50,7 @@ namespace Welridor.Example
             b.Done();
         }
 
-        static void Main()
+        static void MainScene()
         {
             var b = new SceneBuild();
 
@@ -133,6 +133,10 @@ namespace Welridor.Example
                 typeof(GraphicsLobby), typeof(PatternsLobby), typeof(ItemizedBill), typeof(FittingRoomScreen),
                 typeof(UploadViaLinkPopup), typeof(AddClothModePopUp), typeof(GoogleVisionResultPopulator), typeof(ImageReviewPopup) })
                 Hidden(Child(canvas, t.Name, t));
+            var creator = canvas.GetComponentInChildren<ClothCreatorScreen>(true);
+            NewButton(canvas.GetComponentInChildren<VariationsLobby>(true).gameObject, "Next", canvas.GetComponentInChildren<VariationsLobby>(true).OnNext);
+            NewButton(canvas.GetComponentInChildren<GraphicsLobby>(true).gameObject, "Next", creator.OpenNextLobby);
+            NewButton(canvas.GetComponentInChildren<PatternsLobby>(true).gameObject, "Next", creator.OpenNextLobby);
             var closets = Add<ClosetNavigator>(canvas, "ClosetNavigator");
             closets.maleCloset = closets.femaleCloset = canvas.GetComponentInChildren<WardrobePopulator>(true);
             Items<ShoePopulator>(canvas, "shoes");
@@ -151,6 +155,14 @@ namespace Welridor.Example
                 tile = UnityEngine.Object.Instantiate(b.Prefab("Tile"), modify.transform).GetComponent<GenericTile>(),
             }).ToList();
             modify.tiles.ForEach(x => x.tile.name = x.name);
+
+            // The main menu: buttons whose persistent listeners open the windows.
+            var menu = Child(canvas, "Menu");
+            foreach (var w in new Window[] { canvas.GetComponentInChildren<CartPopulator>(true), hairShop, canvas.GetComponentInChildren<HairWardrobePopulator>(true),
+                canvas.GetComponentInChildren<ShoePopulator>(true), canvas.GetComponentInChildren<HandbagPopulator>(true),
+                canvas.GetComponentInChildren<EnvironmentPopulator>(true), canvas.GetComponentInChildren<ProfileScreen>(true), canvas.GetComponentInChildren<SettingsScreen>(true) })
+                NewButton(menu, w.GetType().Name.Replace("Populator", "").Replace("Screen", ""), w.OpenWindow);
+            NewButton(menu, "Wardrobe", closets.OpenCloset);
 
             var tips = Add<TipsLoadingPanel>(canvas, "TipsLoadingPanel");
             tips.Tips = new[] { "Tap a tile to try it on.", "Your creations wait in the cart.", "Make a GIF of your avatar dancing." };

@@ -9,6 +9,10 @@ namespace Welridor
         /// </summary>
         public static string GetHairShader(string id)
         {
+            // A new user's hair id is unset until a style is picked; that hair is the default one.
+            if (id == null)
+                return "HairTex_Straight";
+
             if (id.Contains("afro"))
                 return "Afrohair";
 

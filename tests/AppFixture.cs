@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.AspNetCore.Builder;
+using StandInServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Welridor;
+using Welridor.Example;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Welridor.Tests
+{
+    /// <summary>
+    /// One stand-in server for the whole run, hosted in this process on a free loopback port.
+    /// </summary>
+    public sealed class ServerFixture : IDisposable
+    {
+        public readonly string Url;
+        readonly WebApplication app;
+
+        public ServerFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Url = "http://127.0.0.1:" + port;
+            app = StandInServer.Program.Start(Url, Path.Combine(Path.GetTempPath(), "welridor-server-" + Guid.NewGuid().ToString("N")));
+            Config.isLocal = true;
+            Config.LocalServer = Url;
+            Scenes.Register();
+        }
+
+        public void Dispose()
+        {
+            app.StopAsync().Wait();
+        }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+
+    /// <summary>
+    /// Each test starts from a fresh engine, a fresh data folder and a new user, then drives the
+    /// app through the start's scenes and commands, as a person would.
+    /// </summary>
+    [Collection("app")]
+    public abstract class AppTest
+    {
+        protected readonly ServerFixture Server;
+        protected readonly string Email = "u" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example";
+        protected const string Password = "Secret-123";
+
+        protected AppTest(ServerFixture server)
+        {
+            Server = server;
+            Host.Reset();
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "welridor-data-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Application.persistentDataPath);
+            User.Current = new User();
+            Config.Token = string.Empty;
+        }
+
+        protected static string Run(string line)
+        {
+            return Commands.Run(line);
+        }
+
+        protected static void Open(string scene)
+        {
+            SceneManager.LoadScene(scene);
+            Host.RunUntilIdle();
+        }
+    }
+}
