@@ -72,7 +72,9 @@ namespace Welridor.Example
         static string Describe(Exception e)
         {
             while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            // Where an app or engine exception came from; the start's own complaints need no place.
             var at = (e.StackTrace ?? string.Empty).Split('\n').FirstOrDefault()?.Trim();
+            if (at != null && at.Contains("Welridor.Example.")) at = null;
             return "Exception: " + e.GetType().Name + ": " + e.Message + (string.IsNullOrEmpty(at) ? "" : " (" + at + ")");
         }
 

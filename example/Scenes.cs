@@ -178,7 +178,7 @@ namespace Welridor.Example
             loading.UploadAnim.text = Add<Text>(loading.UploadAnim.prefab, "text");
 
             var loadingItem = Add<ItemLoadingScreen>(canvas, "ItemLoadingScreen");
-            Set(loadingItem, "panel", Hidden(Loading(loadingItem.gameObject, "panel", "Loading...")));
+            Set(loadingItem, "panel", Loading(loadingItem.gameObject, "panel", "Loading..."));
             b.Panel(Add<AlertBox>(canvas, "AlertBox"), "panel", "message", "okButton");
             b.Panel(Add<DialogBox>(canvas, "DialogBox"), "panel", "message", "okButton");
             b.Panel(Add<ConfirmationBox>(canvas, "ConfirmationBox"), "panel", "message", "yesButton", "noButton");
