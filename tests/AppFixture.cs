@@ -72,6 +72,31 @@ namespace Welridor.Tests
             return Commands.Run(line);
         }
 
+        /// <summary>
+        /// Signs up and signs in through the Account screen, which loads MainScene. A returning
+        /// user has had gender, name and height set on the server first, as onboarding does.
+        /// </summary>
+        protected void SignIn(bool returning = true, bool female = true)
+        {
+            Open("Account");
+            Run("type SignupEmail " + Email);
+            Run("type SignupPassword " + Password);
+            Run("call AccountScreen.SignUp");
+            if (returning)
+            {
+                lock (ServerState.Current)
+                {
+                    var user = ServerState.Current.users[Email];
+                    user.gender = female ? "female" : "male";
+                    user.avatarName = "Ann";
+                    user.height = 170;
+                }
+            }
+            Run("type LoginEmail " + Email);
+            Run("type LoginPassword " + Password);
+            Run("call AccountScreen.SignIn");
+        }
+
         protected static void Open(string scene)
         {
             SceneManager.LoadScene(scene);

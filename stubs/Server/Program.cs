@@ -348,7 +348,7 @@ namespace StandInServer
                 var id = r.Field("hairId");
                 var hex = (r.Field("hex") ?? "").ToUpperInvariant();
                 if (id == null || !cat.hair.Contains(id)) return NotFound("Hair");
-                var price = cat.free.Contains(id) ? 0 : cat.prices["hair"];
+                var price = cat.prices["hair"];
                 if (r.User.coins < price) return NotPaid();
                 r.User.coins -= price;
                 if (!r.User.ownedHair.Contains(id + "_" + hex)) r.User.ownedHair.Add(id + "_" + hex);
