@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -43,7 +44,7 @@ namespace Welridor.Example
                     case "set": Set(Find(Head(rest), true), Tail(rest)); break;
                     case "key": Key(rest); break;
                     case "axis": Input.SetAxis(Head(rest), Number(Tail(rest))); break;
-                    case "touch": Input.SetTouches(Touches(rest)); break;
+                    case "touch": Touch(rest); break;
                     case "wait": Host.Run(Number(rest)); break;
                     case "show": under = rest; break;
                     case "": break;
@@ -105,7 +106,8 @@ namespace Welridor.Example
             var parameters = method.GetParameters();
             var values = new object[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)
-                values[i] = i < args ? Convert(arg, parameters[i].ParameterType) : parameters[i].DefaultValue;
+                values[i] = i < args ? Convert(arg, parameters[i].ParameterType)
+                    : Supplied(parameters[i].ParameterType) ? Supply(parameters[i].ParameterType, typeName) : parameters[i].DefaultValue;
 
             var result = method.Invoke(instance, values);
             if (result is IEnumerator routine && instance is MonoBehaviour behaviour)
@@ -118,7 +120,29 @@ namespace Welridor.Example
         static bool Fits(MethodInfo m, int args)
         {
             var p = m.GetParameters();
-            return p.Length == args || (p.Length > args && p.Skip(args).All(x => x.IsOptional));
+            return p.Length == args || (p.Length > args && p.Skip(args).All(x => x.IsOptional || Supplied(x.ParameterType)));
+        }
+
+        // What the caller hands besides a typed argument: the event system's data at the pointer,
+        // and a callback (what the calling screen would do with the result) that prints what it gets,
+        // the same one each time for a type (so what one call subscribes, another can unsubscribe).
+        static bool Supplied(Type t) { return typeof(Delegate).IsAssignableFrom(t) || typeof(BaseEventData).IsAssignableFrom(t); }
+
+        static readonly Dictionary<(string, Type), Delegate> callbacks = new Dictionary<(string, Type), Delegate>();
+
+        static object Supply(Type t, string label)
+        {
+            if (!typeof(Delegate).IsAssignableFrom(t)) return new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+            if (callbacks.TryGetValue((label, t), out var known)) return known;
+            var ps = t.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+            var report = Expression.Call(typeof(Commands).GetMethod(nameof(Report), BindingFlags.NonPublic | BindingFlags.Static), Expression.Constant(label),
+                Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
+            return callbacks[(label, t)] = Expression.Lambda(t, report, ps).Compile();
+        }
+
+        static void Report(string label, object[] values)
+        {
+            Debug.Log(label + " handed: " + string.Join(", ", values.Select(v => v is Texture t && t != null ? (object)("picture " + t.width + "x" + t.height) : v ?? "null")));
         }
 
         static Type FindType(string name)
@@ -136,6 +160,9 @@ namespace Welridor.Example
             if (type.IsEnum) return Enum.Parse(type, arg, true);
             if (type == typeof(bool)) return arg == "on" || arg == "1" || arg.Equals("true", StringComparison.OrdinalIgnoreCase);
             if (type == typeof(Color) && ColorUtility.TryParseHtmlString(arg, out var color)) return color;
+            if (type == typeof(List<string>)) return arg.Split(',').ToList();
+            if (type == typeof(PointerEventData)) return new PointerEventData(EventSystem.current) { position = (Vector2)(Vector3)Convert(arg, typeof(Vector3)) };
+            if (type == typeof(Vector3)) { var xy = arg.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray(); return new Vector3(xy[0], xy[1], xy.Length > 2 ? xy[2] : 0); }
             return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
         }
 
@@ -166,6 +193,18 @@ namespace Welridor.Example
             if (state.Length > 0) return;
             Host.Frame();
             Input.SetKey(key, false);
+        }
+
+        // The fingers move for one frame, then rest where they are until the next touch line; the
+        // mouse follows the first finger (Unity simulates the mouse with touches).
+        static void Touch(string rest)
+        {
+            var touches = Touches(rest);
+            Input.SetTouches(touches);
+            if (touches.Length > 0) Input.mousePosition = touches[0].position;
+            if (touches.All(t => t.deltaPosition == Vector2.zero)) return;
+            Host.Frame();
+            Input.SetTouches(touches.Select(t => new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary }).ToArray());
         }
 
         // Each touch is "x,y,dx,dy" (position and this frame's movement); no touches lifts every finger.
@@ -238,6 +277,7 @@ namespace Welridor.Example
         public static string Show(string under = null)
         {
             var sb = new StringBuilder();
+            inspect = !string.IsNullOrEmpty(under);
             var tops = string.IsNullOrEmpty(under) ? UnityEngine.Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null) : new[] { Find(under, true).transform };
             foreach (var t in tops) Print(t, 0, sb);
             return sb.ToString();
@@ -275,7 +315,40 @@ namespace Welridor.Example
                 sb.Append(" wears: " + (dresser.Worn.Count == 0 ? "nothing" : string.Join(", ", dresser.Worn
                     .Where(w => w.Value.gameObjects.Any(x => x != null))
                     .Select(w => w.Key + "=" + (w.Value.id ?? "null") + (w.Value.genId != null && w.Value.genId != w.Value.id ? " (" + w.Value.genId + ")" : "")))));
+            // Scenery at the scene's root (the backdrop): its mesh and height.
+            var mesh = go.GetComponent<MeshFilter>();
+            if (mesh != null && go.transform.parent == null)
+                sb.Append(" [mesh " + mesh.sharedMesh?.name + " at height " + go.transform.position.y.ToString("0.##", CultureInfo.InvariantCulture) + "]");
+            if (inspect)
+                foreach (var c in go.GetComponents<Component>())
+                    if (State(c) is string state) sb.Append(" [" + state + "]");
             return sb.ToString();
+        }
+
+        // "show <object>" also tells what the view and sound parts under it are doing.
+        static bool inspect;
+
+        static string State(Component c)
+        {
+            string on(Behaviour b, string what) => b.enabled ? what : what + " off";
+            switch (c)
+            {
+                case Camera cam: return cam.enabled ? "camera at " + cam.transform.position.ToString("0.00") + ", turned " + cam.transform.eulerAngles.ToString("0") : "camera off";
+                case UnityEngine.Animator a:
+                    var info = a.GetCurrentAnimatorStateInfo(0);
+                    var clip = a.runtimeAnimatorController?.animationClips.FirstOrDefault(x => info.IsName(x.name));
+                    return "animator " + a.runtimeAnimatorController?.name + " playing " + (clip?.name ?? "nothing") + (a.GetBool("isHeeled") ? ", heeled" : "");
+                case Renderer r: return "materials " + string.Join(", ", r.sharedMaterials.Select(m => m == null ? "none" : m.name + " " + ColorUtility.ToHtmlStringRGB(m.color)));
+                case Image image when image.color != Color.white: return "tint " + ColorUtility.ToHtmlStringRGB(image.color);
+                case AvatarDresser d when d.Worn.Values.Any(w => w.color.a > 0):
+                    return string.Join(", ", d.Worn.Where(w => w.Value.color.a > 0).Select(w => w.Key + " colour " + ColorUtility.ToHtmlStringRGB(w.Value.color)));
+                case AudioSource s: return "sound " + (s.isPlaying ? "playing " + s.clip.name : "stopped") + ", volume " + s.volume.ToString("0.##", CultureInfo.InvariantCulture) + (s.LastOneShot != null ? ", last " + s.LastOneShot.name : "");
+                case Canvas canvas: return on(canvas, canvas.overrideSorting ? "canvas in front, order " + canvas.sortingOrder : "canvas");
+                case Light light: return on(light, "light");
+                case GraphicRaycaster raycaster: return on(raycaster, "raycaster");
+                case ScrollRect scroll: return on(scroll, "scroll view");
+                default: return null;
+            }
         }
     }
 }

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TriLib.Samples;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Welridor.Auth;
 using Welridor.Avatar;
+using Welridor.Avatar.Welridor.Avatar;
 using Welridor.Clothes;
 using Welridor.Currency;
 using Welridor.Gif;
@@ -80,6 +82,12 @@ namespace Welridor.Example
             vr.vrCamera = Hidden(Child(vr.gameObject, "VRCamera", typeof(Camera)));
             vr.nonVRCamera = rig;
             var light = b.Root("Directional Light", typeof(Light)).GetComponent<Light>();
+            // The backdrop shown until one is chosen (EnvironmentManager swaps the object tagged ENV).
+            var backdrop = b.Root("Backdrop", typeof(MeshFilter), typeof(MeshRenderer));
+            backdrop.tag = "ENV";
+            backdrop.transform.position = new Vector3(0f, 1.3f, 0f);
+            backdrop.GetComponent<MeshFilter>().mesh = new Mesh { name = "Cube" };
+            backdrop.GetComponent<MeshRenderer>().material = NewMaterial("backdrop_mat");
             b.Root("EventSystem", typeof(EventSystem));
             b.Root("ScreenshotCamera", typeof(Camera), typeof(AvatarScreenshotHelper));
 
@@ -88,6 +96,7 @@ namespace Welridor.Example
             var app = b.Root("AppManager", typeof(AppManager)).GetComponent<AppManager>();
             b.Root("ItemManager", typeof(ItemManager));
             b.Root("LastWorn", typeof(LastWorn));
+            b.Root("BulkIconDownloader", typeof(BulkIconDownloader));
             b.Root("CurrencyManager", typeof(CurrencyManager));
             var avatars = b.Root("AvatarManager", typeof(AvatarManager));
             app.MalePrefab = Avatar(b, avatars, "MaleAvatar", false);
@@ -103,7 +112,7 @@ namespace Welridor.Example
             Set(gif, "graphicRaycaster", canvas.GetComponent<GraphicRaycaster>());
             Set(gif, "maleGifAnimator", GifController("MaleGif"));
             Set(gif, "femaleGifFlatAnimator", GifController("FemaleGifFlat"));
-            Add<ClothCreateManager>(canvas, "ClothCreateManager").blocker = Hidden(Child(canvas, "blocker"));
+            Add<ClothCreateManager>(canvas, "ClothCreateManager").blocker = Hidden(Child(canvas, "blocker", typeof(Image)));
             Add<AvatarScreenshotManager>(canvas, "AvatarScreenshotManager");
             var picker = Add<ImagePicker>(canvas, "ImagePicker");
             picker.home = Hidden(Add<Window>(canvas, "ImageSourceMenu").gameObject).GetComponent<Window>();
@@ -115,8 +124,7 @@ namespace Welridor.Example
             NewButton(gender.gameObject, "FemaleButton", gender.FemaleSelection);
             NewButton(gender.gameObject, "MaleButton", gender.MaleSelection);
             NewButton(gender.gameObject, "DoneButton", gender.Done);
-            // Active from the start: Open starts its feed coroutine before it shows the screen.
-            var capture = Add<UserCaptureScreen>(canvas, "UserCaptureScreen");
+            var capture = Hide<UserCaptureScreen>(canvas);
             capture.selfiePanel = Info(b, capture.gameObject, "SelfiePanel", "Hold the phone at eye level.", "Keep your face inside the outline.");
             capture.measurementPanel = Info(b, capture.gameObject, "MeasurementPanel", "Stand 2 m from the camera.", "Wear fitting clothes.", "Keep arms slightly apart.");
             NewButton(capture.gameObject, "SnapButton", capture.Snap);
@@ -137,6 +145,25 @@ namespace Welridor.Example
             NewButton(canvas.GetComponentInChildren<VariationsLobby>(true).gameObject, "Next", canvas.GetComponentInChildren<VariationsLobby>(true).OnNext);
             NewButton(canvas.GetComponentInChildren<GraphicsLobby>(true).gameObject, "Next", creator.OpenNextLobby);
             NewButton(canvas.GetComponentInChildren<PatternsLobby>(true).gameObject, "Next", creator.OpenNextLobby);
+            creator.colorWheel = Child(creator.gameObject, "colorWheel", typeof(RectTransform), typeof(ColorWheelUI)).GetComponent<ColorWheelUI>();
+            // The photo path's buttons: the mode popup, the picker's sources, the link popup and the
+            // review popup (a source or a verdict also closes its window).
+            var mode = canvas.GetComponentInChildren<AddClothModePopUp>(true);
+            NewButton(mode.gameObject, "Upload", mode.SelectUploadMode);
+            NewButton(mode.gameObject, "Create", mode.SelectCreateMode);
+            NewButton(mode.gameObject, "None", mode.SelectNone);
+            NewButton(picker.home.gameObject, "Gallery", picker.SelectFromGallery).onClick.AddListener(picker.home.CloseWindow);
+            NewButton(picker.home.gameObject, "Camera", picker.SelectFromCamera).onClick.AddListener(picker.home.CloseWindow);
+            NewButton(picker.home.gameObject, "Link", picker.SelectFromLink).onClick.AddListener(picker.home.CloseWindow);
+            NewButton(picker.home.gameObject, "Back", picker.home.CloseWindow);
+            var link = canvas.GetComponentInChildren<UploadViaLinkPopup>(true);
+            NewButton(link.gameObject, "Submit", link.Submit);
+            NewButton(link.gameObject, "Close", link.Close);
+            var review = canvas.GetComponentInChildren<ImageReviewPopup>(true);
+            b.Under(review, review.gameObject, "optionsBeforeDone", "optionsAfterDone");
+            NewButton(review.optionsBeforeDone, "Cancel", review.Cancel).onClick.AddListener(review.CloseWindow);
+            NewButton(review.optionsAfterDone, "Confirm", review.Confirm).onClick.AddListener(review.CloseWindow);
+            NewButton(review.optionsAfterDone, "Deny", review.Deny).onClick.AddListener(review.CloseWindow);
             var closets = Add<ClosetNavigator>(canvas, "ClosetNavigator");
             closets.maleCloset = closets.femaleCloset = canvas.GetComponentInChildren<WardrobePopulator>(true);
             Items<ShoePopulator>(canvas, "shoes");
@@ -145,7 +172,13 @@ namespace Welridor.Example
             var hairShop = Hide<HairShopPopulator>(canvas);
             var customize = Hidden(Add<Window>(hairShop.gameObject, "CustomizeWindow").gameObject);
             hairShop.cusomizeWindow = customize.GetComponent<Window>();
+            hairShop.colorWheel = Child(hairShop.gameObject, "colorWheel", typeof(RectTransform), typeof(ColorWheelUI)).GetComponent<ColorWheelUI>();
             b.Under(hairShop, customize, "purchaseButton", "cancelButton");
+            // The hair popup works on the scene's avatars; a menu button shows it.
+            var hairPopup = Hide<HairCustomizationPopup>(canvas);
+            Set(hairPopup, "femaleDresser", app.FemalePrefab.GetComponent<AvatarDresser>());
+            Set(hairPopup, "maleDresser", app.MalePrefab.GetComponent<AvatarDresser>());
+            NewButton(hairPopup.gameObject, "DoneButton", hairPopup.OnDone);
             var modify = Hide<ModifyLobby>(canvas);
             modify.Sizes = Child(modify.gameObject, "Sizes");
             Set(modify, "childrens", Enum.GetNames(typeof(ClothSize)).Select(s => NewButton(modify.Sizes, s)).ToArray());
@@ -154,7 +187,10 @@ namespace Welridor.Example
                 name = m,
                 tile = UnityEngine.Object.Instantiate(b.Prefab("Tile"), modify.transform).GetComponent<GenericTile>(),
             }).ToList();
-            modify.tiles.ForEach(x => x.tile.name = x.name);
+            // ModifyLobby marks the chosen material with a tile's image 0.
+            modify.tiles.ForEach(x => { x.tile.name = x.name; x.tile.images[0].sprite = BlankSprite("selected"); Hidden(x.tile.images[1].gameObject); });
+            NewButton(modify.gameObject, "Purchase", modify.Purchase);
+            NewButton(modify.gameObject, "Cancel", modify.Cancel);
 
             // The main menu: buttons whose persistent listeners open the windows.
             var menu = Child(canvas, "Menu");
@@ -163,6 +199,9 @@ namespace Welridor.Example
                 canvas.GetComponentInChildren<EnvironmentPopulator>(true), canvas.GetComponentInChildren<ProfileScreen>(true), canvas.GetComponentInChildren<SettingsScreen>(true) })
                 NewButton(menu, w.GetType().Name.Replace("Populator", "").Replace("Screen", ""), w.OpenWindow);
             NewButton(menu, "Wardrobe", closets.OpenCloset);
+            NewButton(menu, "HairCustomization", () => hairPopup.gameObject.SetActive(true));
+            var shop = canvas.GetComponentInChildren<GoogleVisionResultPopulator>(true);
+            NewButton(menu, "ShoppingResults", shop.OpenWindow).onClick.AddListener(shop.OnButtonClick);
 
             var tips = Add<TipsLoadingPanel>(canvas, "TipsLoadingPanel");
             tips.Tips = new[] { "Tap a tile to try it on.", "Your creations wait in the cart.", "Make a GIF of your avatar dancing." };
@@ -182,6 +221,26 @@ namespace Welridor.Example
             b.Panel(Add<AlertBox>(canvas, "AlertBox"), "panel", "message", "okButton");
             b.Panel(Add<DialogBox>(canvas, "DialogBox"), "panel", "message", "okButton");
             b.Panel(Add<ConfirmationBox>(canvas, "ConfirmationBox"), "panel", "message", "yesButton", "noButton");
+
+            // Parts no screen of the app opens (small controls and the editor's test hooks): `call` reaches them.
+            var parts = Child(canvas, "Parts", typeof(ResolutionManager), typeof(EventDispatcher), typeof(UserCaptureTest));
+            var decal = Child(parts, "Decal", typeof(RectTransform), typeof(Image), typeof(DecalImage), typeof(UIAlignment));
+            decal.GetComponent<Image>().material = NewMaterial("decal_mat");
+            var align = decal.GetComponent<UIAlignment>();
+            align.anchoredPosition_18_9 = new Vector3(0, -120, 0);
+            align.localScale_18_9 = Vector3.one;
+            align.anchoredPosition_16_9 = new Vector3(0, -80, 0);
+            align.localScale_16_9 = new Vector3(0.9f, 0.9f, 1);
+            parts.GetComponent<ResolutionManager>().canvasScalar = new[] { canvas.GetComponent<CanvasScaler>() };
+            Add<Test>(parts, "Test");
+            var knob = Child(Child(parts, "KnobList", typeof(ScrollRect)), "Knob", typeof(Image), typeof(UIRotation)).GetComponent<UIRotation>();
+            var uiCamera = b.Root("UICamera", typeof(Camera));
+            uiCamera.transform.position = new Vector3(0, 0, -10);
+            Set(knob, "cam", uiCamera.GetComponent<Camera>());
+            Set(knob, "distanceFromCam", 10f);
+            Add<FTUEElement>(parts, "FTUEHighlight");
+            Add<LayerSorting>(parts, "FTUEPopup");
+            Label(parts, "AnimationText", "dance").gameObject.AddComponent<AnimationText>();
             b.Done();
         }
 
@@ -215,6 +274,10 @@ namespace Welridor.Example
                 .Concat(new[] { "SignIn" })
                 .Select(n => new AudioManager.ClipEntry { name = n, clip = Clip(n) }).ToList();
             Set(audio, "clipEntries", clips);
+            var music = Add<AudioSource>(audio.gameObject, "musicAudioSource");
+            music.clip = Clip("Music");
+            music.loop = true;
+            Set(audio, "musicAudioSource", music);
         }
 
         static T Hide<T>(GameObject canvas) where T : Component
@@ -278,7 +341,8 @@ namespace Welridor.Example
         /// </summary>
         static GameObject Avatar(SceneBuild b, GameObject parent, string name, bool female)
         {
-            var go = Hidden(Child(parent, name, typeof(UnityEngine.Animator), typeof(AvatarDresser), typeof(AvatarPhysique), typeof(AvatarAnimator)));
+            var go = Hidden(Child(parent, name, typeof(UnityEngine.Animator), typeof(AvatarDresser), typeof(AvatarPhysique), typeof(AvatarAnimator),
+                typeof(AvatarAnimatorTest), typeof(AvatarDresserTest), typeof(AvatarPhysiqueTest)));
             go.GetComponent<UnityEngine.Animator>().runtimeAnimatorController = Controller(name, "idle", "walk", "dance", "lookaround");
 
             var bones = new Dictionary<string, Transform>();
@@ -316,6 +380,12 @@ namespace Welridor.Example
             Set(dresser, "defaultHair", Garment(b, female ? "female_hair_longlayeredbob" : "male_hair_sidepart", bones, "Head"));
             Set(dresser, "defaultLeftShoe", Shoe(b, g + "_shoes_default_left"));
             Set(dresser, "defaultRightShoe", Shoe(b, g + "_shoes_default_right"));
+
+            // The editor's test hooks on this avatar.
+            go.GetComponent<AvatarAnimatorTest>().animator = go.GetComponent<AvatarAnimator>();
+            go.GetComponent<AvatarDresserTest>().dresser = dresser;
+            go.GetComponent<AvatarDresserTest>().cloth = self;
+            go.GetComponent<AvatarPhysiqueTest>().physique = physique;
             return go;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using StandInServer;
 using UnityEngine;
@@ -61,10 +62,25 @@ namespace Welridor.Tests
         {
             Server = server;
             Host.Reset();
+            FreshStatics();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "welridor-data-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
             User.Current = new User();
             Config.Token = string.Empty;
+        }
+
+        /// <summary>
+        /// The app's statics as a new process has them: no event handlers left by an earlier run,
+        /// and the closet fetches its lists again.
+        /// </summary>
+        protected static void FreshStatics()
+        {
+            const BindingFlags Static = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (var t in typeof(AppManager).Assembly.GetTypes())
+                foreach (var e in t.GetEvents(Static))
+                    t.GetField(e.Name, Static)?.SetValue(null, null);
+            foreach (var flag in new[] { "isInitedHair", "isInitedWB" })
+                typeof(Closet).GetField(flag, Static).SetValue(null, false);
         }
 
         protected static string Run(string line)

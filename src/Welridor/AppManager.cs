@@ -35,6 +35,7 @@ namespace Welridor
         [Header("ClothCreation")]
         public ClothCreatorScreen clothCreatorScreen;
         public ModifyLobby modifyScreen;
+        public ItemizedBill itemizedBill;
 
         [Header("Default Avatar")]
         public GameObject MalePrefab;
@@ -117,6 +118,7 @@ namespace Welridor
                 CameraSetup.Instance.EnableSecondaryCamera();
                 //avater customization
                 m_CustomizationScreen.Init();
+                m_CustomizationScreen.OnDone.AddListener(m_CustomizationScreen.DeInit);
                 //Onboarding
                 m_GenderScreen.Open();
                 m_GenderScreen.OnDone.AddListener(m_UserCaptureScreen.Open);
@@ -307,6 +309,28 @@ namespace Welridor
 
                 }
 
+            };
+
+            // A cart entry is tried on, then its bill is shown; Done buys it.
+            CartPopulator.OnTileClick += (entry) =>
+            {
+                AudioManager.Instance.PlaySfx(0);
+                AssetFetcher.FetchClothBundle(entry.clothId, (bundle) =>
+                {
+                    UnityEngine.Object bundleObject = bundle == null ? null : bundle.LoadObject(entry.clothId, true);
+                    AssetFetcher.FetchGeneratedClothTexture(User.Current.email, entry.genId, (tex) =>
+                    {
+                        if (bundleObject != null && tex != null && AvatarManager.Dresser.WearCloth(entry.clothId, entry.genId, Instantiate((GameObject)bundleObject)))
+                        {
+                            AvatarManager.Dresser.SetTexture(tex, entry.clothId);
+                            AvatarManager.Dresser.SetMaterial(entry.material, entry.clothId);
+                        }
+                    });
+                });
+                itemizedBill.OpenPanel(entry, (buy) =>
+                {
+                    if (buy) itemizedBill.TryPurchaseCloth(entry, (success) => { });
+                });
             };
 
 

@@ -73,6 +73,8 @@ namespace Welridor
 
         void HairShopPopulator_OnCancel()
         {
+            // The default hair is worn under the id "default", which names no bundle.
+            if (hairIdMemento == "default") { AvatarManager.Dresser.WearDefaultHair(); return; }
             FetchAndApplyHair(hairIdMemento, hairColorMemento);
         }
 

@@ -107,7 +107,7 @@ namespace Welridor
                     imageReviewPopup.OnDone.RemoveAllListeners();
                     imageReviewPopup.OnDone.AddListener(texture =>
                     {
-                        if (tex != null)
+                        if (texture != null)
                         {
                             tex.Apply();
                             m_Callback.Invoke(texture.Decompress());
@@ -132,6 +132,7 @@ namespace Welridor
             // earlier handlers.
             uploadViaLinkPopup.OnValidInput.AddListener(url =>
             {
+                imageReviewPopup.OpenWindow();
                 imageReviewPopup.LinkInit(url);
                 imageReviewPopup.OnDone.RemoveAllListeners();
                 imageReviewPopup.OnDone.AddListener(tex =>

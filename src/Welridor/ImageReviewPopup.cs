@@ -31,12 +31,8 @@ namespace Welridor
             downloader = downloader ?? ImageLoader.New();
             downloader.LoadSingle(link, (tex) =>
             {
-                // A failed download is not passed on, so the blocked-link message is never shown
-                // for it here.
-                if (tex != null)
-                {
-                    ShowImage(tex);
-                }
+                // A failed download shows the blocked-link message.
+                ShowImage(tex);
             });
         }
 

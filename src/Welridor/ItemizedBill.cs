@@ -77,7 +77,7 @@ namespace Welridor
         /// On success the entry moves from cart to wardrobe; the callback runs in both outcomes
         /// with the result.
         /// </summary>
-        private void TryPurchaseCloth(CartEntry entry, Action<bool> callback)
+        public void TryPurchaseCloth(CartEntry entry, Action<bool> callback)
         {
             CurrencyAPI.BuyCloth(entry, (success, amount) =>
             {

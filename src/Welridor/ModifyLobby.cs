@@ -58,9 +58,9 @@ namespace Welridor
             });
 
             // A size is calculated only when both front and side measurement files hold text; a
-            // missing file makes ReadAllText throw.
-            if (!string.IsNullOrEmpty(File.ReadAllText(PathUtility.ToFrontPhysiqueJson(User.Current.email))) &&
-            !string.IsNullOrEmpty(File.ReadAllText(PathUtility.ToSidePhysiqueJson(User.Current.email))))
+            // missing file reads as null.
+            if (!string.IsNullOrEmpty(AssetReader.ReadFrontPhysiqueJson(User.Current.email)) &&
+            !string.IsNullOrEmpty(AssetReader.ReadSidePhysiqueJson(User.Current.email)))
             {//Checking if front and side have measurements
                 string size = isTops ? SizeCalculator.calculateTopSize(User.Current.isFemale) : SizeCalculator.calculateBottomSize(User.Current.isFemale);
                 if (!string.IsNullOrEmpty(size))

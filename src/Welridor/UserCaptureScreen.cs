@@ -82,13 +82,12 @@ namespace Welridor
             else
                 OpenFeed();
 
+            gameObject.Show();
             StartCoroutine(OpenFeed());
             stage = SELFIE_STAGE;
             mode = FRONT_CAM;
 
             selfiePanel.Open();
-
-            gameObject.Show();
 
             // Snaps are reset only when the screen opens, so frames taken in an earlier session
             // never reach a later OnDone.

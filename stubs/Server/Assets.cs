@@ -311,7 +311,8 @@ namespace StandInServer
         /// <summary>
         /// A bundle in the engine stand-in's JSON format, holding what the app loads from it: the
         /// skinned prefab named by the id (cloth, hair, handbag), the two shoes "_left"/"_right", or
-        /// the backdrop with its Sphere or Cube mesh.
+        /// the backdrop with its Sphere or Cube mesh. A handbag carries its HandbagInitializer, which
+        /// gives its two material slots their settings: the body in the id's colour, a metal trim.
         /// </summary>
         public static byte[] Bundle(string kind, string id, Catalogue cat)
         {
@@ -328,10 +329,29 @@ namespace StandInServer
             else
             {
                 var root = new JObject { ["name"] = id, ["type"] = "GameObject", ["components"] = new JArray() };
-                root["children"] = new JArray(Part(id + "_mesh", new[] { "SkinnedMeshRenderer" }, id));
+                var part = Part(id + "_mesh", new[] { "SkinnedMeshRenderer" }, id);
+                if (kind == "handbags")
+                {
+                    part["materials"] = new JArray(id + "_body_mat", id + "_trim_mat");
+                    root["components"] = new JArray("HandbagInitializer");
+                    root["fields"] = new JObject { ["HandbagInitializer"] = new JObject { ["entries"] = new JArray(MaterialEntry(ColorOf(id), 0f, 0.4f), MaterialEntry(ColorOf(id + "_trim"), 1f, 0.8f)) } };
+                }
+                root["children"] = new JArray(part);
                 assets.Add(root);
             }
             return Encoding.UTF8.GetBytes(new JObject { ["assets"] = assets }.ToString(Formatting.None));
+        }
+
+        // A HandbagInitializer.HandbagMaterialEntry (colour, metallic, smoothness, tiling).
+        static JObject MaterialEntry(Rgba32 c, float metallic, float smoothness)
+        {
+            return new JObject
+            {
+                ["color"] = new JObject { ["r"] = c.R / 255f, ["g"] = c.G / 255f, ["b"] = c.B / 255f, ["a"] = 1f },
+                ["mattalic"] = metallic,
+                ["smoothness"] = smoothness,
+                ["albedoTiling"] = new JObject { ["x"] = 1f, ["y"] = 1f },
+            };
         }
 
         static JObject Part(string name, string[] components, string mesh)

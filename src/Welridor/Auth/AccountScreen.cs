@@ -156,6 +156,7 @@ namespace Welridor.Auth
                         user.loginType = LoginType.AWS;
                         user.email = email;
                         user.password = password;
+                        User.Current = user;
                         if (!User.isNew)
                         {
                             User.Current.username = info.avatarName;
@@ -166,7 +167,6 @@ namespace Welridor.Auth
                         {
                             Debug.Log("new user h");
                         }
-                        User.Current = user;
                         UserUtility.WriteCurrentUser();
                         UserUtility.RememberUser(user);                    
                         SceneManager.LoadScene("MainScene");                    

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Welridor.Items;
 
 namespace Welridor.Avatar
 {
@@ -25,6 +26,16 @@ namespace Welridor.Avatar
         {
             m_Animator = GetComponent<UnityEngine.Animator>();
             m_Controller = m_Animator.runtimeAnimatorController;
+        }
+
+        private void OnEnable()
+        {
+            ShoeManager.HeelShoes += SetisHeeled;
+        }
+
+        private void OnDisable()
+        {
+            ShoeManager.HeelShoes -= SetisHeeled;
         }
 
         public void Idle()

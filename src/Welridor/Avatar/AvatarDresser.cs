@@ -389,6 +389,7 @@ public class AvatarDresser : MonoBehaviour
 			// removed here to keep m_Worn in line with what is actually on the avatar.
 			m_Worn.Remove(AvatarClothType.Outerwear);
 			m_Worn.Remove(AvatarClothType.OnePiece);
+			wornClothes.Remove(AvatarClothType.OnePiece);
 		}
 		else if (type == AvatarClothType.OnePiece)
 		{
@@ -398,6 +399,8 @@ public class AvatarDresser : MonoBehaviour
 			m_Worn.Remove(AvatarClothType.Tops);
 			m_Worn.Remove(AvatarClothType.Bottoms);
 			m_Worn.Remove(AvatarClothType.Outerwear);
+			wornClothes.Remove(AvatarClothType.Tops);
+			wornClothes.Remove(AvatarClothType.Bottoms);
 		}
 		else if (type == AvatarClothType.Bottoms)
 		{
@@ -405,6 +408,7 @@ public class AvatarDresser : MonoBehaviour
 			{
 				RemoveCloth(AvatarClothType.OnePiece);
 				m_Worn.Remove(AvatarClothType.OnePiece);
+				wornClothes.Remove(AvatarClothType.OnePiece);
 				WearDefaultTop();
 			}
 		} 

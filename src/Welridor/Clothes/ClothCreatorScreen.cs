@@ -7,7 +7,8 @@ namespace Welridor.Clothes
     /// <summary>
     /// Runs one cloth creation: the variations, graphics and patterns lobbies open in turn, each
     /// setting its choice here, and after the last one the cloth is created on the server with the
-    /// colour and darkness picked on this screen.
+    /// colour and darkness picked on this screen. Or the cloth is made from a photo the image
+    /// picker hands on.
     /// </summary>
     public class ClothCreatorScreen : Window
     {
@@ -18,6 +19,8 @@ namespace Welridor.Clothes
         public PatternsLobby patternsLobby;
         public ColorWheelUI colorWheel;
         public Slider darknessSlider;
+        public AddClothModePopUp addClothModePopUp;
+        public ImagePicker imagePicker;
 
         ClothCreator m_Creator;
         int m_Lobby;
@@ -25,6 +28,17 @@ namespace Welridor.Clothes
         public string Id { get; private set; }
 
         Window[] Lobbies => new Window[] { variationsLobby, graphicsLobby, patternsLobby };
+
+        void Awake()
+        {
+            // A photo shared into the app is made into the cloth this screen is creating.
+            ImagePicker.onExternalEvent += CreateFromPhoto;
+        }
+
+        void OnDestroy()
+        {
+            ImagePicker.onExternalEvent -= CreateFromPhoto;
+        }
 
         public void OpenForCreate(string id)
         {
@@ -35,9 +49,24 @@ namespace Welridor.Clothes
             m_Creator.SetMaterial(MaterialUtility.GetDefaultMaterial(id));
             OpenWindow();
 
-            // Set before opening, since a lobby with nothing to offer moves on from its open hook.
-            m_Lobby = 0;
-            Lobbies[m_Lobby].OpenWindow();
+            // The cloth is designed through the lobbies or made from a photo; None leaves.
+            addClothModePopUp.OpenPopup(mode =>
+            {
+                if (mode == AddClothMode.Create)
+                {
+                    // Set before opening, since a lobby with nothing to offer moves on from its open hook.
+                    m_Lobby = 0;
+                    Lobbies[m_Lobby].OpenWindow();
+                }
+                else if (mode == AddClothMode.Upload)
+                {
+                    imagePicker.Open(CreateFromPhoto);
+                }
+                else
+                {
+                    CloseWindow();
+                }
+            });
         }
 
         public void OpenNextLobby()
@@ -85,15 +114,32 @@ namespace Welridor.Clothes
             m_Creator.SetColor(ColorUtility.ToHtmlStringRGB(colorWheel.Col));
             m_Creator.Parameters.darkness = darknessSlider.value;
 
-            m_Creator.Create((result, @params) =>
+            m_Creator.Create(Created);
+        }
+
+        // A denied or cancelled photo creates nothing.
+        void CreateFromPhoto(Texture2D photo)
+        {
+            if (photo == null)
             {
                 CloseWindow();
-                if (result == null)
-                {
-                    AlertBox.Instance.Show("Could not create the cloth");
-                }
-                OnCreate?.Invoke(result, @params);
-            });
+                return;
+            }
+
+            // A photo carries no graphic or pattern: the values of the lobbies' blank tiles.
+            m_Creator.SetGraphic(string.Empty);
+            m_Creator.SetPattern("black");
+            m_Creator.Create(photo.EncodeToJPG(), result => Created(result, m_Creator.Parameters));
+        }
+
+        void Created(ClothCreationResult result, ClothCreationParams @params)
+        {
+            CloseWindow();
+            if (result == null)
+            {
+                AlertBox.Instance.Show("Could not create the cloth");
+            }
+            OnCreate?.Invoke(result, @params);
         }
     }
 }

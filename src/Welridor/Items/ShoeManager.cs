@@ -34,7 +34,7 @@ namespace Welridor.Items
         {
             ItemLoadingScreen.Instance.Open();
             AudioManager.Instance.PlaySfx(SfxType.ClickButton);
-            // Throws if nothing has subscribed to HeelShoes.
+            // The avatar's AvatarAnimator subscribes while it is enabled.
             HeelShoes(isHeeled);
             // Needs a shoe already worn, since the indexer is used without a key check.
             var oldId = AvatarManager.Dresser.Worn[AvatarClothType.Shoes].id;
@@ -46,8 +46,8 @@ namespace Welridor.Items
                     AlertBox.Instance.Show("Cannot load Shoes", () => { });
                     return;
                 }
-                // Owned shoes are worn but neither recorded as last worn nor given a heel
-                // animation change.
+                // Owned shoes are worn but not recorded as last worn; HeelShoes has already set
+                // the heel for every click.
                 if (isOwned) return;
                 // Stored as id and heel flag joined by '+', for example "shoeA+true".
                 LastWorn.Instance.WriteToItemJson(AvatarClothType.Shoes, id + "+" + (isHeeled ? "true" : "false"));

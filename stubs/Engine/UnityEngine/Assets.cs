@@ -82,7 +82,8 @@ namespace UnityEngine
         internal static void ResetState() { s_Registered.Clear(); s_Loaded.Clear(); }
     }
 
-    // Bytes: UTF-8 JSON {"assets":[{"name","type","components","mesh","materials","children","png","text"}]}.
+    // Bytes: UTF-8 JSON {"assets":[{"name","type","components","fields","mesh","materials","children","png","text"}]}.
+    // A component is a UnityEngine type or an app script (full name); "fields" gives a script's serialized fields by its name.
     public class AssetBundle : Object
     {
         readonly List<JObject> m_Entries;
@@ -158,12 +159,18 @@ namespace UnityEngine
             var mesh = meshName != null ? new Mesh { name = meshName } : null;
             foreach (var componentName in (e["components"] as JArray)?.Select(c => (string)c) ?? Enumerable.Empty<string>())
             {
-                var type = typeof(Object).Assembly.GetType("UnityEngine." + componentName);
+                var type = typeof(Object).Assembly.GetType("UnityEngine." + componentName)
+                    ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(componentName)).FirstOrDefault(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t));
                 if (type == null || !typeof(Component).IsAssignableFrom(type) || type == typeof(Transform)) { Debug.LogWarning("AssetBundle: unknown component " + componentName); continue; }
                 var c = go.AttachRaw((Component)Activator.CreateInstance(type, true));
                 if (c is Renderer r) r.sharedMaterials = materials;
                 if (c is MeshFilter mf) mf.sharedMesh = mesh;
                 if (c is SkinnedMeshRenderer smr) smr.sharedMesh = mesh;
+                if (c is MonoBehaviour)
+                {
+                    Cloner.FillSerializedDefaults(c);
+                    if (e["fields"]?[componentName] is JObject fields) JsonUtility.FromJsonOverwrite(fields.ToString(), c);
+                }
             }
             foreach (var child in (e["children"] as JArray)?.Cast<JObject>() ?? Enumerable.Empty<JObject>()) Build(child, go.transform);
             return go;

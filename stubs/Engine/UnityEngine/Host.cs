@@ -76,7 +76,7 @@ namespace UnityEngine
             while (Time.s_Time < end)
             {
                 Frame();
-                if (IsIdle()) { if (++quiet >= 3) return true; }
+                if (IsIdle()) { if (++quiet >= 10) return true; }
                 else quiet = 0;
             }
             return false;

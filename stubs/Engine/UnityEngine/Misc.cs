@@ -73,8 +73,10 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1080;
-        public static int height => 2160;
+        public static int width { get; private set; } = 1080;
+        public static int height { get; private set; } = 2160;
+        // The device's screen: a host (or test) picks another phone's size with it, as Unity's player does.
+        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
     }
 

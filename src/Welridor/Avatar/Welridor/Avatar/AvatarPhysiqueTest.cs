@@ -22,9 +22,7 @@ namespace Welridor.Avatar.Welridor.Avatar
             }
             FrontPhysiqueModel fphysique = JsonUtility.FromJson<FrontPhysiqueModel>(frontPhysique.text);
 
-            // Loads from the Resources root, unlike the front file, which is loaded from the
-            // Avatar folder.
-            TextAsset sidePhysique = Resources.Load("defaultSidePhysique") as TextAsset;
+            TextAsset sidePhysique = Resources.Load("Avatar/defaultSidePhysique") as TextAsset;
             if (sidePhysique == null)
             {
                 Debug.LogError("Add defaultPhysique.json in resources folder");

@@ -1,0 +1,282 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using StandInServer;
+using UnityEngine;
+using Welridor.Avatar;
+using Welridor.Clothes;
+using Welridor.Cog;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Welridor.Tests
+{
+    /// <summary>The photo sources, the cart, the wardrobe, the fitting room and the shopping results.</summary>
+    public partial class ClothesTests
+    {
+        [Fact]
+        public void EveryPhotoSourceIsReviewedAndARefusedPhotoCreatesNothing()
+        {
+            SignIn();
+            Devices.CameraImage = Picture("camera.png", Color.green, 30, 40);
+            Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+            Run("click Tile#1");
+            Assert.DoesNotContain("ClothCreatorScreen", Run("click None"));
+
+            Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+            Run("click Tile#1");
+            Run("click Upload");
+            Run("click Camera");
+            Run("click shutterButton");
+            var screen = Run("click Deny");
+            Assert.DoesNotContain("Exception", screen);
+            Assert.DoesNotContain("ClothCreatorScreen", screen);
+
+            // A link must name a JPEG; one that gives no image says so, and Cancel hands null.
+            Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+            Run("click Tile#1");
+            Run("click Upload");
+            Run("click Link");
+            Run("type UploadViaLinkPopup/input not-a-picture");
+            Assert.Contains("UploadViaLinkPopup", Run("click Submit"));
+            Run("type UploadViaLinkPopup/input " + Server.Url + "/images/missing.jpg?w=1");
+            Assert.Contains("\"Source has blocked the link. Please try a different image.\"", Run("click Submit"));
+            Assert.DoesNotContain("ClothCreatorScreen", Run("click Cancel"));
+            Assert.Empty(Closet.Cart);
+
+            Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+            Run("click Tile#1");
+            Run("click Upload");
+            Run("click Link");
+            Run("type UploadViaLinkPopup/input " + Server.Url + "/images/3366cc-2.jpg");
+            Run("click Submit");
+            Assert.Contains("Tops=female_tops_top_tank", Run("click Confirm"));
+
+            // A photo shared into the app while a cloth is being made from a photo.
+            Run("call ClothPopulator.PopulateFromPartialClothId female_onepiece");
+            Run("click Tile#1");
+            Run("click Upload");
+            Run("call ExternalIntent.Receive " + Picture("shared.png", Color.red, 20, 40));
+            screen = Run("click Confirm");
+            Assert.Contains("OnePiece=female_onepiece_dress_slip (" + Closet.Cart.Last().genId + ")", screen);
+            Assert.Equal(2, Closet.Cart.Count);
+        }
+
+        [Fact]
+        public void AGarmentFoundInAPhotoIsMadeFromOneOfItsColourRegions()
+        {
+            SignIn();
+            var photo = File.ReadAllBytes(Picture("trousers.png", Color.red, 40, 50));
+            ClothDetectionResult found = null;
+            ClothAPI.UploadImageForProcess(true, photo, r => found = r);
+            Host.RunUntilIdle();
+            Assert.StartsWith("female_bottoms_", found.clothId);
+
+            var creator = new ClothCreator();
+            creator.SetClothId(found.clothId);
+            ClothCreationResult made = null;
+            creator.CreateSegmented(photo, found.colorCodes[0], r => made = r);
+            Host.RunUntilIdle();
+            Assert.Equal(found.clothId, made.clothId);
+            var tex = new Texture2D(1, 1);
+            tex.LoadImage(System.Convert.FromBase64String(made.textureBytes));
+            Assert.Equal(Color.red, tex.GetPixel(0, 0));
+
+            found = new ClothDetectionResult();
+            ClothAPI.UploadImageForProcess(true, new byte[] { 1, 2, 3 }, r => found = r);
+            Host.RunUntilIdle();
+            Assert.Null(found);
+        }
+
+        [Fact]
+        public void ACartTileTriesTheClothOnAndBuysItOnlyWithCoins()
+        {
+            SignIn();
+            var entry = Design("female_tops");
+            Run("click Wardrobe");
+            Assert.Contains("Tops=default", Run("click DefaultTop"));
+            Run("click Cart");
+            var bill = Run("click CartPopulator/Tile");
+            Assert.Contains("Tops=female_tops_top_tank (" + entry.genId + ")", bill);
+            Assert.Contains("\"Cloth: 449 / Graphic: 0 / Pattern: 0 / Material: 0 / Purchase this for 449?\"", bill);
+
+            Assert.Contains("\"Could not purchase!\"", Run("click DoneButton"));
+            Assert.Single(Closet.Cart);
+            Assert.Empty(Closet.Wardrobe);
+
+            Assert.Contains("\"Purchased!\"", Buy(449));
+            Assert.Empty(Closet.Cart);
+            Assert.Equal(entry.genId, Assert.Single(Closet.Wardrobe).genClothId);
+            var user = ServerState.Current.users[Email];
+            Assert.Equal(entry.genId, Assert.Single(user.closet).genClothId);
+            Assert.Equal(0, user.coins);
+        }
+
+        [Fact]
+        public void TheBillChargesEachExtraAndCancelBuysNothing()
+        {
+            SignIn();
+            Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+            Run("click Tile#1");
+            Run("click Create");
+            Run("click VariationsLobby/Next");
+            Run("click GraphicsLobby/Tile#2");
+            Run("click GraphicsLobby/Next");
+            Run("click PatternsLobby/Tile#3");
+            Run("click PatternsLobby/Next");
+            ServerState.Credit(Email, 5000);
+            Run("click Cart");
+            Assert.Contains("\"Cloth: 449 / Graphic: 249 / Pattern: 249 / Material: 0 / Purchase this for 947?\"", Run("click CartPopulator/Tile"));
+            var screen = Run("click CancelButton");
+            Assert.DoesNotContain("ItemizedBill", screen);
+            Assert.DoesNotContain("AlertBox", screen);
+            Assert.Single(Closet.Cart);
+            Assert.Equal(5000, ServerState.Current.users[Email].coins);
+
+            // Only a fabric other than the cloth's own costs.
+            var bill = Object.FindObjectOfType<AppManager>().itemizedBill;
+            bill.WriteBill(new CartEntry { clothId = "female_bottoms_jeans_skinny", material = "silk" });
+            Assert.EndsWith("Material: 349\nPurchase this for 798?", bill.text.text.Replace("\r", ""));
+            bill.WriteBill(new CartEntry { clothId = "female_bottoms_jeans_skinny", material = "denim" });
+            Assert.EndsWith("Purchase this for 449?", bill.text.text);
+        }
+
+        [Fact]
+        public void AWardrobeEntryIsWornWithItsFabricAndCanBeModified()
+        {
+            SignIn();
+            var entry = Design("female_tops");
+            Buy(449);
+            var list = Run("click Wardrobe");
+            Assert.Contains("DefaultTop(Clone)", list);
+            Assert.Contains("DefaultBottom(Clone)", list);
+            Assert.Equal(3, Count(Run("show WardrobePopulator"), "Icon [image]"));
+            Assert.Contains("Tops=default", Run("click DefaultTop"));
+
+            // Skipped body photos: no measurement files, so "L" and a request for them.
+            var screen = Run("click WardrobePopulator/Tile");
+            Assert.DoesNotContain("Exception", screen);
+            Assert.Contains("Tops=female_tops_top_tank (" + entry.genId + ")", screen);
+            Assert.Contains("\"Please take your body measurements to View correct size of your Created cloth\"", screen);
+            Assert.Matches(@"\n\s+L \[button\]", screen);
+            Assert.Matches(@"\n\s+M \[button, off\]", screen);
+            Assert.Matches(@"cotton \[button\]\s+Icon \[image\]", screen);
+
+            Run("click okButton");
+            Run("click silk");
+            Assert.Equal(0.5f, Worn(AvatarClothType.Tops).GetFloat("_Glossiness"));
+            Assert.DoesNotContain("ModifyLobby", Run("click Purchase"));
+            Assert.Equal("silk", ClosetHelper.getWardrobeEntry(entry.genId).materialName);
+            Assert.Contains("\"materialName\": \"silk\"", File.ReadAllText(LocalPaths.Wardrobe(Email)));
+
+            Relaunch();
+            Assert.Contains("Tops=female_tops_top_tank (" + entry.genId + ")", Run("show AvatarManager"));
+        }
+
+        [Fact]
+        public void TheSizeComesFromTheStoredMeasurements()
+        {
+            Devices.CameraImage = Picture("body.png", Color.gray, 60, 100);
+            SignIn(returning: false);
+            Run("click DoneButton");
+            for (int i = 0; i < 3; i++) Run("click SnapButton");
+            Run("type usernameInput Ann");
+            Run("type heightInput 170");
+            Run("click CustomizationScreen/DoneButton");
+            Assert.True(File.Exists(LocalPaths.FrontPhysiqueJson(Email)) && File.Exists(LocalPaths.SidePhysiqueJson(Email)));
+
+            Design("female_bottoms");
+            Buy(449);
+            Run("click Wardrobe");
+            var screen = Run("click WardrobePopulator/Tile");
+            Assert.DoesNotContain("body measurements", screen);
+            var sizes = Regex.Matches(Run("show Sizes"), @"(\w+) \[button\]").Select(m => m.Groups[1].Value);
+            Assert.Equal(SizeCalculator.calculateBottomSize(true), Assert.Single(sizes));
+        }
+
+        [Fact]
+        public void OnlyTheLastWornOutfitComesBackAtTheNextStart()
+        {
+            SignIn();
+            Design("female_tops");
+            var dress = Design("female_onepiece");
+            Relaunch();
+            var worn = Run("show AvatarManager");
+            Assert.Contains("OnePiece=female_onepiece_dress_slip (" + dress.genId + ")", worn);
+            Assert.DoesNotContain("Tops=", worn);
+
+            var top = Design("female_tops", 2);
+            Relaunch();
+            worn = Run("show AvatarManager");
+            Assert.Contains("Tops=female_tops_top_shirt (" + top.genId + ")", worn);
+            Assert.Contains("Bottoms=default", worn);
+            Assert.DoesNotContain("OnePiece=", worn);
+        }
+
+        [Fact]
+        public void TheFittingRoomShowsTheClothsTheServerKnows()
+        {
+            SignIn();
+            var entry = Design("female_tops");
+            string clicked = null;
+            FittingRoomScreen.OnTileClick += (clothId, genId) => clicked = clothId + " " + genId;
+            Run("call FittingRoomScreen.OpenWindow");
+            var screen = Run("call FittingRoomScreen.Show " + entry.genId + ",gen_unknown");
+            Assert.Equal(1, Count(screen, "Tile(Clone)"));
+            Assert.Equal(1, Count(Run("show FittingRoomScreen"), "Icon [image]"));
+            Run("click FittingRoomScreen/Tile");
+            Assert.Equal("female_tops_top_tank " + entry.genId, clicked);
+        }
+
+        [Fact]
+        public void ShoppingResultsShowATilePerLinkAndOpenItsSite()
+        {
+            SignIn();
+            var entry = Design("female_tops");
+            var tex = new Texture2D(1, 1);
+            tex.LoadImage(File.ReadAllBytes(PathUtility.ToCustomClothTexture(Email, entry.genId)));
+            List<string> urls = null;
+            Cog.Cog.CogRequest(tex, found => urls = found);
+            Host.RunUntilIdle();
+            Assert.Equal(10, urls.Count);
+            Assert.All(urls, u => Assert.StartsWith(Server.Url + "/images/", u));
+
+            ClothAPI.uploadGoogleVisionResults(entry.genId, urls.Take(3).ToList());
+            Host.RunUntilIdle();
+            var screen = Run("click ShoppingResults");
+            Assert.Equal(3, Count(Run("show GoogleVisionResultPopulator"), "Icon [image]"));
+            Assert.True(File.Exists(PathUtility.ToCogResults(Email, entry.genId)));
+            Assert.True(File.Exists(PathUtility.ToCogImages(Email, entry.genId, "2")));
+            Run("click GoogleVisionResultPopulator/Tile#2");
+            Assert.Equal(Server.Url, Application.OpenedUrls.Last());
+        }
+
+        [Fact]
+        public void ResultLinksAndImagesAreCachedAndAMissingImageGetsTheNullIcon()
+        {
+            SignIn();
+            var entry = Design("female_tops");
+            var urls = new List<string> { Server.Url + "/images/112233-0.png", Server.Url + "/images/none.png", Server.Url + "/images/112233-1.png" };
+            var shop = Object.FindObjectsOfType<GoogleVisionResultPopulator>(true).Single();
+            shop.saveGoogleVisionResults(entry.genId, urls);
+            Host.RunUntilIdle();
+            Assert.Equal(new[] { true, false, true }, new[] { "0", "1", "2" }.Select(i => File.Exists(PathUtility.ToCogImages(Email, entry.genId, i))));
+
+            ClothAPI.uploadGoogleVisionResults(entry.genId, urls);
+            Host.RunUntilIdle();
+            Run("call GoogleVisionResultPopulator.OpenWindow");
+            Run("call GoogleVisionResultPopulator.Init " + entry.genId);
+            var icons = shop.GetComponentsInChildren<GenericTile>().Select(t => t.GetImage(0).sprite.name).ToList();
+            Assert.Equal(3, icons.Count);
+            Assert.Equal(1, icons.Count(n => n == "NullIcon"));
+
+            // Later links on the server don't replace the cached ones.
+            ClothAPI.uploadGoogleVisionResults(entry.genId, urls.Take(1).ToList());
+            Host.RunUntilIdle();
+            Run("call GoogleVisionResultPopulator.CloseWindow");
+            Run("call GoogleVisionResultPopulator.OpenWindow");
+            Assert.Equal(3, Count(Run("call GoogleVisionResultPopulator.Init " + entry.genId), "Tile(Clone)"));
+        }
+    }
+}
