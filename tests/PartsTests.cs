@@ -66,7 +66,7 @@ namespace Welridor.Tests
 
             Run("call LoadingScreen.playAnim");
             var img = Find("animHolder/img").GetComponent<Image>();
-            var seen = Enumerable.Range(0, 4).Select(_ => { Run("wait 0.1"); return img.sprite.name; }).Distinct();
+            var seen = Enumerable.Range(0, 4).Select(_ => { Host.Run(0.1f); return img.sprite.name; }).Distinct();
             Assert.Equal(new[] { "sprites0", "sprites1" }, seen.OrderBy(x => x));
             Run("call LoadingScreen.Stop");
             Assert.False(Find("animHolder").activeSelf);
