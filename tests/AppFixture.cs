@@ -108,9 +108,34 @@ namespace Welridor.Tests
                     user.height = 170;
                 }
             }
+            LogIn();
+        }
+
+        /// <summary>Quits, starts the app again on this device and signs in.</summary>
+        protected void Relaunch()
+        {
+            Host.Reset();
+            FreshStatics();
+            User.Current = new User();
+            Open("Account");
+            LogIn();
+        }
+
+        void LogIn()
+        {
             Run("type LoginEmail " + Email);
             Run("type LoginPassword " + Password);
             Run("call AccountScreen.SignIn");
+        }
+
+        protected static GameObject Find(string name)
+        {
+            return Commands.Find(name, true);
+        }
+
+        protected static T Live<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
         }
 
         protected static void Open(string scene)

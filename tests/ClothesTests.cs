@@ -67,17 +67,6 @@ namespace Welridor.Tests
             return screen;
         }
 
-        /// <summary>Quits, starts the app again on this device and signs in.</summary>
-        void Relaunch()
-        {
-            Host.Reset();
-            FreshStatics();
-            User.Current = new User();
-            Open("Account");
-            Run("type LoginEmail " + Email);
-            Run("type LoginPassword " + Password);
-            Run("call AccountScreen.SignIn");
-        }
 
         [Fact]
         public void TheCatalogueListsTheClothsOfThePrefixAndATileOpensTheCreator()

@@ -26,16 +26,6 @@ namespace Welridor.Tests
             lock (ServerState.Current) change(ServerState.Current.users[Email]);
         }
 
-        /// <summary>Closes the app and signs in again, as after a restart.</summary>
-        void Restart()
-        {
-            Host.Reset();
-            FreshStatics();
-            Open("Account");
-            Run("type LoginEmail " + Email);
-            Run("type LoginPassword " + Password);
-            Run("call AccountScreen.SignIn");
-        }
 
         /// <summary>What the items' windows show while the server cannot be reached.</summary>
         static string Offline(params string[] lines)
@@ -51,7 +41,7 @@ namespace Welridor.Tests
         {
             SignIn();
             OnServer(u => u.ownedHair.AddRange(new[] { "female_hair_topbun_FF0000", "male_hair_buzzcut_00FF00" }));
-            Restart();
+            Relaunch();
 
             Run("click HairWardrobe");
             var wardrobe = Run("show HairWardrobePopulator");
@@ -249,7 +239,7 @@ namespace Welridor.Tests
             Run("click Environment");
             Run("click EnvironmentPopulator/Tile#3");
 
-            Restart();
+            Relaunch();
             var start = Run("show");
             Assert.Contains("Shoes=female_shoes_boot_black,", start);
             Assert.Contains("Hair=female_hair_afro", start);

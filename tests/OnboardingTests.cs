@@ -22,7 +22,6 @@ namespace Welridor.Tests
         protected MainSceneTest(ServerFixture server) : base(server)
         {
             Devices.CameraImage = Photo;
-            FreshCloset();
         }
 
         static string MakePhoto()
@@ -34,12 +33,6 @@ namespace Welridor.Tests
             return path;
         }
 
-        // A new launch: Closet fetches the wardrobe and hairs once per run of the app.
-        static void FreshCloset()
-        {
-            foreach (var flag in new[] { "isInitedHair", "isInitedWB" })
-                typeof(Closet).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        }
 
         /// <summary>A new user signs in and onboards: gender, three snaps (or two skips), name and height.</summary>
         protected void Onboard(bool photos = true)
@@ -53,17 +46,6 @@ namespace Welridor.Tests
             Run("click CustomizationScreen/DoneButton");
         }
 
-        /// <summary>Quits, starts the app again on this device and signs in.</summary>
-        protected void Relaunch()
-        {
-            Host.Reset();
-            User.Current = new User();
-            FreshCloset();
-            Open("Account");
-            Run("type LoginEmail " + Email);
-            Run("type LoginPassword " + Password);
-            Run("call AccountScreen.SignIn");
-        }
 
         protected static UserRecord ServerUser(string email)
         {

@@ -20,10 +20,6 @@ namespace Welridor.Tests
         {
         }
 
-        static GameObject Find(string name) { return Commands.Find(name, true); }
-
-        static T Live<T>() where T : Component { return Object.FindObjectOfType<T>(); }
-
         static string Data(string file) { return Path.Combine(Application.persistentDataPath, file); }
 
         [Fact]

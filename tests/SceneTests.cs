@@ -18,10 +18,6 @@ namespace Welridor.Tests
         {
         }
 
-        static GameObject Find(string name) { return Commands.Find(name, true); }
-
-        static T Live<T>() where T : Component { return Object.FindObjectOfType<T>(); }
-
         static string Playing(string avatar) { return Run("show " + avatar).Split('\n')[0]; }
 
         static bool MainViewOn()
