@@ -20,7 +20,7 @@ namespace Welridor
 
         private void Awake()
         {
-            Instance = this;
+            Register();
             okButton.onClick.AddListener(() =>
             {
                 panel.SetActive(false);
@@ -28,6 +28,11 @@ namespace Welridor
                 m_OnOk = null;
                 onOk?.Invoke();
             });
+        }
+
+        protected virtual void Register()
+        {
+            Instance = this;
         }
 
         /// <summary>

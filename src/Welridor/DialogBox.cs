@@ -1,43 +1,16 @@
-using System;
-using UnityEngine;
-using UnityEngine.UI;
-
 namespace Welridor
 {
     /// <summary>
-    /// A message with an OK button. The component stays on an active object so Awake sets
-    /// Instance; the panel is what is shown and hidden.
+    /// The same message box as AlertBox, under the name its callers use; it has an Instance of
+    /// its own.
     /// </summary>
-    public class DialogBox : MonoBehaviour
+    public class DialogBox : AlertBox
     {
-        public static DialogBox Instance { get; private set; }
+        public static new DialogBox Instance { get; private set; }
 
-        [SerializeField] private GameObject panel;
-        [SerializeField] private Text message;
-        [SerializeField] private Button okButton;
-
-        private Action m_OnOk;
-
-        private void Awake()
+        protected override void Register()
         {
             Instance = this;
-            okButton.onClick.AddListener(() =>
-            {
-                panel.SetActive(false);
-                var onOk = m_OnOk;
-                m_OnOk = null;
-                onOk?.Invoke();
-            });
-        }
-
-        /// <summary>
-        /// Only the latest callback is kept; OK hides the panel, then calls it.
-        /// </summary>
-        public void Show(string text, Action onOk = null)
-        {
-            m_OnOk = onOk;
-            message.text = text;
-            panel.SetActive(true);
         }
     }
 }
