@@ -22,6 +22,7 @@ namespace Welridor.Tests
     {
         public readonly string Url;
         readonly WebApplication app;
+        readonly string data = Path.Combine(Path.GetTempPath(), "welridor-server-" + Guid.NewGuid().ToString("N"));
 
         public ServerFixture()
         {
@@ -30,7 +31,7 @@ namespace Welridor.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Url = "http://127.0.0.1:" + port;
-            app = StandInServer.Program.Start(Url, Path.Combine(Path.GetTempPath(), "welridor-server-" + Guid.NewGuid().ToString("N")));
+            app = StandInServer.Program.Start(Url, data);
             Config.isLocal = true;
             Config.LocalServer = Url;
             Scenes.Register();
@@ -39,6 +40,7 @@ namespace Welridor.Tests
         public void Dispose()
         {
             app.StopAsync().Wait();
+            Directory.Delete(data, true);
         }
     }
 

@@ -215,39 +215,31 @@ namespace Welridor.Tests
         }
 
         [Fact]
-        public void TheFittingRoomShowsTheClothsTheServerKnows()
+        public void AFittingRoomTileDressesTheAvatarInThatCloth()
         {
             SignIn();
             var entry = Design("female_tops");
-            string clicked = null;
-            FittingRoomScreen.OnTileClick += (clothId, genId) => clicked = clothId + " " + genId;
+            Run("click Wardrobe");
+            Assert.Contains("Tops=default", Run("click DefaultTop"));
             Run("call FittingRoomScreen.OpenWindow");
             var screen = Run("call FittingRoomScreen.Show " + entry.genId + ",gen_unknown");
             Assert.Equal(1, Count(screen, "Tile(Clone)"));
             Assert.Equal(1, Count(Run("show FittingRoomScreen"), "Icon [image]"));
-            Run("click FittingRoomScreen/Tile");
-            Assert.Equal("female_tops_top_tank " + entry.genId, clicked);
+            Assert.Contains("Tops=female_tops_top_tank (" + entry.genId + ")", Run("click FittingRoomScreen/Tile"));
         }
 
         [Fact]
-        public void ShoppingResultsShowATilePerLinkAndOpenItsSite()
+        public void ShoppingResultsShowATilePerLinkFoundForAClothCreatedEarlier()
         {
             SignIn();
             var entry = Design("female_tops");
-            var tex = new Texture2D(1, 1);
-            tex.LoadImage(File.ReadAllBytes(PathUtility.ToCustomClothTexture(Email, entry.genId)));
-            List<string> urls = null;
-            Cog.Cog.CogRequest(tex, found => urls = found);
-            Host.RunUntilIdle();
-            Assert.Equal(10, urls.Count);
-            Assert.All(urls, u => Assert.StartsWith(Server.Url + "/images/", u));
-
-            ClothAPI.uploadGoogleVisionResults(entry.genId, urls.Take(3).ToList());
-            Host.RunUntilIdle();
-            var screen = Run("click ShoppingResults");
-            Assert.Equal(3, Count(Run("show GoogleVisionResultPopulator"), "Icon [image]"));
-            Assert.True(File.Exists(PathUtility.ToCogResults(Email, entry.genId)));
-            Assert.True(File.Exists(PathUtility.ToCogImages(Email, entry.genId, "2")));
+            Relaunch();
+            Run("click ShoppingResults");
+            var shop = Object.FindObjectsOfType<GoogleVisionResultPopulator>(true).Single();
+            var icons = shop.GetComponentsInChildren<GenericTile>().Select(t => t.GetImage(0).sprite.name).ToList();
+            Assert.Equal(10, icons.Count);
+            Assert.DoesNotContain("NullIcon", icons);
+            Assert.True(File.Exists(PathUtility.ToCogImages(Email, entry.genId, "9")));
             Run("click GoogleVisionResultPopulator/Tile#2");
             Assert.Equal(Server.Url, Application.OpenedUrls.Last());
         }
@@ -256,27 +248,31 @@ namespace Welridor.Tests
         public void ResultLinksAndImagesAreCachedAndAMissingImageGetsTheNullIcon()
         {
             SignIn();
-            var entry = Design("female_tops");
+            ClothCreationResult entry = null;
+            var creator = new ClothCreator();
+            creator.SetClothId("female_tops_top_tank");
+            creator.Create((made, _) => entry = made);
+            Host.RunUntilIdle();
             var urls = new List<string> { Server.Url + "/images/112233-0.png", Server.Url + "/images/none.png", Server.Url + "/images/112233-1.png" };
             var shop = Object.FindObjectsOfType<GoogleVisionResultPopulator>(true).Single();
-            shop.saveGoogleVisionResults(entry.genId, urls);
+            shop.saveGoogleVisionResults(entry.generatedClothId, urls);
             Host.RunUntilIdle();
-            Assert.Equal(new[] { true, false, true }, new[] { "0", "1", "2" }.Select(i => File.Exists(PathUtility.ToCogImages(Email, entry.genId, i))));
+            Assert.Equal(new[] { true, false, true }, new[] { "0", "1", "2" }.Select(i => File.Exists(PathUtility.ToCogImages(Email, entry.generatedClothId, i))));
 
-            ClothAPI.uploadGoogleVisionResults(entry.genId, urls);
+            ClothAPI.uploadGoogleVisionResults(entry.generatedClothId, urls);
             Host.RunUntilIdle();
             Run("call GoogleVisionResultPopulator.OpenWindow");
-            Run("call GoogleVisionResultPopulator.Init " + entry.genId);
+            Run("call GoogleVisionResultPopulator.Init " + entry.generatedClothId);
             var icons = shop.GetComponentsInChildren<GenericTile>().Select(t => t.GetImage(0).sprite.name).ToList();
             Assert.Equal(3, icons.Count);
             Assert.Equal(1, icons.Count(n => n == "NullIcon"));
 
             // Later links on the server don't replace the cached ones.
-            ClothAPI.uploadGoogleVisionResults(entry.genId, urls.Take(1).ToList());
+            ClothAPI.uploadGoogleVisionResults(entry.generatedClothId, new List<string> { Server.Url + "/images/445566-0.png" });
             Host.RunUntilIdle();
             Run("call GoogleVisionResultPopulator.CloseWindow");
             Run("call GoogleVisionResultPopulator.OpenWindow");
-            Assert.Equal(3, Count(Run("call GoogleVisionResultPopulator.Init " + entry.genId), "Tile(Clone)"));
+            Assert.Equal(3, Count(Run("call GoogleVisionResultPopulator.Init " + entry.generatedClothId), "Tile(Clone)"));
         }
     }
 }

@@ -101,6 +101,17 @@ namespace Welridor.Tests
         }
 
         [Fact]
+        public void ANewUsersDefaultHairComesBackOnCancelInTheHairShop()
+        {
+            Onboard(photos: false);
+            Run("click HairShop");
+            Run("click HairShopPopulator/Tile#3");
+            Assert.Contains("Hair=default", Run("click HairShopPopulator/cancelButton"));
+            Relaunch();
+            Assert.Contains("Hair=default", Run("show AvatarManager"));
+        }
+
+        [Fact]
         public void CaptureSkipsAndFlipsAndTheSlidersRecolourTheHair()
         {
             SignIn(returning: false, female: false);

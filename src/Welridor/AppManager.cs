@@ -9,6 +9,7 @@ using Welridor.Desires;
 using Welridor.Items;
 using Newtonsoft.Json;
 using System.IO;
+using System.Linq;
 
 namespace Welridor
 {
@@ -315,25 +316,36 @@ namespace Welridor
             CartPopulator.OnTileClick += (entry) =>
             {
                 AudioManager.Instance.PlaySfx(0);
-                AssetFetcher.FetchClothBundle(entry.clothId, (bundle) =>
-                {
-                    UnityEngine.Object bundleObject = bundle == null ? null : bundle.LoadObject(entry.clothId, true);
-                    AssetFetcher.FetchGeneratedClothTexture(User.Current.email, entry.genId, (tex) =>
-                    {
-                        if (bundleObject != null && tex != null && AvatarManager.Dresser.WearCloth(entry.clothId, entry.genId, Instantiate((GameObject)bundleObject)))
-                        {
-                            AvatarManager.Dresser.SetTexture(tex, entry.clothId);
-                            AvatarManager.Dresser.SetMaterial(entry.material, entry.clothId);
-                        }
-                    });
-                });
+                WearGeneratedCloth(entry.clothId, entry.genId, entry.material);
                 itemizedBill.OpenPanel(entry, (buy) =>
                 {
                     if (buy) itemizedBill.TryPurchaseCloth(entry, (success) => { });
                 });
             };
 
+            // A fitting-room tile is worn in the fabric its cart or wardrobe entry holds.
+            FittingRoomScreen.OnTileClick += (clothId, genId) =>
+            {
+                AudioManager.Instance.PlaySfx(0);
+                var inCart = Closet.Cart.FirstOrDefault(x => x.genId == genId);
+                WearGeneratedCloth(clothId, genId, inCart != null ? inCart.material : ClosetHelper.GetMaterialNameFromGenClothId(genId));
+            };
+        }
 
+        void WearGeneratedCloth(string clothId, string genId, string material)
+        {
+            AssetFetcher.FetchClothBundle(clothId, (bundle) =>
+            {
+                UnityEngine.Object bundleObject = bundle == null ? null : bundle.LoadObject(clothId, true);
+                AssetFetcher.FetchGeneratedClothTexture(User.Current.email, genId, (tex) =>
+                {
+                    if (bundleObject != null && tex != null && AvatarManager.Dresser.WearCloth(clothId, genId, Instantiate((GameObject)bundleObject)))
+                    {
+                        AvatarManager.Dresser.SetTexture(tex, clothId);
+                        AvatarManager.Dresser.SetMaterial(material, clothId);
+                    }
+                });
+            });
         }
 
         void HandleClothEvents()
@@ -365,6 +377,16 @@ namespace Welridor
                  AppsFlyerEvents.Instance.InvokeClothEvent(result.clothId,@params.darkness.ToString(),@params.graphicsName,@params.patternName);
                  AssetWriter.WriteCustomTexture(User.Current.email, result.generatedClothId, Convert.FromBase64String(result.textureBytes));
                  AssetWriter.WriteCustomIcon(User.Current.email, result.generatedClothId, Convert.FromBase64String(result.iconBytes));
+
+                 // Shopping results: each list the image search gives is stored; the last holds them all.
+                 var created = new Texture2D(1, 1);
+                 created.LoadImage(Convert.FromBase64String(result.textureBytes));
+                 Cog.Cog.CogRequest(created, (urls) =>
+                 {
+                     if (urls == null) return;
+                     ClothAPI.uploadGoogleVisionResults(result.generatedClothId, urls);
+                     m_GoogleVisionResultPopulator.saveGoogleVisionResults(result.generatedClothId, urls);
+                 });
 
                  AssetFetcher.FetchClothBundle(result.clothId, (bundle) =>
                  {

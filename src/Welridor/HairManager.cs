@@ -74,7 +74,12 @@ namespace Welridor
         void HairShopPopulator_OnCancel()
         {
             // The default hair is worn under the id "default", which names no bundle.
-            if (hairIdMemento == "default") { AvatarManager.Dresser.WearDefaultHair(); return; }
+            if (hairIdMemento == "default")
+            {
+                AvatarManager.Dresser.WearDefaultHair();
+                LastWorn.Instance.WriteToItemJson(AvatarClothType.Hair, hairIdMemento + "+" + ColorUtility.ToHtmlStringRGB(User.Current.hairColor));
+                return;
+            }
             FetchAndApplyHair(hairIdMemento, hairColorMemento);
         }
 

@@ -32,7 +32,7 @@ namespace Welridor
         public bool isFemale;
         public int height;
         public Color hairColor;
-        public string hairId;
+        public string hairId = "default";
         public bool isFemaleMascot;
         public LoginType loginType;
     }

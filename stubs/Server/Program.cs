@@ -321,7 +321,8 @@ namespace StandInServer
             {
                 var g = Gen(r);
                 if (g == null) return NotFound("Generated cloth");
-                g.links = JsonConvert.DeserializeObject<List<string>>(r.Text);
+                // Posted links join those stored: the app posts each longer list the search gives.
+                g.links = g.links.Union(JsonConvert.DeserializeObject<List<string>>(r.Text)).ToList();
                 S.Save();
                 return Text("Stored " + g.links.Count + " links");
             });

@@ -48,15 +48,22 @@ namespace Welridor.Gif
             OnSaved?.Invoke(saved);
         }
 
-        // Nothing is drawn by the camera here, so its frame is the colour it clears to.
+        // What the camera renders, read back from a render texture.
         Texture2D GrabFrame(Camera cam)
         {
-            var tex = new Texture2D(width, height);
-            var pixels = new Color[width * height];
-            for (int i = 0; i < pixels.Length; i++)
-                pixels[i] = cam.backgroundColor;
-            tex.SetPixels(pixels);
+            var renderTexture = new RenderTexture(width, height, 24);
+            cam.targetTexture = renderTexture;
+            cam.Render();
+
+            var active = RenderTexture.active;
+            RenderTexture.active = renderTexture;
+            var tex = new Texture2D(width, height, TextureFormat.RGB24, false);
+            tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             tex.Apply();
+
+            RenderTexture.active = active;
+            cam.targetTexture = null;
+            Destroy(renderTexture);
             return tex;
         }
 
