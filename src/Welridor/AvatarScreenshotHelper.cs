@@ -9,17 +9,20 @@ namespace Welridor
     {
         [SerializeField] private Camera m_Camera;
 
-        /// <summary>
-        /// Renders the camera once into a texture of the camera's size and reads it back.
-        /// </summary>
         public Texture2D Get()
         {
-            int width = m_Camera.pixelWidth;
-            int height = m_Camera.pixelHeight;
+            return Render(m_Camera, m_Camera.pixelWidth, m_Camera.pixelHeight);
+        }
+
+        /// <summary>
+        /// Renders the camera once into a texture of the given size and reads it back.
+        /// </summary>
+        public static Texture2D Render(Camera camera, int width, int height)
+        {
             var renderTexture = new RenderTexture(width, height, 24);
 
-            m_Camera.targetTexture = renderTexture;
-            m_Camera.Render();
+            camera.targetTexture = renderTexture;
+            camera.Render();
 
             var active = RenderTexture.active;
             RenderTexture.active = renderTexture;
@@ -28,7 +31,7 @@ namespace Welridor
             texture.Apply();
 
             RenderTexture.active = active;
-            m_Camera.targetTexture = null;
+            camera.targetTexture = null;
             Destroy(renderTexture);
 
             return texture;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
-using Color = UnityEngine.Color;
 
 namespace Welridor.Gif
 {
@@ -38,7 +37,7 @@ namespace Welridor.Gif
             do
             {
                 yield return new WaitForEndOfFrame();
-                frames.Add(GrabFrame(cam));
+                frames.Add(AvatarScreenshotHelper.Render(cam, width, height));
                 yield return new WaitForSeconds(1f / framesPerSecond);
             }
             while (Time.time < end);
@@ -46,25 +45,6 @@ namespace Welridor.Gif
             bool saved = Save(frames, path);
             frames.ForEach(x => Destroy(x));
             OnSaved?.Invoke(saved);
-        }
-
-        // What the camera renders, read back from a render texture.
-        Texture2D GrabFrame(Camera cam)
-        {
-            var renderTexture = new RenderTexture(width, height, 24);
-            cam.targetTexture = renderTexture;
-            cam.Render();
-
-            var active = RenderTexture.active;
-            RenderTexture.active = renderTexture;
-            var tex = new Texture2D(width, height, TextureFormat.RGB24, false);
-            tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
-            tex.Apply();
-
-            RenderTexture.active = active;
-            cam.targetTexture = null;
-            Destroy(renderTexture);
-            return tex;
         }
 
         bool Save(List<Texture2D> frames, string path)
