@@ -378,7 +378,7 @@ namespace Welridor
                  AssetWriter.WriteCustomTexture(User.Current.email, result.generatedClothId, Convert.FromBase64String(result.textureBytes));
                  AssetWriter.WriteCustomIcon(User.Current.email, result.generatedClothId, Convert.FromBase64String(result.iconBytes));
 
-                 // Shopping results: each list the image search gives is stored; the last holds them all.
+                 // Shopping results: the links the image search gives are stored.
                  var created = new Texture2D(1, 1);
                  created.LoadImage(Convert.FromBase64String(result.textureBytes));
                  Cog.Cog.CogRequest(created, (urls) =>

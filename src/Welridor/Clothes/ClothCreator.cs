@@ -320,8 +320,8 @@ namespace Welridor.Clothes
             ClothAPI.UploadSelectedTexture(Parameters, textureBytes, (result) =>
             {
                 // The raw response text is deserialized here; text that is not valid JSON throws
-                // inside the callback instead of returning null.
-                ClothCreationResult clothResult = JsonConvert.DeserializeObject<ClothCreationResult>(result);
+                // inside the callback instead of returning null. A failed upload hands null on.
+                ClothCreationResult clothResult = result == null ? null : JsonConvert.DeserializeObject<ClothCreationResult>(result);
 
                 Debug.Log(clothResult);
 
@@ -348,7 +348,7 @@ namespace Welridor.Clothes
             // uses.
             ClothAPI.UploadSelectedSegmentedTexture(Parameters, colorCode, textureBytes, (result) =>
             {
-                ClothCreationResult clothResult = JsonConvert.DeserializeObject<ClothCreationResult>(result);
+                ClothCreationResult clothResult = result == null ? null : JsonConvert.DeserializeObject<ClothCreationResult>(result);
 
                 if (clothResult == null)
                 {

@@ -19,16 +19,16 @@ namespace Welridor.Cog
         {
             CogApi.SendImage(tex, (result) =>
             {
-                // An empty response list yields null, not an empty list.
-                if (result.responses.Count == 0)
+                // A failed request or an empty response list yields null, not an empty list.
+                if (result == null || result.responses.Count == 0)
                 {
                     urlsCallback.Invoke(null);
                     return;
                 }
 
+                var urls = new List<string>();
                 foreach (var reponses in result.responses)
                 {
-                    var urls = new List<string>();
                     foreach (var image in reponses.webDetection.visuallySimilarImages)
                     {
                         foreach (var format in formats)
@@ -37,21 +37,18 @@ namespace Welridor.Cog
                             {
                                 urls.Add(image.url);
 
-                                // The callback fires after each new match while the list holds ten
-                                // or fewer, so a caller may get several growing lists; the
-                                // eleventh match ends the search.
-                                if (urls.Count <= 10)
+                                // The callback fires once, with every match; the tenth match ends
+                                // the search.
+                                if (urls.Count == 10)
                                 {
                                     urlsCallback.Invoke(urls);
-                                }
-                                else
-                                {
                                     return;
                                 }
                             }
                         }
                     }
                 }
+                urlsCallback.Invoke(urls);
             });
         }
     }

@@ -63,13 +63,12 @@ namespace Welridor.Cog
 
             Debug.Log(newData);
 
-            // The callback runs whether or not the request succeeded; the flag is ignored and
-            // error bytes are parsed the same way as a normal reply.
+            // The callback runs whether or not the request succeeded; a failed request hands null.
             client.Post(k_Url + k_ApiKey, System.Text.Encoding.UTF8.GetBytes(newData), (bool b, byte[] res) =>
             {
                 Debug.Log(System.Text.Encoding.UTF8.GetString(res));
 
-                WebDetectionResult result = JsonConvert.DeserializeObject<WebDetectionResult>(System.Text.Encoding.UTF8.GetString(res));
+                WebDetectionResult result = b ? JsonConvert.DeserializeObject<WebDetectionResult>(System.Text.Encoding.UTF8.GetString(res)) : null;
 
                 callback(result);
 
