@@ -34,7 +34,7 @@ namespace Welridor.Clothes
 
         /// <summary>
         /// Each tag resolves asynchronously, so tiles appear in callback order, not list order, and
-        /// tags with no cloth id get no tile.
+        /// tags with no cloth id, or that resolve after the window closed, get no tile.
         /// </summary>
         public void Show(List<string> tagList)
         {
@@ -44,7 +44,7 @@ namespace Welridor.Clothes
                 Debug.Log(tagList[i]);
                 ClothAPI.GetClothIdFromGenId(tag, (id) =>
                 {
-                    if (id == null)
+                    if (id == null || !isOpen)
                     {
                         return;
                     }
