@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -273,6 +274,89 @@ namespace Welridor.Tests
             Run("call GoogleVisionResultPopulator.CloseWindow");
             Run("call GoogleVisionResultPopulator.OpenWindow");
             Assert.Equal(3, Count(Run("call GoogleVisionResultPopulator.Init " + entry.generatedClothId), "Tile(Clone)"));
+        }
+
+        [Fact]
+        public void AFailedUploadOrSearchHandsOnNullAndASearchAnswersOnce()
+        {
+            SignIn();
+            var lists = new List<List<string>>();
+            Cog.Cog.CogRequest(new Texture2D(2, 2), urls => lists.Add(new List<string>(urls)));
+            Host.RunUntilIdle();
+            Assert.Equal(10, Assert.Single(lists).Count);
+
+            Devices.GalleryImage = Picture("top.png", Color.blue, 40, 30);
+            Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+            Run("click Tile#1");
+            Run("click Upload");
+            Run("click Gallery");
+            var server = Config.LocalServer;
+            Config.LocalServer = "http://127.0.0.1:9";
+            try
+            {
+                Assert.Contains("\"Could not create the cloth\"", Run("click Confirm"));
+                var answers = new List<object> { 0, 0 };
+                var creator = new ClothCreator();
+                creator.SetClothId("female_tops_top_tank");
+                creator.CreateSegmented(new byte[] { 1, 2, 3 }, "FF0000", r => answers[0] = r);
+                Cog.Cog.CogRequest(new Texture2D(2, 2), urls => answers[1] = urls);
+                Host.RunUntilIdle();
+                Assert.Equal(new object[] { null, null }, answers);
+            }
+            finally
+            {
+                Config.LocalServer = server;
+            }
+            Assert.Empty(Closet.Cart);
+        }
+
+        [Fact]
+        public void AVariationTileIsHighlightedInItsRowAndALinkKeepsItsUpperCaseExtension()
+        {
+            SignIn();
+            bool[] Marks(Transform row) => row.Cast<Transform>().Select(t => t.GetComponent<GenericTile>().GetImage(1).enabled).ToArray();
+            for (int i = 0; i < 2; i++)
+            {
+                Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+                Run("click Tile#1");
+                Run("click Create");
+                var lobby = Live<VariationsLobby>();
+                Run("click VariationsLobby/neckParent/Tile#3");
+                Run("click VariationsLobby/sleevesParent/Tile#1");
+                Run("click VariationsLobby/sleevesParent/Tile#2");
+                Assert.Equal(new[] { false, true, false, false }, Marks(lobby.sleevesParent));
+                Assert.Equal(2, Array.IndexOf(Marks(lobby.neckParent), true));
+                Assert.Single(Marks(lobby.neckParent), true);
+
+                var tiles = lobby.sleevesParent.Cast<Transform>().ToList();
+                lobby.SetSelectedToggle(tiles[3].gameObject, lobby.sleevesParent);
+                Assert.Equal(new[] { false, false, false, true }, tiles.Select(t => t.GetChild(1).gameObject.activeSelf));
+                Run("call ClothCreateManager.ONClothCreateExit");
+                Run("click yesButton");
+            }
+
+            string link = null;
+            Run("call ClothPopulator.PopulateFromPartialClothId female_tops");
+            Run("click Tile#1");
+            Run("click Upload");
+            Run("click Link");
+            Live<UploadViaLinkPopup>().OnValidInput.AddListener(url => link = url);
+            Run("type UploadViaLinkPopup/input " + Server.Url + "/images/3366cc-2.JPG?w=1");
+            Run("click Submit");
+            Assert.Equal(Server.Url + "/images/3366cc-2.JPG", link);
+        }
+
+        [Fact]
+        public void AFittingRoomAnswerAfterCloseMakesNoTile()
+        {
+            SignIn();
+            var entry = Design("female_tops");
+            Run("call FittingRoomScreen.OpenWindow");
+            var room = Live<FittingRoomScreen>();
+            room.Show(new List<string> { entry.genId });
+            room.CloseWindow();
+            Host.RunUntilIdle();
+            Assert.Equal(0, Count(Run("call FittingRoomScreen.OpenWindow"), "Tile(Clone)"));
         }
     }
 }

@@ -41,11 +41,10 @@ namespace Welridor.Clothes
             if (input.text.ToLowerInvariant().ContainsAny(exts, out int result))
             {
                 var txt = input.text;
-                // Example: "a.jpg?w=1" becomes "a" and then "a.jpg". The search is
-                // case-insensitive, but Split uses the original text, so an upper-case extension
-                // is not cut.
-                txt = txt.Split(exts[result])[0];
-                txt = txt + exts[result];
+                // Example: "a.JPG?w=1" becomes "a" and then "a.JPG". The search and the cut are
+                // case-insensitive, and the extension is kept as typed.
+                txt = txt.Substring(0, txt.IndexOf(exts[result], StringComparison.OrdinalIgnoreCase));
+                txt = txt + input.text.Substring(txt.Length, exts[result].Length);
                 if (OnValidInput != null)
                 {
                     OnValidInput.Invoke(txt);

@@ -23,8 +23,8 @@ namespace Welridor.Clothes
         private string[] length;
 
         /// <summary>
-        /// These lists are never cleared, so entries for tiles destroyed on close remain; hence the
-        /// null checks.
+        /// These lists are cleared on close with the tiles they hold, so an index is a tile's place
+        /// in its row.
         /// </summary>
         private List<GenericTile> sleeveTiles = new List<GenericTile>();
         private List<GenericTile> lengthTiles = new List<GenericTile>();
@@ -70,6 +70,9 @@ namespace Welridor.Clothes
             {
                 Destroy(child.gameObject);
             }
+            sleeveTiles.Clear();
+            neckTiles.Clear();
+            lengthTiles.Clear();
         }
 
         /// <summary>
@@ -103,10 +106,11 @@ namespace Welridor.Clothes
                 var tempIndex = i;
                 tile.GetButton(0).onClick.AddListener(() =>
                 {
-                    // Sets the variation on the screen first, then notifies listeners with the
-                    // same id.
+                    // Sets the variation on the screen first, then highlights its tile and notifies
+                    // listeners with the same id.
                     string id = ids[tempIndex];
                     method(id);
+                    OnSelectTile(tempIndex, type);
                     OnClicked?.Invoke(id);
                 });
 
@@ -205,16 +209,15 @@ namespace Welridor.Clothes
 
         public void SetSelectedToggle(GameObject button, Transform parent)
         {
-            var children = parent.GetComponentsInChildren<Transform>();
-            foreach (Transform child in children)
+            foreach (Transform child in parent)
             {
-                if (child == button)
+                if (child == button.transform)
                 {
-                    button.transform.GetChild(1).gameObject.SetActive(true);
+                    child.GetChild(1).gameObject.SetActive(true);
                 }
                 else
                 {
-                    button.transform.GetChild(1).gameObject.SetActive(false);
+                    child.GetChild(1).gameObject.SetActive(false);
                 }
             }
         }
