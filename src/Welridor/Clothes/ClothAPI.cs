@@ -10,8 +10,7 @@ namespace Welridor.Clothes
     public static class ClothAPI
     {
         /// <summary>
-        /// Posts the serialized parameters and deserializes the reply. The success flag is ignored,
-        /// so a failed response is parsed too.
+        /// Posts the serialized parameters and deserializes the reply; a failed response hands null.
         /// </summary>
         public static void Create(ClothCreationParams @params, Action<ClothCreationResult> callback)
         {
@@ -24,7 +23,7 @@ namespace Welridor.Clothes
             client.Post(ClothAPIGlossary.CreateUrl, headers, body, (success, data) =>
             {
                 string json = Encoding.UTF8.GetString(data);
-                ClothCreationResult result = JsonConvert.DeserializeObject<ClothCreationResult>(json);
+                ClothCreationResult result = success ? JsonConvert.DeserializeObject<ClothCreationResult>(json) : null;
                 callback(result);
             });
         }
@@ -180,11 +179,10 @@ namespace Welridor.Clothes
             NetworkClient client = NetworkClient.New();
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers["Authorization"] = Config.Token;
-            // The result flag is ignored, so the callback gets the response text even when the
-            // request fails.
+            // A failed request hands null instead of the response text.
             client.Get(ClothAPIGlossary.GoogleVisionResults(genClothId), headers, (res, data) =>
             {
-                callback(Encoding.UTF8.GetString(data));
+                callback(res ? Encoding.UTF8.GetString(data) : null);
                 Debug.Log(Encoding.UTF8.GetString(data));
             });
         }

@@ -43,5 +43,12 @@ namespace Welridor.Clothes
 
             m_Material.SetColor("_Color", col);
         }
+
+        // The copy is a runtime object, so it is released with this one.
+        private void OnDestroy()
+        {
+            if (m_Material != null)
+                Destroy(m_Material);
+        }
     }
 }

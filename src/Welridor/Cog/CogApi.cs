@@ -72,6 +72,7 @@ namespace Welridor.Cog
 
                 callback(result);
 
+                UnityEngine.Object.Destroy(client.gameObject);
             }, headerValues);
         }
     }
