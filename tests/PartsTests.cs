@@ -253,14 +253,18 @@ namespace Welridor.Tests
                 Assert.Contains("[animator FemaleAvatar playing " + state + "]", Run("show FemaleAvatar").Split('\n')[0]);
             }
 
-            // Both hooks run the shipped default physique (a man's) through the avatar.
+            // Both hooks run the shipped default physique (a man's, the standard one) through the
+            // avatar: no part is wide, so each keeps its size less its adjustment, on both sides.
+            var physique = Find("FemaleAvatar").GetComponent<AvatarPhysique>();
+            physique.waistAdj = physique.buttAdj = 0.05f;
             var spine = Find("FemaleAvatar/Spine").transform;
             foreach (var hook in new[] { "AvatarPhysique.Test", "AvatarPhysiqueTest.Test" })
             {
                 spine.localScale = Vector3.one;
                 Assert.DoesNotContain("Error", Run("call " + hook));
-                Assert.Equal(1.18f, spine.localScale.y, 3);
-                Assert.Equal(1.145f, spine.localScale.z, 3);
+                Assert.Equal(0.95f, spine.localScale.y, 3);
+                Assert.Equal(0.95f, spine.localScale.z, 3);
+                Assert.Equal(Find("FemaleAvatar/RightButt").transform.localScale, Find("FemaleAvatar/LeftButt").transform.localScale);
             }
         }
 

@@ -131,14 +131,14 @@ namespace Welridor.Avatar
         }
 
         /// <summary>
-        /// Returns a_value minus half of b_value, plus 1. For example, a measured 0.30 against a
-        /// standard 0.36 gives 0.30 - 0.18 + 1 = 1.12, which is above 1.1 and so also gains
-        /// additiveFactor.
+        /// Returns half of a_value minus b_value, plus 1, so a measurement equal to the standard
+        /// gives 1. For example, a measured 0.60 against a standard 0.36 gives 0.12 + 1 = 1.12,
+        /// which is above 1.1 and so also gains additiveFactor.
         /// </summary>
         float MeasureIndividual(float a_value, float b_value)
         {
             float value = 0.0f;
-            value = a_value - (b_value / 2);
+            value = (a_value - b_value) / 2;
             value = value + 1;
             // The comparison is strictly greater or less, so exactly 1.1 or 0.9 receives no
             // additive factor.
@@ -148,12 +148,11 @@ namespace Welridor.Avatar
         }
 
         /// <summary>
-        /// A waist_side above 0.170 counts as wide; everything else, including the band from 0.140
-        /// to 0.170, counts as not wide.
+        /// A waist_side above the standard one counts as wide; everything else counts as not wide.
         /// </summary>
-        bool isCharacterFat(SidePhysiqueModel model)
+        bool isCharacterFat(SidePhysiqueModel model, float standard)
         {
-            if (model.waist_side > 0.170f)
+            if (model.waist_side > standard)
                 return true;
             if (model.waist_side < 0.140f)
                 return false;
@@ -166,9 +165,9 @@ namespace Welridor.Avatar
             // empty.
             Init();
 
-            bool isfat = isCharacterFat(side);
             var front_m = isFemale ? FemaleStandardFrontPhysiqueModel : MaleStandardFrontPhysiqueModel;
             var side_m = isFemale ? FemaleStandardSidePhysiqueModel : MaleStandardSidePhysiqueModel;
+            bool isfat = isCharacterFat(side, side_m["waist_side"]);
             Debug.Log("character is Fat ? " + isfat.ToString());
             // Both branches scale the same bones; they differ only in whether each per-part
             // adjustment is added or subtracted.
@@ -198,9 +197,7 @@ namespace Welridor.Avatar
                 buttS = buttS + buttAdj;
                 hipsT.localScale = new Vector3(1, hips, buttS);
                 rightButtSide.localScale = new Vector3(1, buttS, buttS);
-                // The left side scales all three axes while the right keeps X at 1, so the two
-                // sides can differ.
-                leftButtSide.localScale = new Vector3(buttS, buttS, buttS);
+                leftButtSide.localScale = new Vector3(1, buttS, buttS);
                 Debug.Log(hips + "---" + buttS);
                 Debug.Log(leftButtSide.localScale.ToString("F4"));
 
@@ -271,7 +268,7 @@ namespace Welridor.Avatar
                 buttS = buttS - buttAdj;
                 hipsT.localScale = new Vector3(1, hips, buttS);
                 rightButtSide.localScale = new Vector3(1, buttS, buttS);
-                leftButtSide.localScale = new Vector3(buttS, buttS, buttS);
+                leftButtSide.localScale = new Vector3(1, buttS, buttS);
                 Debug.Log(hips + "---" + buttS);
                 Debug.Log(leftButtSide.localScale.ToString("F4"));
 
@@ -354,9 +351,8 @@ namespace Welridor.Avatar
                 Debug.LogError("Add defaultPhysique.json in resources folder");
                 return;
             }
-            // Parses the front text into a side model; the result is never used, because the call
-            // below passes the raw strings.
-            SidePhysiqueModel sphysique = JsonUtility.FromJson<SidePhysiqueModel>(frontPhysique.text);
+            // The parsed model is never used, because the call below passes the raw strings.
+            SidePhysiqueModel sphysique = JsonUtility.FromJson<SidePhysiqueModel>(sidePhysique.text);
             Debug.Log(frontPhysique.ToString());
             SetCharacterPhysique(false, frontPhysique.ToString(), sidePhysique.ToString());
         }

@@ -28,7 +28,7 @@ namespace Welridor.Avatar.Welridor.Avatar
                 Debug.LogError("Add defaultPhysique.json in resources folder");
                 return;
             }
-            SidePhysiqueModel sphysique = JsonUtility.FromJson<SidePhysiqueModel>(frontPhysique.text);
+            SidePhysiqueModel sphysique = JsonUtility.FromJson<SidePhysiqueModel>(sidePhysique.text);
             Debug.Log(frontPhysique.ToString());
             physique.SetCharacterPhysique(false, frontPhysique.ToString(), sidePhysique.ToString());
         }
