@@ -193,6 +193,14 @@ namespace Welridor.Tests
             Assert.DoesNotContain("body measurements", screen);
             var sizes = Regex.Matches(Run("show Sizes"), @"(\w+) \[button\]").Select(m => m.Groups[1].Value);
             Assert.Equal(SizeCalculator.calculateBottomSize(true), Assert.Single(sizes));
+
+            // Without one of the stored files there is no size, not the one measured before.
+            var front = File.ReadAllText(LocalPaths.FrontPhysiqueJson(Email));
+            File.Delete(LocalPaths.FrontPhysiqueJson(Email));
+            Assert.Null(SizeCalculator.calculateTopSize(true));
+            File.WriteAllText(LocalPaths.FrontPhysiqueJson(Email), front);
+            File.Delete(LocalPaths.SidePhysiqueJson(Email));
+            Assert.Null(SizeCalculator.calculateBottomSize(true));
         }
 
         [Fact]

@@ -115,8 +115,8 @@ namespace Welridor.Avatar
 
         private static string CalculateTopChestSize(bool isFemale)
         {
-            // If the width or depth is zero the method returns null, and Enum.Parse in the caller
-            // then throws.
+            // If the width or depth is zero the method returns null, and the caller returns no
+            // size.
             if (GetRadiusX("chest", frontModel) == 0 || GetRadiusY("chest", sideModel) == 0)
             {
                 return null;
@@ -239,14 +239,15 @@ namespace Welridor.Avatar
         private static void readFrontJson()
         {
             string p = PathUtility.ToFrontPhysiqueJson(User.Current.email);
-            // If the file is absent frontModel keeps its previous value, which may be null or
-            // another user's data.
+            // If the file is absent frontModel is emptied, so no size comes from an earlier
+            // user's data: its zero widths give no size.
             if (!File.Exists(p))
             {
+                frontModel = new FrontPhysiqueModel();
                 return;
             }
-            // The model is assigned inside a callback. The calculation right after this call sees
-            // the new model only if the callback runs synchronously.
+            // The file is there, so the fetch reads it and runs the callback at once, before the
+            // calculation that follows this call.
             AssetFetcher.FetchFrontJson(User.Current.email, (str) =>
             {
                 frontModel = JsonConvert.DeserializeObject<FrontPhysiqueModel>(str);
@@ -258,6 +259,7 @@ namespace Welridor.Avatar
             string p = PathUtility.ToSidePhysiqueJson(User.Current.email);
             if (!File.Exists(p))
             {
+                sideModel = new SidePhysiqueModel();
                 return;
             }
             AssetFetcher.FetchSideJson(User.Current.email, (str) =>
@@ -276,11 +278,14 @@ namespace Welridor.Avatar
             readSideJson();
             readFrontJson();
 
+            // A zero width or depth gives no size, and then no size is returned.
+            string chest = CalculateTopChestSize(isFemale), waist = CalculateTopWaistSize(isFemale), hip = calculateTopHipSize(isFemale);
+            if (chest == null || waist == null || hip == null) return null;
             // Enum.Parse needs each chart key to be a ClothSize name.
-            ClothSize chestSize = (ClothSize)Enum.Parse(typeof(ClothSize), CalculateTopChestSize(isFemale));
-            ClothSize waitSize = (ClothSize)Enum.Parse(typeof(ClothSize), CalculateTopWaistSize(isFemale));
+            ClothSize chestSize = (ClothSize)Enum.Parse(typeof(ClothSize), chest);
+            ClothSize waitSize = (ClothSize)Enum.Parse(typeof(ClothSize), waist);
 
-            ClothSize hipSize = (ClothSize)Enum.Parse(typeof(ClothSize), calculateTopHipSize(isFemale));
+            ClothSize hipSize = (ClothSize)Enum.Parse(typeof(ClothSize), hip);
 
             Debug.Log(chestSize + "  " + waitSize + "\t" + hipSize);
             // The largest of the three sizes wins, so the top fits every measurement, assuming the
@@ -301,8 +306,10 @@ namespace Welridor.Avatar
             readSideJson();
             readFrontJson();
 
-            ClothSize waitSize = (ClothSize)Enum.Parse(typeof(ClothSize), CalculateBottomWaistSize(isFemale));
-            ClothSize hipSize = (ClothSize)Enum.Parse(typeof(ClothSize), CalculateBottomHipSize(isFemale));
+            string waist = CalculateBottomWaistSize(isFemale), hip = CalculateBottomHipSize(isFemale);
+            if (waist == null || hip == null) return null;
+            ClothSize waitSize = (ClothSize)Enum.Parse(typeof(ClothSize), waist);
+            ClothSize hipSize = (ClothSize)Enum.Parse(typeof(ClothSize), hip);
 
             // As with tops, the larger of the waist and hip sizes is chosen.
             int res = FindLargest((int)waitSize, (int)hipSize);
