@@ -87,7 +87,7 @@ namespace Welridor.Tests
             SignIn();
             Run("click HairShop");
 
-            // Cancel brings back the hair worn before the try: the default one, then a tried style.
+            // Cancel brings back the hair worn before the tries, after one or two of them.
             Run("click HairShopPopulator/Tile#3");
             Assert.Contains("Hair=default", Run("click HairShopPopulator/cancelButton"));
             Run("click HairShopPopulator/Tile#2");
@@ -98,8 +98,8 @@ namespace Welridor.Tests
             var preview = Hex(Color.HSVToRGB(0.25f, 1f, 1f).SetColorDarkness(0.5f));
             Assert.Contains("Hair colour " + preview, Run("show FemaleAvatar"));
             Run("click HairShopPopulator/Tile#3");
-            Assert.Contains("Hair=female_hair_topbun", Run("click HairShopPopulator/cancelButton"));
-            Assert.Contains("Hair colour " + preview, Run("show FemaleAvatar"));
+            Assert.Contains("Hair=default", Run("click HairShopPopulator/cancelButton"));
+            Assert.Contains("Hair colour " + Hex(User.Current.hairColor), Run("show FemaleAvatar"));
 
             // No wears the default hair; Yes with no coins is not paid.
             Run("click HairShopPopulator/Tile#4");
@@ -217,6 +217,8 @@ namespace Welridor.Tests
         public void WithoutTheServerItemWindowsAndTilesTellWhatFailed()
         {
             SignIn();
+            Run("click HairShop");
+            Assert.DoesNotContain("Loading...", Offline("click HairShopPopulator/Tile#3"));
             Run("click Shoe");
             Run("click Handbag");
             Assert.Contains("\"Cannot load Shoes\"", Offline("click ShoePopulator/Tile#1"));

@@ -13,8 +13,8 @@ namespace Welridor
     public class HairManager
     {
         /// <summary>
-        /// Empty and clear until a style has been tried, so a cancel before any try requests an
-        /// empty id.
+        /// Empty and clear until a style has been tried, and again once the tries end in a cancel
+        /// or a purchase answer; a cancel with nothing tried restores nothing.
         /// </summary>
         string hairIdMemento = string.Empty;
         Color hairColorMemento = Color.clear;
@@ -43,6 +43,7 @@ namespace Welridor
 
         void HairShopPopulator_OnTryPurchase(string id, Color col)
         {
+            hairIdMemento = string.Empty;
             ConfirmationBox.Instance.Show("Add to your Collection?", response =>
             {
                 // Declining falls back to the default hair, not to the style worn before the try.
@@ -73,14 +74,17 @@ namespace Welridor
 
         void HairShopPopulator_OnCancel()
         {
+            var id = hairIdMemento;
+            if (id == string.Empty) return;
+            hairIdMemento = string.Empty;
             // The default hair is worn under the id "default", which names no bundle.
-            if (hairIdMemento == "default")
+            if (id == "default")
             {
                 AvatarManager.Dresser.WearDefaultHair();
-                LastWorn.Instance.WriteToItemJson(AvatarClothType.Hair, hairIdMemento + "+" + ColorUtility.ToHtmlStringRGB(User.Current.hairColor));
+                LastWorn.Instance.WriteToItemJson(AvatarClothType.Hair, id + "+" + ColorUtility.ToHtmlStringRGB(User.Current.hairColor));
                 return;
             }
-            FetchAndApplyHair(hairIdMemento, hairColorMemento);
+            FetchAndApplyHair(id, hairColorMemento);
         }
 
         void HairShopPopulator_OnTryHairColor(Color color)
@@ -91,9 +95,13 @@ namespace Welridor
         void HairShopPopulator_OnTryHairStyle(string id, Color color)
         {
             ItemLoadingScreen.Instance.Open();
-            // Kept before the new style is fetched, so cancel can bring back what was worn.
-            hairIdMemento = AvatarManager.Dresser.Worn[AvatarClothType.Hair].id;
-            hairColorMemento = AvatarManager.Dresser.Worn[AvatarClothType.Hair].color;
+            // Kept before the first style of the tries is fetched, so cancel can bring back what was
+            // worn before them.
+            if (hairIdMemento == string.Empty)
+            {
+                hairIdMemento = AvatarManager.Dresser.Worn[AvatarClothType.Hair].id;
+                hairColorMemento = AvatarManager.Dresser.Worn[AvatarClothType.Hair].color;
+            }
             Debug.Log(id);
             FetchAndApplyHair(id, color);
         }
@@ -135,10 +143,10 @@ namespace Welridor
 
             AssetFetcher.FetchHairBundle(id, (bundle) =>
             {
-                // A missing bundle returns with no alert and leaves the item loading screen open.
-                if (bundle == null) return;
+                // A missing bundle returns with no alert; the item loading screen is closed.
+                if (bundle == null) { ItemLoadingScreen.Instance.Close(); return; }
                 var prefab = bundle.LoadObject(id);
-                if (prefab == null) { AlertBox.Instance.Show("Cannot load hairstyle", () => { }); return; }
+                if (prefab == null) { ItemLoadingScreen.Instance.Close(); AlertBox.Instance.Show("Cannot load hairstyle", () => { }); return; }
                 GameObject prefabGO = (GameObject)prefab;
                 var instance = Object.Instantiate(prefabGO);
                 AvatarManager.Dresser.WearHair(id, instance);
