@@ -182,11 +182,9 @@ public class AvatarDresser : MonoBehaviour
 		
 		foreach (Renderer renderer in rendererArray)
 		{
-			// This sets the shader on the shared hairMat asset, and the instance is taken before
-			// mainTexture is chosen below, so the texture picked here reaches only renderers
-			// instantiated later, on later passes or later calls.
+			// This sets the shader and the texture on the shared hairMat asset, which SetColor copies
+			// for the hair's colour; the instance is taken once the texture is chosen.
 			hairMat.shader = Shader.Find("Hair/HairStandard");
-			renderer.material = Instantiate(hairMat);
 			
 			var hairShader = HairMaterialUtility.GetHairShader(id);
 			if(hairShader == "HairTex_Straight")
@@ -205,6 +203,7 @@ public class AvatarDresser : MonoBehaviour
 			{
 				hairMat.mainTexture = null;
 			}
+			renderer.material = Instantiate(hairMat);
 		}
 
 		// The new hair is bound before the old one is destroyed, so both exist until the end of
@@ -546,10 +545,9 @@ public class AvatarDresser : MonoBehaviour
 							                                                                                              .SetLayerRecursively(15);
 					                                                                                              }
 
-					                                                                                              // This keeps a reference to the shared FaceMat, not
-					                                                                                              // a copy, so the fetched face texture also shows on
-					                                                                                              // every other user of that material.
-					                                                                                              var faceMat = FaceMat;
+					                                                                                              // A copy of the shared FaceMat, so the fetched face
+					                                                                                              // texture stays on this head.
+					                                                                                              var faceMat = Instantiate(FaceMat);
 					                                                                                              faceMat.mainTexture =
 						                                                                                              tex;
 					                                                                                              go
@@ -756,14 +754,12 @@ public class AvatarDresser : MonoBehaviour
 	{
 		if (!m_Worn.ContainsKey(type)) { return false; }
 
-		// A blank GameObject is created on every call, even when the worn object replaces it, and
-		// it stays in the scene.
-		GameObject go = new GameObject();
+		GameObject go = null;
 		if (m_Worn[type].gameObjects[0] != null)
 		{
 		    go = m_Worn[type].gameObjects[0];
 		}
-		var renderer = go.GetComponentInChildren<Renderer>();
+		var renderer = go == null ? null : go.GetComponentInChildren<Renderer>();
 		
 		if (renderer == null)
 		{

@@ -78,6 +78,7 @@ namespace Welridor.Items
             {
                 GameObject shoe1 = null;
                 GameObject shoe2 = null;
+                bool worn = false;
                 try
                 {
                     if (bundle == null)
@@ -98,22 +99,24 @@ namespace Welridor.Items
                     shoe1 = Object.Instantiate(prefabGO1);
                     shoe2 = Object.Instantiate(prefabGO2);
                     AvatarManager.Dresser.WearShoes(sid, shoe1, shoe2);
+                    worn = true;
                     applied?.Invoke(true);
                     AudioManager.Instance.PlaySfx(SfxType.ShoesEquipped);
                 }
                 catch (System.Exception e)
                 {
                     Debug.LogError(e);
-                    // A half-loaded pair is destroyed so no single shoe stays in the scene.
-                    if (shoe1 != null)
+                    // A half-loaded pair is destroyed so no single shoe stays in the scene; a worn
+                    // pair stays, and its success is not reported again as a failure.
+                    if (shoe1 != null && !worn)
                     {
                         Object.Destroy(shoe1);
                     }
-                    if (shoe2 != null)
+                    if (shoe2 != null && !worn)
                     {
                         Object.Destroy(shoe2);
                     }
-                    applied?.Invoke(false);
+                    if (!worn) applied?.Invoke(false);
                 }
                 // Closes on both success and failure, since it runs after the try and catch.
                 ItemLoadingScreen.Instance.Close();
