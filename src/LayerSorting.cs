@@ -11,7 +11,9 @@ public class LayerSorting : MonoBehaviour
     {
         // If sortable, just change the sorting order, else add
         // another Canvas component.
-        canvas = gameObject.AddComponent<Canvas>();
+        canvas = gameObject.GetComponent<Canvas>();
+        if (canvas == null)
+            canvas = gameObject.AddComponent<Canvas>();
         canvas.overrideSorting = true;
         isSortable = canvas.overrideSorting;
         Debug.Log(isSortable);

@@ -34,6 +34,7 @@ public class TipsLoadingPanel : MonoBehaviour
     private float nextTip = 0.0f;
     private static TipsLoadingPanel instance;
     private string s = "...";
+    private Coroutine writeCo;
     [SerializeField] GameObject TipPanelGo;
 
     [ContextMenu("Open")]
@@ -74,7 +75,12 @@ public class TipsLoadingPanel : MonoBehaviour
             // With t of 1 the lerp is plain white, so the tip appears at once with no fade.
             tipText.color = Color.Lerp(new Color(1, 1, 1, 0), Color.white, 1f);
 
-            StartCoroutine(PlayWriteAniamtion());
+            if (writeCo != null)
+            {
+                StopCoroutine(writeCo);
+                loadingText.text = "Loading";
+            }
+            writeCo = StartCoroutine(PlayWriteAniamtion());
         }
 
         yield return null;
@@ -89,9 +95,9 @@ public class TipsLoadingPanel : MonoBehaviour
             yield return new WaitForSeconds(.2f);  // time between
         }
 
-        // Restarts itself without end. Each ShowRandomTip call starts another chain, so the dot
-        // cycles stack up.
+        // Restarts itself without end. The newest link is kept, so the next tip restarts this one
+        // chain instead of starting another.
         loadingText.text = "Loading";
-        StartCoroutine(PlayWriteAniamtion());
+        writeCo = StartCoroutine(PlayWriteAniamtion());
     }
 }

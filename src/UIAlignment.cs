@@ -41,7 +41,7 @@ public class UIAlignment : MonoBehaviour
             currentRes = Resolutions.SIXTEEN_BY_NINE;
         else if (Mathf.Approximately(screenRatio, 1.6f))
             currentRes = Resolutions.SIXTEEN_BY_TEN;
-        else if (Mathf.Approximately(screenRatio, 1.33f))
+        else if (Mathf.Approximately(screenRatio, 1.5f))
             currentRes = Resolutions.THREE_BY_TWO;
         else
             currentRes = Resolutions.SIXTEEN_BY_NINE;

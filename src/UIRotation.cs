@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public class UIRotation : MonoBehaviour, IPointerDownHandler, IDragHandler, IBeginDragHandler, IEndDragHandler
+public class UIRotation : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler, IBeginDragHandler, IEndDragHandler
 {
     [SerializeField] private Camera cam;
     private ScrollRect scrollViewToDisable;
@@ -19,6 +19,11 @@ public class UIRotation : MonoBehaviour, IPointerDownHandler, IDragHandler, IBeg
     public void OnPointerDown(PointerEventData eventData)
     {
         doRotate = true;
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        doRotate = false;
     }
 
     public float GetCurrentAngle()
@@ -40,8 +45,8 @@ public class UIRotation : MonoBehaviour, IPointerDownHandler, IDragHandler, IBeg
 
     private void Update()
     {
-        // Rotation follows the pointer every frame while doRotate is set. Only OnEndDrag clears
-        // it.
+        // Rotation follows the pointer every frame while doRotate is set. Lifting the pointer
+        // clears it.
         if (!doRotate) return;
 
         // Rotation of UI Element

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using StandInServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Welridor.Avatar;
 using Welridor.Clothes;
 using Xunit;
@@ -80,6 +82,28 @@ namespace Welridor.Tests
             Assert.Equal("female_tops_top_shirt", Object.FindObjectOfType<ClothCreatorScreen>().Id);
             Assert.DoesNotContain("ClothPopulator", screen);
             Assert.Contains("AddClothModePopUp\n    Upload [button]\n    Create [button]\n    None [button]", screen.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void AnIconArrivingAfterTheCatalogueClosedIsDropped()
+        {
+            SignIn();
+            // Icons not cached yet are downloaded, so they come after the tiles.
+            foreach (var file in Directory.GetFiles(LocalPaths.StandardIconDir)) File.Delete(file);
+            var populator = Object.FindObjectOfType<ClothPopulator>(true);
+            Image image = null;
+            Sprite sprite = null;
+            IEnumerator CloseOnFirstTiles()
+            {
+                while (populator.parent.childCount == 0) yield return null;
+                image = populator.parent.GetChild(0).GetComponent<GenericTile>().GetImage(0);
+                sprite = image.sprite;
+                populator.CloseWindow();
+            }
+            populator.PopulateFromPartialClothId("female_tops");
+            Object.FindObjectOfType<AudioManager>().StartCoroutine(CloseOnFirstTiles());
+            Host.RunUntilIdle();
+            Assert.Same(sprite, image.sprite);
         }
 
         [Fact]

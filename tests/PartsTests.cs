@@ -58,6 +58,10 @@ namespace Welridor.Tests
             Run("wait 10.1");
             Assert.Contains(tips.tipText.text, tips.Tips);
             Assert.StartsWith("Loading", tips.loadingText.text);
+            // Tip after tip, one dot cycle runs: never more than three dots.
+            Run("wait 30");
+            var texts = Enumerable.Range(0, 20).Select(_ => { Host.Run(0.1f); return tips.loadingText.text; }).Distinct();
+            Assert.All(texts, t => Assert.Contains(t, new[] { "Loading", "Loading.", "Loading..", "Loading..." }));
             Assert.DoesNotContain("TipPanelGo", Run("call TipsLoadingPanel.Close"));
 
             Run("call LoadingScreen.playAnim");
@@ -105,6 +109,11 @@ namespace Welridor.Tests
             Run("call LayerSorting.Enable");
             Run("call LayerSorting.Open");
             Assert.Equal("FTUEPopup [canvas in front, order 1]", Run("show FTUEPopup"));
+            // Opened again, it keeps its one canvas, which Disable then takes away.
+            Run("call LayerSorting.Open");
+            Assert.Single(Find("FTUEPopup").GetComponents<Canvas>());
+            Run("call LayerSorting.Disable");
+            Assert.Null(Find("FTUEPopup").GetComponent<Canvas>());
         }
 
         [Fact]
@@ -134,6 +143,14 @@ namespace Welridor.Tests
                 Assert.Equal(Vector2.zero, decal.anchoredPosition);
                 Assert.Equal(Vector3.one, decal.localScale);
                 Assert.Equal(new Vector2(2560, 1600), Live<CanvasScaler>().referenceResolution);
+
+                // 3:2 is matched too: it has no layout set either, so not the 16:9 one.
+                Screen.SetResolution(2160, 1440, true);
+                Host.Reset();
+                Open("MainScene");
+                decal = (RectTransform)Find("Decal").transform;
+                Assert.Equal(Vector2.zero, decal.anchoredPosition);
+                Assert.Equal(Vector3.one, decal.localScale);
             }
             finally
             {
@@ -161,6 +178,14 @@ namespace Welridor.Tests
             Run("call UIRotation.OnEndDrag");
             Assert.True(list.enabled);
             Run("touch 180,1080");
+            Assert.Equal(0f, knob.GetCurrentAngle());
+            Run("touch");
+
+            // A tap without a drag leaves the knob where it is.
+            Run("touch 540,1800");
+            Run("call UIRotation.OnPointerDown 540,1800");
+            Run("call UIRotation.OnPointerUp 540,1800");
+            Run("touch 900,1080");
             Assert.Equal(0f, knob.GetCurrentAngle());
             Run("touch");
         }

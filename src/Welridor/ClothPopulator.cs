@@ -45,10 +45,15 @@ namespace Welridor
                         Debug.Log(id);
                         CloseWindow();
                     });
-                    // An icon that fails to load leaves the tile with the prefab's sprite.
+                    // An icon that fails to load leaves the tile with the prefab's sprite; one that
+                    // arrives after the window closed is freed at once.
                     AssetFetcher.FetchClothIcon(id, tex =>
                     {
-                        if (tex != null)
+                        if (tex != null && tile == null)
+                        {
+                            Destroy(tex);
+                        }
+                        else if (tex != null)
                         {
                             textures.Add(tex);
                             tile.SetSprite(tex.ToSprite());
@@ -75,6 +80,7 @@ namespace Welridor
             {
                 Destroy(t);
             }
+            textures.Clear();
         }
     }
 }
