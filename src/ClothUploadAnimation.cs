@@ -15,8 +15,7 @@ public class ClothUploadAnimation : MonoBehaviour
     {
         prefab.SetActive(true);
         text.color = textColor;
-        // isCompleted is never reset, so after one Close a later Open shows the panel without
-        // running the loop.
+        isCompleted = false;
         StartCoroutine(OpenCo());
     }
 

@@ -22,7 +22,8 @@ namespace Welridor
         Coroutine coroutine;
 
         void Start(){
-            // These static subscriptions hold this instance until logout removes them.
+            // These static subscriptions hold this instance until logout or its destruction removes
+            // them.
             ClothCreatorScreen.OnCreate += ClothCreatorScreen_OnCreate;
             ProfileScreen.OnLogout += ()=>{
                 ClothCreatorScreen.OnCreate -= ClothCreatorScreen_OnCreate;
@@ -34,6 +35,11 @@ namespace Welridor
             Closet.OnCartUpdate += () => {
                 if (isOpen) Refresh();
             };
+        }
+
+        void OnDestroy(){
+            ClothCreatorScreen.OnCreate -= ClothCreatorScreen_OnCreate;
+            Closet.OnCartUpdate -= Closet_OnCartUpdate;
         }
 
         void Closet_OnCartUpdate(){
@@ -62,8 +68,7 @@ namespace Welridor
 
         void Clear()
         {
-            // Tiles and fetched textures are destroyed together; the textures list itself is not
-            // emptied.
+            // Tiles and fetched textures are destroyed together, and the textures list emptied.
             foreach (Transform t in parent)
             {
                 Destroy(t.gameObject);
@@ -73,6 +78,7 @@ namespace Welridor
             {
                 Destroy(t);
             }
+            textures.Clear();
         }
 
         void Populate()
@@ -94,7 +100,8 @@ namespace Welridor
                 AssetFetcher.FetchGeneratedClothIcon(User.Current.email, entry.genId , tex =>
                 {
                         // A tile destroyed before its icon arrives compares equal to null and is
-                        // skipped.
+                        // skipped, and its icon freed.
+                        if (tex != null && instance == null) Destroy(tex);
                         if (tex == null || instance == null) return; 
                         var tile = instance.GetComponent<GenericTile>();
                         var clothId  = entry.clothId;

@@ -36,8 +36,7 @@ namespace Welridor
         private List<Texture2D> textures = new List<Texture2D>();
 
         /// <summary>
-        /// Destroys tiles and the downloaded icon textures. The texture list is not emptied, so
-        /// later calls destroy the same objects again.
+        /// Destroys tiles and the downloaded icon textures, and empties the texture list.
         /// </summary>
         private void Deinit()
         {
@@ -50,6 +49,7 @@ namespace Welridor
             {
                 Destroy(t);
             }
+            textures.Clear();
         }
 
         /// <summary>
@@ -103,10 +103,12 @@ namespace Welridor
         {
             cusomizeWindow.CloseWindow();
 
-            // The coroutine starts when the id lookup answers, which may be after the window has
-            // closed again.
+            // The coroutine starts when the id lookup answers; an answer after the window closed is
+            // dropped, and a later answer replaces the tiles of an earlier one.
             AssetLookup.GetAllHairIds((result) =>
             {
+                if (!isOpen) return;
+                Refresh();
                 coroutine = StartCoroutine(Populate(result));
             });
         }

@@ -35,7 +35,7 @@ namespace Welridor
 
 
         /// <summary>
-        /// Destroys tiles and icon textures; the texture list keeps its destroyed entries.
+        /// Destroys tiles and icon textures, and empties the texture list.
         /// </summary>
         private void Deinit()
         {
@@ -55,6 +55,7 @@ namespace Welridor
             {
                 Destroy(t);
             }
+            textures.Clear();
         }
 
         private void Init()
@@ -135,6 +136,13 @@ namespace Welridor
 
                 AssetFetcher.FetchItemIcon("hair", Closet.Hairs[tempIndex].id, (tex) =>
                 {
+                    // A tile closed before its icon arrives is skipped and the icon freed.
+                    if (tile == null)
+                    {
+                        if (tex != null)
+                            Destroy(tex);
+                        return;
+                    }
                     if (tex != null)
                     {
                         textures.Add(tex);

@@ -30,18 +30,22 @@ namespace Welridor
         public Sprite[] sprites;
         public float animationSpeed;
         public GameObject img;
+        Coroutine anim;
 
         [ContextMenu("asd")]
         public void playAnim()
         {
             animHolder.SetActive(true);
-            StartCoroutine(PlayAnimation());
+            if (anim != null)
+                StopCoroutine(anim);
+            anim = StartCoroutine(PlayAnimation());
         }
 
         public GameObject animHolder;
         public IEnumerator PlayAnimation()
         {
-            // Runs until the object is disabled or destroyed; Stop only hides the holder.
+            // Runs until the object is disabled or destroyed, or the next play replaces it; Stop
+            // only hides the holder.
             while (true)
             {
                 foreach (var s in sprites)
