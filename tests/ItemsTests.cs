@@ -224,6 +224,12 @@ namespace Welridor.Tests
             Assert.Contains("\"Cannot load Handbags\"", Offline("click HandbagPopulator/Tile#1"));
             Run("click AlertBox/okButton");
             Assert.Contains("\"There are no environments.\"", Offline("click Environment"));
+            Run("click AlertBox/okButton");
+
+            // A backdrop that cannot be fetched says so and lifts the loading screen.
+            Run("click Environment");
+            Assert.Contains("\"Cannot load environment\"", Offline("click EnvironmentPopulator/Tile#2"));
+            Assert.False(Find("ItemLoadingScreen/panel").activeSelf);
         }
 
         [Fact]

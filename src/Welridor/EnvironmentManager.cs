@@ -32,10 +32,10 @@ namespace Welridor
         {
             AssetFetcher.FetchEnvironmentBundle(eid, (bundle) =>
             {
-                // A missing bundle returns with no alert, so the item loading screen stays open.
-                if (bundle == null) return;
+                // A missing bundle or backdrop closes the item loading screen and says so.
+                if (bundle == null) { ItemLoadingScreen.Instance.Close(); AlertBox.Instance.Show("Cannot load environment", () => { }); return; }
                 var prefab = bundle.LoadObject(eid);
-                if (prefab == null) { AlertBox.Instance.Show("Cannot load environment", () => { }); return; }
+                if (prefab == null) { ItemLoadingScreen.Instance.Close(); AlertBox.Instance.Show("Cannot load environment", () => { }); return; }
                 GameObject prefabGO = (GameObject)prefab;
                 // Only one object tagged ENV is looked up, so each new backdrop must keep this tag
                 // for the next swap to remove it.
