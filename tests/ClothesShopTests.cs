@@ -215,6 +215,32 @@ namespace Welridor.Tests
         }
 
         [Fact]
+        public void AWardrobeClothThatCannotLoadSaysSoAndLiftsTheLoadingScreen()
+        {
+            SignIn();
+            lock (ServerState.Current)
+                ServerState.Current.users[Email].closet.Add(new WardrobeRecord { defaultClothId = "female_tops_top_tank", genClothId = "gen_gone", materialName = "silk" });
+            Relaunch();
+            Run("click Wardrobe");
+            Assert.Contains("\"Could not load the cloth\"", Run("click WardrobePopulator/Tile"));
+            Assert.False(Find("ItemLoadingScreen/panel").activeSelf);
+        }
+
+        [Fact]
+        public void AfterSigningOutAndInAgainACreatedClothIsAddedOnce()
+        {
+            SignIn();
+            Run("click Profile");
+            Run("call ProfileScreen.SignOut");
+            Run("click yesButton");
+            Run("type LoginEmail " + Email);
+            Run("type LoginPassword " + Password);
+            Run("call AccountScreen.SignIn");
+            Design("female_tops");
+            Assert.Single(Closet.Cart);
+        }
+
+        [Fact]
         public void AFittingRoomTileDressesTheAvatarInThatCloth()
         {
             SignIn();

@@ -43,6 +43,13 @@ namespace Welridor
         public GameObject FemalePrefab;
 
         AvatarAnimator animator;
+        // The global handlers, kept so that logging out removes these very ones.
+        Action<WardrobeEntry> onWardrobeTileClick;
+        Action<string> onDefaultTileClick;
+        Action<CartEntry> onCartTileClick;
+        Action<string, string> onFittingRoomTileClick;
+        Action<ClothCreationResult, ClothCreationParams> onCreate;
+        Action<string> onShopTileClick;
         [SerializeField]
         AvatarScreenshotHelper screenshotHelper;
         #endregion
@@ -175,11 +182,13 @@ namespace Welridor
         {
             ItemManager.Instance.DeinitItems();
             ClothPopulator.OnTileClick -= ClothPopulator_OnTileClick;
-            CartPopulator.OnTileClick -= (entry) => { };
-            FittingRoomScreen.OnTileClick -= (clothId, genId) => { };
-            WardrobePopulator.OnTileClick -= (entry) => { };
-            WardrobePopulator.OnDefaultTileClick -= (partialClothId) => { };
-            ClothCreatorScreen.OnCreate -= (result, @params) => { };
+            CartPopulator.OnTileClick -= onCartTileClick;
+            FittingRoomScreen.OnTileClick -= onFittingRoomTileClick;
+            WardrobePopulator.OnTileClick -= onWardrobeTileClick;
+            WardrobePopulator.OnDefaultTileClick -= onDefaultTileClick;
+            ClothCreatorScreen.OnCreate -= onCreate;
+            GoogleVisionResultPopulator.OnTileClickEvent -= onShopTileClick;
+            ProfileScreen.OnLogout -= ProfileScreen_OnLogout;
         }
 
         void HandleLogout()
@@ -248,7 +257,7 @@ namespace Welridor
         }
         void HandleWardrobeEvents()
         {
-            WardrobePopulator.OnTileClick += (entry) =>
+            WardrobePopulator.OnTileClick += onWardrobeTileClick = (entry) =>
             {
                 ItemLoadingScreen.Instance.Open();
                 AudioManager.Instance.PlaySfx(0);
@@ -259,6 +268,7 @@ namespace Welridor
                 {
                     if (bundle == null)
                     {
+                        ItemLoadingScreen.Instance.Close();
                         AlertBox.Instance.Show("Could not load the cloth", () => { });
                         return;
                     }
@@ -267,12 +277,14 @@ namespace Welridor
 
                     if (bundleObject == null)
                     {
+                        ItemLoadingScreen.Instance.Close();
                         AlertBox.Instance.Show("Could not load the cloth", () => { });
                         return;
                     }
 
                     AssetFetcher.FetchGeneratedClothTexture(User.Current.email, entry.genClothId, (tex) =>
                     {
+                        ItemLoadingScreen.Instance.Close();
                         if (tex == null)
                         {
                             AlertBox.Instance.Show("Could not load the cloth", () => { });
@@ -288,14 +300,13 @@ namespace Welridor
                             var clothType = ClosetHelper.GetMaterialNameFromGenClothId(entry.genClothId);
                             var materialName = clothType.Contains("_") ? clothType.Split('_')[1] : clothType;
                             AvatarManager.Dresser.SetMaterial(materialName, clothId);
-                            ItemLoadingScreen.Instance.Close();
                         }
                     });
 
                 });
             };
 
-            WardrobePopulator.OnDefaultTileClick += (partialClothId) =>
+            WardrobePopulator.OnDefaultTileClick += onDefaultTileClick = (partialClothId) =>
             {
                 AudioManager.Instance.PlaySfx(0);
 
@@ -313,7 +324,7 @@ namespace Welridor
             };
 
             // A cart entry is tried on, then its bill is shown; Done buys it.
-            CartPopulator.OnTileClick += (entry) =>
+            CartPopulator.OnTileClick += onCartTileClick = (entry) =>
             {
                 AudioManager.Instance.PlaySfx(0);
                 WearGeneratedCloth(entry.clothId, entry.genId, entry.material);
@@ -324,7 +335,7 @@ namespace Welridor
             };
 
             // A fitting-room tile is worn in the fabric its cart or wardrobe entry holds.
-            FittingRoomScreen.OnTileClick += (clothId, genId) =>
+            FittingRoomScreen.OnTileClick += onFittingRoomTileClick = (clothId, genId) =>
             {
                 AudioManager.Instance.PlaySfx(0);
                 var inCart = Closet.Cart.FirstOrDefault(x => x.genId == genId);
@@ -350,7 +361,7 @@ namespace Welridor
 
         void HandleClothEvents()
         {
-            ClothCreatorScreen.OnCreate += (result, @params) =>
+            ClothCreatorScreen.OnCreate += onCreate = (result, @params) =>
              {
                  if (result == null)
                  {
@@ -432,7 +443,7 @@ namespace Welridor
 
         void HandleShopClicks()
         {
-            GoogleVisionResultPopulator.OnTileClickEvent += (url) =>
+            GoogleVisionResultPopulator.OnTileClickEvent += onShopTileClick = (url) =>
             {
                 Application.OpenURL(url);
             };
