@@ -104,6 +104,15 @@ namespace Welridor.Tests
         }
 
         [Fact]
+        public void AGifThatCannotBeSavedSaysSoAndLiftsTheLoadingScreen()
+        {
+            SignIn();
+            Directory.CreateDirectory(LocalPaths.GifPath(Email));
+            Assert.Contains("message \"Sorry! There was some issue creating your GIF. Please try again!\"", RecordGif("sillydance"));
+            Assert.False(Find("loadingGO").activeSelf);
+        }
+
+        [Fact]
         public void KeysZoomLiftPitchAndOrbitTheCamera()
         {
             SignIn();

@@ -171,6 +171,11 @@ namespace Welridor.Gif
                 isgifSaved = true;
 
             }
+            else
+            {
+                CloseLoading();
+                AlertBox.Instance.Show("Sorry! There was some issue creating your GIF. Please try again!");
+            }
         }
 
         private void onZipMade()
