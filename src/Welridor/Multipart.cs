@@ -21,15 +21,18 @@ namespace Welridor
 
         /// <summary>
         /// The callback gets the response bytes on failure too, which may hold the server's error.
+        /// form.headers is a fresh copy on each read, so an Authorization value is handed here.
         /// </summary>
-        public void Request(string url, WWWForm form, Action<bool, byte[]> response)
+        public void Request(string url, WWWForm form, Action<bool, byte[]> response, string authorization = null)
         {
-            StartCoroutine(RequestCo(url, form, response));
+            StartCoroutine(RequestCo(url, form, response, authorization));
         }
 
-        private IEnumerator RequestCo(string url, WWWForm form, Action<bool, byte[]> response)
+        private IEnumerator RequestCo(string url, WWWForm form, Action<bool, byte[]> response, string authorization)
         {
-            var request = new WWW(url, form.data, form.headers);
+            var headers = form.headers;
+            if (authorization != null) headers["Authorization"] = authorization;
+            var request = new WWW(url, form.data, headers);
 
             yield return request;
 

@@ -14,14 +14,13 @@ namespace Welridor.UserCapture
         public static void UploadBody(string endpoint, Texture2D tex, Action<bool, string> callback)
         {
             WWWForm form = new WWWForm();
-            form.headers.Add("Authorization", Config.Token);
             // EncodeToJPG only works on a texture whose pixels are readable on the CPU.
             form.AddBinaryData("file", tex.EncodeToJPG(), "file.jpg");
             var multipartClient = Multipart.New();
             multipartClient.Request(UserCaptureGlossary.UploadBody(endpoint), form, (success, data) =>
             {
                 callback.Invoke(success, data.ToUTF8String());
-            });
+            }, Config.Token);
         }
 
         public static void DownloadBodySide(Action<string> callback)

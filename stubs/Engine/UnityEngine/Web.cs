@@ -248,13 +248,13 @@ namespace UnityEngine
             m_Fields.Add((fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
         }
 
-        // The same dictionary every time; its Content-Type follows the fields added so far.
+        // A fresh copy every time, as in Unity; its Content-Type follows the fields added so far.
         public Dictionary<string, string> headers
         {
             get
             {
                 m_Headers["Content-Type"] = m_HasBinary ? "multipart/form-data; boundary=\"" + m_Boundary + "\"" : "application/x-www-form-urlencoded";
-                return m_Headers;
+                return new Dictionary<string, string>(m_Headers);
             }
         }
 
