@@ -101,6 +101,17 @@ namespace Welridor.Tests
         }
 
         [Fact]
+        public void AskingForTheCameraOpensOneFeed()
+        {
+            SignIn(returning: false);
+            // The permission is answered while the capture screen shows.
+            UniAndroidPermission.Granted.Remove(AndroidPermission.CAMERA);
+            Find("UserCaptureScreen").SetActive(true);
+            Assert.Contains("feedDisplay [picture 60x80]", Run("click DoneButton"));
+            Assert.Single(Debug.Logged, l => l.Contains("time to open up camera"));
+        }
+
+        [Fact]
         public void ANewUsersDefaultHairComesBackOnCancelInTheHairShop()
         {
             Onboard(photos: false);

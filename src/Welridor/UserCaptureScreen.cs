@@ -62,8 +62,8 @@ namespace Welridor
         public void Open()
         {
             Debug.Log(1);
-            // Opening the feed here depends on the permission result, but the unconditional
-            // StartCoroutine further down opens a feed in every case.
+            gameObject.Show();
+            // The feed opens once the camera may be used: at once, or when the permission is granted.
             if (!UniAndroidPermission.Has(AndroidPermission.CAMERA))
                 UniAndroidPermission.Ask(AndroidPermission.CAMERA, () =>
                  {
@@ -80,10 +80,8 @@ namespace Welridor
                      Skip();
                  });
             else
-                OpenFeed();
+                StartCoroutine(OpenFeed());
 
-            gameObject.Show();
-            StartCoroutine(OpenFeed());
             stage = SELFIE_STAGE;
             mode = FRONT_CAM;
 
