@@ -38,6 +38,8 @@ namespace Welridor.Tests
             Assert.Equal("Anna", ServerUser(Email).avatarName);
             Assert.Equal(172, ServerUser(Email).height);
             Assert.Equal(172, (int)JObject.Parse(File.ReadAllText(PathUtility.ToProfileJson(Email)))["height"]);
+            Run("call API.SetHeightAndUsername 173");
+            Assert.Contains("Log: API handed: True", Debug.Logged);
 
             Assert.Contains("\"Are you sure you want to sign out?\"", Run("call ProfileScreen.SignOut"));
             Run("click noButton");
@@ -76,7 +78,7 @@ namespace Welridor.Tests
 
             // A height that is no number saves nothing.
             Run("type HeightInput tall");
-            Assert.Contains("FormatException", Run("call ProfileScreen.UpdateHeight"));
+            Assert.Contains("\"Please enter a valid height. (cms)\"", Run("call ProfileScreen.UpdateHeight"));
             Assert.Equal(170, ServerUser(Email).height);
         }
 
@@ -99,11 +101,15 @@ namespace Welridor.Tests
             Assert.Equal(0.4f, Source("musicAudioSource").volume);
             Run("set MascotSwitch on");
             Assert.True(User.Current.isFemaleMascot);
+            Run("set sfxToggle off");
 
             Run("call SettingsScreen.CloseWindow");
             Assert.Equal(0.4f, (float)JObject.Parse(File.ReadAllText(LocalPaths.Settings))["MusicVolume"]);
             Relaunch();
-            Assert.Contains("sfxSlider [slider 0.6]", Run("click Settings"));
+            var settings = Run("click Settings");
+            Assert.Contains("sfxSlider [slider 0.6]", settings);
+            Assert.Contains("sfxToggle [toggle off]", settings);
+            Assert.Contains("musicToggle [toggle on]", settings);
 
             Assert.Contains("AccountScreen", Run("call SettingsScreen.LogOut"));
             Assert.False(File.Exists(LocalPaths.RememberJson));

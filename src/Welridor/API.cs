@@ -57,8 +57,8 @@ namespace Welridor
 
             headerValues.Add("Authorization", Config.Token);
 
-            // The callback argument is never invoked; the response is only logged.
-            nw.Post(APIGlossary.setHeightName, headerValues, joingff.data, (success, response) => { Debug.Log(Encoding.UTF8.GetString(response)); });
+            // The response is logged, then the callback gets the success flag.
+            nw.Post(APIGlossary.setHeightName, headerValues, joingff.data, (success, response) => { Debug.Log(Encoding.UTF8.GetString(response)); callback?.Invoke(success); });
         }
 
         public static void GetUserInfo(Action<bool, string> callback)
@@ -79,9 +79,8 @@ namespace Welridor
                 }
                 else
                 {
-                    // A failed request still reports true, with null data; callers must test the
-                    // string for null rather than the flag.
-                    callback(true, null);
+                    // A failed request reports false, with null data.
+                    callback(false, null);
                 }
             });
         }

@@ -122,10 +122,10 @@ namespace Welridor
         }
         public void UpdateHeight()
         {
-            // int.Parse throws on empty or non-numeric text. That happens before the write, so
-            // nothing is saved then.
+            // Empty or non-numeric text is refused with a message, and nothing is saved then.
             HeightInput.contentType = InputField.ContentType.IntegerNumber;
-            User.Current.height = int.Parse(HeightInput.text);
+            if (!int.TryParse(HeightInput.text, out int height)) { AlertBox.Instance.Show("Please enter a valid height. (cms)"); return; }
+            User.Current.height = height;
             UserUtility.WriteCurrentUser();
             AlertBox.Instance.Show( string.Format("We have updated your height to {0} cms", int.Parse(HeightInput.text)));
             SetHeight();

@@ -68,11 +68,13 @@ namespace Welridor
                 // restores it.
                 AudioManager.Instance.SetMusicVolume(state ? settings.MusicVolume : 0);
                 musicSlider.interactable = state;
+                settings.Music = state;
             });
             sfxToggle.onValueChanged.AddListener((state) => 
             {
                 AudioManager.Instance.SetSFXVolume(state ? settings.SfxVolume : 0);
                 sfxSlider.interactable = state;
+                settings.Sfx = state;
             });
 
 			MascotSwitch.onValueChanged.AddListener((state) =>

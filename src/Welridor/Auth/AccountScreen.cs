@@ -171,6 +171,10 @@ namespace Welridor.Auth
                         UserUtility.RememberUser(user);                    
                         SceneManager.LoadScene("MainScene");                    
                 }
+                else
+                {
+                    ShowResponse("Login Failed! Please try again");
+                }
             });
         }
 
