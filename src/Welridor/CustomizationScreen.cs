@@ -186,14 +186,13 @@ namespace Welridor
                 OnDone.Invoke();
                 gameObject.Hide();
                 CameraSetup.Instance.EnablePrimaryCamera();
+                // Sent only once the name and height are valid.
+                API.SetHeightAndUsername(User.Current.height, User.Current.username);
             }
             else
             {
                 m_Message.text = "Please enter a username and a valid height. (cms)";
             }
-            // Sent on every call, valid or not, using whatever values User.Current holds at that
-            // point.
-            API.SetHeightAndUsername(User.Current.height, User.Current.username);
         }
 
 

@@ -72,14 +72,13 @@ namespace Welridor
 
         public void Publish(string eventName, object data = null)
         {
-            // A linear scan over all keys. A listener that subscribes to or unsubscribes from this
-            // event during Publish alters the list while it is being enumerated, which makes the
-            // enumeration throw.
+            // A linear scan over all keys. The listeners are called from a copy, so one may
+            // subscribe or unsubscribe during Publish.
             foreach (var item in Instance.eventDictionary)
             {
                 if (item.Key.Equals(eventName))
                 {
-                    foreach (Action<object> action in item.Value)
+                    foreach (Action<object> action in new List<Action<object>>(item.Value))
                     {
                         action(data);
                     }

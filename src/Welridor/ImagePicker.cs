@@ -128,8 +128,8 @@ namespace Welridor
         public void SelectFromLink()
         {
             uploadViaLinkPopup.Open();
-            // A listener is added on each call and never removed, so later links also rerun
-            // earlier handlers.
+            // Only this call's listener answers a link.
+            uploadViaLinkPopup.OnValidInput.RemoveAllListeners();
             uploadViaLinkPopup.OnValidInput.AddListener(url =>
             {
                 imageReviewPopup.OpenWindow();
