@@ -50,11 +50,18 @@ namespace Welridor.Tests
             Assert.Contains("\"Login Failed! Please check your credentials\"", Run("call AccountScreen.SignIn"));
 
             Run("type LoginPassword " + Password);
+            lock (ServerState.Current)
+            {
+                var user = ServerState.Current.users[Email];
+                user.gender = "female";
+                user.avatarName = "Ann";
+                user.height = 170;
+            }
             Run("call AccountScreen.SignIn");
 
             Assert.StartsWith("COGNIT ", Config.Token);
             Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-            Assert.True(File.Exists(LocalPaths.UserProfileJson(Email)));
+            Assert.Contains("\"username\":\"Ann\"", File.ReadAllText(LocalPaths.UserProfileJson(Email)).Replace(" ", ""));
             Assert.Contains(Email, File.ReadAllText(LocalPaths.RememberJson));
         }
 
