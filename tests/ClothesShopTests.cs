@@ -247,6 +247,13 @@ namespace Welridor.Tests
             Run("call AccountScreen.SignIn");
             Design("female_tops");
             Assert.Single(Closet.Cart);
+            Run("click Settings");
+            Run("call SettingsScreen.LogOut");
+            Run("type LoginEmail " + Email);
+            Run("type LoginPassword " + Password);
+            Run("call AccountScreen.SignIn");
+            Design("female_tops");
+            Assert.Equal(2, Closet.Cart.Count);
         }
 
         [Fact]

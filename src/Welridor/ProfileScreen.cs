@@ -26,6 +26,14 @@ namespace Welridor
 
         public static event Action OnLogout;
 
+        /// <summary>
+        /// Raises OnLogout for a log-out made elsewhere, so the main scene's handlers go too.
+        /// </summary>
+        public static void Logout()
+        {
+            OnLogout?.Invoke();
+        }
+
         public override void OnWindowOpen()
         {
             SetUserName();

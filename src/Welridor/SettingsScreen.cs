@@ -105,6 +105,7 @@ namespace Welridor
         {
             UserUtility.ForgetUser();
             SceneManager.LoadScene("Account");
+            ProfileScreen.Logout();
         }
 
         [ContextMenu("test")]
