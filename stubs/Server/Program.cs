@@ -321,8 +321,7 @@ namespace StandInServer
             {
                 var g = Gen(r);
                 if (g == null) return NotFound("Generated cloth");
-                // Posted links join those stored: the app posts each longer list the search gives.
-                g.links = g.links.Union(JsonConvert.DeserializeObject<List<string>>(r.Text)).ToList();
+                g.links = JsonConvert.DeserializeObject<List<string>>(r.Text);
                 S.Save();
                 return Text("Stored " + g.links.Count + " links");
             });
