@@ -198,11 +198,12 @@ namespace Welridor
 
 
         /// <summary>
-        /// Adds one tile per entry without clearing the container, so repeated calls duplicate
-        /// tiles.
+        /// Clears the container, then adds one tile per entry.
         /// </summary>
         void PopulateHairs()
         {
+            foreach (Transform child in hairContainer)
+                Destroy(child.gameObject);
             foreach (var entry in Hairs)
             {
                 var newTile = Instantiate(hairTile, hairContainer);

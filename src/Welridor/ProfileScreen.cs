@@ -99,10 +99,12 @@ namespace Welridor
                 {
                     Debug.Log(success + "---front Success---"+data);
 
-                    // A failed front pass ends here, so the side photo is never sent and no alert
-                    // is shown.
+                    // A failed front pass ends here, so the side photo is never sent.
                     if (!success)
+                    {
+                        AlertBox.Instance.Show("Measurement update failed. Please try again.");
                         return;
+                    }
                     AlertBox.Instance.Show("Measurements almost completed. Hold on a moment.");
                     captureManager.ManageSide((side == null) ? null :side.RotateClockWise(), (successSide, dataSide) =>
                     {
