@@ -239,21 +239,17 @@ namespace Welridor.Tests
         public void AfterSigningOutAndInAgainACreatedClothIsAddedOnce()
         {
             SignIn();
-            Run("click Profile");
-            Run("call ProfileScreen.SignOut");
-            Run("click yesButton");
-            Run("type LoginEmail " + Email);
-            Run("type LoginPassword " + Password);
-            Run("call AccountScreen.SignIn");
-            Design("female_tops");
-            Assert.Single(Closet.Cart);
-            Run("click Settings");
-            Run("call SettingsScreen.LogOut");
-            Run("type LoginEmail " + Email);
-            Run("type LoginPassword " + Password);
-            Run("call AccountScreen.SignIn");
-            Design("female_tops");
-            Assert.Equal(2, Closet.Cart.Count);
+            // Out through the profile, then through the settings: each cloth is added once.
+            var logOuts = new[] { "click Profile|call ProfileScreen.SignOut|click yesButton", "click Settings|call SettingsScreen.LogOut" };
+            for (int i = 0; i < logOuts.Length; i++)
+            {
+                foreach (var line in logOuts[i].Split('|')) Run(line);
+                Run("type LoginEmail " + Email);
+                Run("type LoginPassword " + Password);
+                Run("call AccountScreen.SignIn");
+                Design("female_tops");
+                Assert.Equal(i + 1, Closet.Cart.Count);
+            }
         }
 
         [Fact]

@@ -135,22 +135,17 @@ namespace Welridor.Tests
                 Assert.Equal(new Vector2(0, -120), decal.anchoredPosition);
                 Assert.Equal(Vector3.one, decal.localScale);
 
-                // 16:10 has no layout set (a zero scale): the element keeps its place.
-                Screen.SetResolution(2560, 1600, true);
-                Host.Reset();
-                Open("MainScene");
-                decal = (RectTransform)Find("Decal").transform;
-                Assert.Equal(Vector2.zero, decal.anchoredPosition);
-                Assert.Equal(Vector3.one, decal.localScale);
-                Assert.Equal(new Vector2(2560, 1600), Live<CanvasScaler>().referenceResolution);
-
-                // 3:2 is matched too: it has no layout set either, so not the 16:9 one.
-                Screen.SetResolution(2160, 1440, true);
-                Host.Reset();
-                Open("MainScene");
-                decal = (RectTransform)Find("Decal").transform;
-                Assert.Equal(Vector2.zero, decal.anchoredPosition);
-                Assert.Equal(Vector3.one, decal.localScale);
+                // 16:10 and 3:2 have no layout set (a zero scale): the element keeps its place.
+                foreach (var size in new[] { new Vector2(2560, 1600), new Vector2(2160, 1440) })
+                {
+                    Screen.SetResolution((int)size.x, (int)size.y, true);
+                    Host.Reset();
+                    Open("MainScene");
+                    decal = (RectTransform)Find("Decal").transform;
+                    Assert.Equal(Vector2.zero, decal.anchoredPosition);
+                    Assert.Equal(Vector3.one, decal.localScale);
+                    Assert.Equal(size, Live<CanvasScaler>().referenceResolution);
+                }
             }
             finally
             {
