@@ -8,7 +8,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Welridor.Auth;
 using Welridor.Avatar;
-using Welridor.Avatar.Welridor.Avatar;
 using Welridor.Clothes;
 using Welridor.Currency;
 using Welridor.Gif;

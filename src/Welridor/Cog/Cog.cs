@@ -27,9 +27,9 @@ namespace Welridor.Cog
                 }
 
                 var urls = new List<string>();
-                foreach (var reponses in result.responses)
+                foreach (var response in result.responses)
                 {
-                    foreach (var image in reponses.webDetection.visuallySimilarImages)
+                    foreach (var image in response.webDetection.visuallySimilarImages)
                     {
                         foreach (var format in formats)
                         {

@@ -37,15 +37,15 @@ namespace Welridor.Cog
             image.content = Convert.ToBase64String(img.EncodeToPNG());
 
 
-            dynamic imageContext = new System.Dynamic.ExpandoObject();
-
-            imageContext.includeGeoResults = true;
-
-
             dynamic webDetectionParams = new System.Dynamic.ExpandoObject();
 
+            webDetectionParams.includeGeoResults = true;
+
+
+            dynamic imageContext = new System.Dynamic.ExpandoObject();
+
             // The geo flag sits one level down: imageContext.webDetectionParams.includeGeoResults.
-            webDetectionParams.webDetectionParams = imageContext;
+            imageContext.webDetectionParams = webDetectionParams;
 
             dynamic request = new System.Dynamic.ExpandoObject();
 
@@ -53,22 +53,22 @@ namespace Welridor.Cog
 
             request.image = image;
 
-            request.imageContext = webDetectionParams;
+            request.imageContext = imageContext;
 
             dynamic body = new System.Dynamic.ExpandoObject();
 
             body.requests = new List<System.Dynamic.ExpandoObject> { request };
 
-            string newData = JsonConvert.SerializeObject(body, Formatting.Indented);
+            string json = JsonConvert.SerializeObject(body, Formatting.Indented);
 
-            Debug.Log(newData);
+            Debug.Log(json);
 
             // The callback runs whether or not the request succeeded; a failed request hands null.
-            client.Post(k_Url + k_ApiKey, System.Text.Encoding.UTF8.GetBytes(newData), (bool b, byte[] res) =>
+            client.Post(k_Url + k_ApiKey, System.Text.Encoding.UTF8.GetBytes(json), (bool success, byte[] response) =>
             {
-                Debug.Log(System.Text.Encoding.UTF8.GetString(res));
+                Debug.Log(System.Text.Encoding.UTF8.GetString(response));
 
-                WebDetectionResult result = b ? JsonConvert.DeserializeObject<WebDetectionResult>(System.Text.Encoding.UTF8.GetString(res)) : null;
+                WebDetectionResult result = success ? JsonConvert.DeserializeObject<WebDetectionResult>(System.Text.Encoding.UTF8.GetString(response)) : null;
 
                 callback(result);
 

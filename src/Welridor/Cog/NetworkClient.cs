@@ -73,10 +73,10 @@ namespace Welridor.Cog
                 // '=' or a space changes the query.
                 url += "?";
                 var first = true;
-                foreach (var entity in fields)
+                foreach (var field in fields)
                 {
                     if (!first) url += "&";
-                    url += entity.Key + "=" + entity.Value;
+                    url += field.Key + "=" + field.Value;
                     first = false;
                 }
             }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 
-namespace Welridor.Avatar.Welridor.Avatar
+namespace Welridor.Avatar
 {
     /// <summary>
     /// Editor hook that runs the default physique files through the referenced AvatarPhysique

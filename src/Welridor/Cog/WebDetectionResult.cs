@@ -23,21 +23,13 @@ namespace Welridor.Cog
         public string url;
     }
 
-    /// <summary>
-    /// Same shape as PartialMatchingImage; used for the list nested inside each matching page.
-    /// </summary>
-    public class PartialMatchingImage2
-    {
-        public string url;
-    }
-
     public class PagesWithMatchingImage
     {
         public string url;
 
         public string pageTitle;
 
-        public List<PartialMatchingImage2> partialMatchingImages;
+        public List<PartialMatchingImage> partialMatchingImages;
     }
 
     public class VisuallySimilarImage
@@ -68,13 +60,13 @@ namespace Welridor.Cog
     /// <summary>
     /// One entry per request sent; a single-request body yields at most one response.
     /// </summary>
-    public class Respons
+    public class Response
     {
         public WebDetection webDetection;
     }
 
     public class WebDetectionResult
     {
-        public List<Respons> responses;
+        public List<Response> responses;
     }
 }
