@@ -10,7 +10,7 @@ public class ClothUploadAnimation : MonoBehaviour
     public GameObject prefab;
     private string s = "...";
     private bool isCompleted;
-    private Color textColor = new Color(255 / 255f, 255 / 255f, 255 / 255f, 255 / 255f);   // white 100%
+    private Color textColor = Color.white;   // white 100%
     public void Open()
     {
         prefab.SetActive(true);

@@ -4,7 +4,7 @@ public class LayerSorting : MonoBehaviour
 {
     private Canvas canvas;
 
-    private int FTUESortLayer;
+    private int FTUESortingOrder;
 
     private bool isSortable;
     public void Open()
@@ -19,7 +19,7 @@ public class LayerSorting : MonoBehaviour
         Debug.Log(isSortable);
         if (isSortable)
         {
-            canvas.sortingOrder = FTUESortLayer;
+            canvas.sortingOrder = FTUESortingOrder;
         }
         else
         {        
@@ -28,11 +28,11 @@ public class LayerSorting : MonoBehaviour
     }
     public void Enable()
     {
-        FTUESortLayer = 1;
+        FTUESortingOrder = Welridor.FTUEConfig.sortingOrder;
     }
     public void Disable()
     {
-        FTUESortLayer = 0;
+        FTUESortingOrder = 0;
         Destroy(gameObject.GetComponent<Canvas>());
         canvas.enabled = false;
     }

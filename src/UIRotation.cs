@@ -40,7 +40,7 @@ public class UIRotation : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 
     public void ResetAngle()
     {
-        transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+        transform.localRotation = Quaternion.Euler(Vector3.zero);
     }
 
     private void Update()

@@ -174,7 +174,7 @@ namespace Welridor
 
         void ClothPopulator_OnTileClick(string id)
         {
-            AudioManager.Instance.PlaySfx(0);
+            AudioManager.Instance.PlaySfx(SfxType.ClickButton);
             clothCreatorScreen.OpenForCreate(id);
         }
 
@@ -260,7 +260,7 @@ namespace Welridor
             WardrobePopulator.OnTileClick += onWardrobeTileClick = (entry) =>
             {
                 ItemLoadingScreen.Instance.Open();
-                AudioManager.Instance.PlaySfx(0);
+                AudioManager.Instance.PlaySfx(SfxType.ClickButton);
                 HandleModifyScreenEvent(entry);
                 var clothId = ClosetHelper.GetClothIDFromGenID(entry.genClothId);
 
@@ -308,7 +308,7 @@ namespace Welridor
 
             WardrobePopulator.OnDefaultTileClick += onDefaultTileClick = (partialClothId) =>
             {
-                AudioManager.Instance.PlaySfx(0);
+                AudioManager.Instance.PlaySfx(SfxType.ClickButton);
 
                 if (partialClothId.Contains("tops"))
                 {
@@ -326,7 +326,7 @@ namespace Welridor
             // A cart entry is tried on, then its bill is shown; Done buys it.
             CartPopulator.OnTileClick += onCartTileClick = (entry) =>
             {
-                AudioManager.Instance.PlaySfx(0);
+                AudioManager.Instance.PlaySfx(SfxType.ClickButton);
                 WearGeneratedCloth(entry.clothId, entry.genId, entry.material);
                 itemizedBill.OpenPanel(entry, (buy) =>
                 {
@@ -337,7 +337,7 @@ namespace Welridor
             // A fitting-room tile is worn in the fabric its cart or wardrobe entry holds.
             FittingRoomScreen.OnTileClick += onFittingRoomTileClick = (clothId, genId) =>
             {
-                AudioManager.Instance.PlaySfx(0);
+                AudioManager.Instance.PlaySfx(SfxType.ClickButton);
                 var inCart = Closet.Cart.FirstOrDefault(x => x.genId == genId);
                 WearGeneratedCloth(clothId, genId, inCart != null ? inCart.material : ClosetHelper.GetMaterialNameFromGenClothId(genId));
             };

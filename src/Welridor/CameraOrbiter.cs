@@ -22,7 +22,7 @@ namespace Welridor
         private void Update()
         {
             // Degrees to radians: 2π/360, so a yaw of 90 gives π/2.
-            float degToRad = 2 * Mathf.PI / 360;
+            float degToRad = Mathf.Deg2Rad;
 
             // Orbits in the horizontal plane only; yaw 0 puts the camera at +X, yaw 90 at +Z,
             // distance units away.

@@ -96,7 +96,7 @@ namespace Welridor
 
                 button.onClick.AddListener(() =>
                 {
-                    AudioManager.Instance.PlaySfx(0);
+                    AudioManager.Instance.PlaySfx(SfxType.ClickButton);
                     onAddButtonClick.Invoke();
                 });
             }
@@ -111,7 +111,7 @@ namespace Welridor
 
             defaultTile.GetButton(0).onClick.AddListener(() =>
             {
-                AudioManager.Instance.PlaySfx(0);
+                AudioManager.Instance.PlaySfx(SfxType.ClickButton);
                 onDefaultHairTileClick?.Invoke(User.Current.hairColor);
 
             });
@@ -129,7 +129,7 @@ namespace Welridor
                 
                 tile.GetButton(0).onClick.AddListener(() =>
                 {
-                    AudioManager.Instance.PlaySfx(0);
+                    AudioManager.Instance.PlaySfx(SfxType.ClickButton);
                     // Invoked without a null check, so a click throws if nothing has subscribed.
                     OnTileClick.Invoke(Closet.Hairs[tempIndex]);
                 });

@@ -84,7 +84,7 @@ namespace Welridor
                 if (success == true)
                 {
                     AlertBox.Instance.Show("Purchased!", () => { });
-                    AudioManager.Instance.PlaySfx(4);
+                    AudioManager.Instance.PlaySfx(SfxType.PurchaseComplete);
                     Closet.MoveFromCartToWardrobe(entry);
                 }
                 else

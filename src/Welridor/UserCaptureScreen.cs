@@ -215,7 +215,7 @@ namespace Welridor
         void Done()
         {
 
-            OnDone?.Invoke(snaps[0], snaps[1], snaps[2]);
+            OnDone?.Invoke(snaps[SELFIE_STAGE], snaps[FRONT_STAGE], snaps[SIDE_STAGE]);
             gameObject.Hide();
         }
     }
