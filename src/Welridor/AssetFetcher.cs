@@ -382,21 +382,21 @@ namespace Welridor
         }
 
         /// <summary>
-        /// Generated cloth icons are cached per username, so different users keep separate copies
-        /// of the same icon id.
+        /// Generated cloth icons are cached per email, so different users keep separate copies
+        /// of the same generated cloth id.
         /// </summary>
-        public static void FetchGeneratedClothIcon(string username, string iconId, Action<Texture2D> callback)
+        public static void FetchGeneratedClothIcon(string email, string genClothId, Action<Texture2D> callback)
         {
-            var path = PathUtility.ToCustomClothIcon(username, iconId);
+            var path = PathUtility.ToCustomClothIcon(email, genClothId);
             // The value is read but never used; the existence check below decides the branch.
-            var bytes = AssetReader.ReadCustomIcon(username, path);
+            var bytes = AssetReader.ReadCustomIcon(email, path);
             if (!File.Exists(path))
             {
-                AssetDownloader.DownloadCustomClothIcon(iconId, (iconbytes) =>
+                AssetDownloader.DownloadCustomClothIcon(genClothId, (iconbytes) =>
                 {
                     if (iconbytes != null)
                     {
-                        AssetWriter.WriteCustomIcon(username, iconId, iconbytes);
+                        AssetWriter.WriteCustomIcon(email, genClothId, iconbytes);
                         Texture2D tex = new Texture2D(1, 1);
                         tex.LoadImage(iconbytes);
                         tex.Apply();
@@ -412,22 +412,22 @@ namespace Welridor
         }
 
         /// <summary>
-        /// Generated cloth textures are cached per username, in the same way as the generated
+        /// Generated cloth textures are cached per email, in the same way as the generated
         /// icons.
         /// </summary>
-        public static void FetchGeneratedClothTexture(string username, string iconId, Action<Texture2D> callback)
+        public static void FetchGeneratedClothTexture(string email, string genClothId, Action<Texture2D> callback)
         {
-            var path = PathUtility.ToCustomClothTexture(username, iconId);
-            var bytes = AssetReader.ReadCustomTexture(username, iconId);
+            var path = PathUtility.ToCustomClothTexture(email, genClothId);
+            var bytes = AssetReader.ReadCustomTexture(email, genClothId);
             if (!File.Exists(path))
             {
-                AssetDownloader.DownloadCustomClothTexture(iconId, (iconbytes) =>
+                AssetDownloader.DownloadCustomClothTexture(genClothId, (textureBytes) =>
                 {
-                    if (iconbytes != null)
+                    if (textureBytes != null)
                     {
-                        AssetWriter.WriteCustomTexture(username, iconId, iconbytes);
+                        AssetWriter.WriteCustomTexture(email, genClothId, textureBytes);
                         Texture2D tex = new Texture2D(1, 1);
-                        tex.LoadImage(iconbytes);
+                        tex.LoadImage(textureBytes);
                         tex.Apply();
                         callback(tex);
                     }
@@ -534,12 +534,12 @@ namespace Welridor
             var path = PathUtility.ToHeadMesh(email);
             if (!File.Exists(path))
             {
-                AssetDownloader.DownloadUserHeadMesh(email, (success, base64) =>
+                AssetDownloader.DownloadUserHeadMesh(email, (success, headMeshText) =>
                 {
-                    if (base64 != null)
+                    if (headMeshText != null)
                     {
-                        AssetWriter.WriteHeadMesh(email, base64);
-                        callback(Extensions.UTF8ToBytes(base64));
+                        AssetWriter.WriteHeadMesh(email, headMeshText);
+                        callback(Extensions.UTF8ToBytes(headMeshText));
                     }
                     else
                     {

@@ -84,9 +84,9 @@ namespace Welridor
             return null;
         }
 
-        public static byte[] ReadCustomTexture(string username, string gid)
+        public static byte[] ReadCustomTexture(string email, string gid)
         {
-            var path = PathUtility.ToCustomClothTexture(username, gid);
+            var path = PathUtility.ToCustomClothTexture(email, gid);
             if (File.Exists(path))
             {
                 return File.ReadAllBytes(path);
@@ -94,9 +94,9 @@ namespace Welridor
             return null;
         }
 
-        public static byte[] ReadCustomIcon(string username, string gid)
+        public static byte[] ReadCustomIcon(string email, string gid)
         {
-            var path = PathUtility.ToCustomClothIcon(username, gid);
+            var path = PathUtility.ToCustomClothIcon(email, gid);
             if (File.Exists(path))
             {
                 return File.ReadAllBytes(path);

@@ -68,21 +68,21 @@ namespace Welridor{
 			File.WriteAllBytes(path, bytes);
 		}
 		
-		public static void WriteCustomTexture(string username, string gid, byte[] bytes){
+		public static void WriteCustomTexture(string email, string gid, byte[] bytes){
 			if(bytes == null){
 				return;
 			}
-			string path = PathUtility.ToCustomClothTexture(username, gid);
+			string path = PathUtility.ToCustomClothTexture(email, gid);
 			
 			File.WriteAllBytes(path, bytes);
 		}
 		
-		public static void WriteCustomIcon(string username, string gid, byte[] bytes){
+		public static void WriteCustomIcon(string email, string gid, byte[] bytes){
 			if(bytes == null){
 				return;
 			}
 			
-			string path = PathUtility.ToCustomClothIcon(username, gid);
+			string path = PathUtility.ToCustomClothIcon(email, gid);
 			File.WriteAllBytes(path, bytes);
 		}
 		
@@ -125,13 +125,13 @@ namespace Welridor{
 		/// <summary>
 		/// Unlike the other writers, a null image is logged rather than skipped silently.
 		/// </summary>
-		public static void WriteCogImages(string email, string url, string genId, byte[] bytes){
+		public static void WriteCogImages(string email, string imageIndex, string genId, byte[] bytes){
 			if (bytes != null){
 				if (!Directory.Exists(PathUtility.ToCogFolder(email, genId))){
 					Directory.CreateDirectory(PathUtility.ToCogFolder(email, genId));
 				}
 				
-				File.WriteAllBytes(PathUtility.ToCogImages(email, genId, url), bytes);
+				File.WriteAllBytes(PathUtility.ToCogImages(email, genId, imageIndex), bytes);
 			}
 			else{
 				Debug.Log("Null Image From Server");	

@@ -25,20 +25,19 @@ namespace Welridor
         public static string CustomRoot => Root.AppendPath("CustomAssets");
 
         /// <summary>
-        /// Per-user files sit under CustomAssets/&lt;name&gt;; callers pass either a username or an
-        /// email, and both must be the same key for one user or the files split across folders.
+        /// Per-user files sit under CustomAssets/&lt;email&gt;, keyed by the user's email.
         /// </summary>
-        public static string CustomUserRoot(string username) => CustomRoot.AppendPath(username); 
+        public static string CustomUserRoot(string email) => CustomRoot.AppendPath(email); 
 
-        public static string CustomClothDir(string username) => CustomUserRoot(username).AppendPath("Clothes");
+        public static string CustomClothDir(string email) => CustomUserRoot(email).AppendPath("Clothes");
 
-        public static string CustomClothIconDir(string username) => CustomClothDir(username).AppendPath("Icons");
+        public static string CustomClothIconDir(string email) => CustomClothDir(email).AppendPath("Icons");
 
-        public static string CustomClothTextureDir(string username) => CustomClothDir(username).AppendPath("Textures");
+        public static string CustomClothTextureDir(string email) => CustomClothDir(email).AppendPath("Textures");
 
         public static string HeadDir(string email) => CustomUserRoot(email).AppendPath("Head");
 
-        public static string UserProfileJson(string username) => CustomUserRoot(username).AppendPath("profile.json");
+        public static string UserProfileJson(string email) => CustomUserRoot(email).AppendPath("profile.json");
 
         public static string RememberJson => Root.AppendPath("remember.json");
 
@@ -50,14 +49,14 @@ namespace Welridor
         /// The file name is spelled "trialRooom.json" with three o's; renaming it would orphan
         /// carts already saved on devices.
         /// </summary>
-        public static string Cart(string username) => CustomUserRoot(username).AppendPath($"trialRooom.json");
+        public static string Cart(string email) => CustomUserRoot(email).AppendPath("trialRooom.json");
         
-        public static string LastWornClothes(string username) => CustomUserRoot(username).AppendPath($"lastWorn.json");
+        public static string LastWornClothes(string email) => CustomUserRoot(email).AppendPath("lastWorn.json");
         
-        public static string LastWornItems(string username) => CustomUserRoot(username).AppendPath("lastWornItem.json");
+        public static string LastWornItems(string email) => CustomUserRoot(email).AppendPath("lastWornItem.json");
         
-        public static string Wardrobe(string username) => CustomUserRoot(username).AppendPath("wardrobe.json");
-        public static string Hairs(string username) => CustomUserRoot(username).AppendPath("hairs.json");
+        public static string Wardrobe(string email) => CustomUserRoot(email).AppendPath("wardrobe.json");
+        public static string Hairs(string email) => CustomUserRoot(email).AppendPath("hairs.json");
         
         public static string Settings => Root.AppendPath("Settings.json");
 

@@ -15,11 +15,11 @@ namespace Welridor
         /// </summary>
         public static string ToAssetBundle(string id) => LocalPaths.StandardAssetBundles.AppendPath($"{id}.asset");
 
-        public static string ToCustomClothIcon(string username, string generatedClothId) =>
-            LocalPaths.CustomClothIconDir(username).AppendPath($"{generatedClothId}.png");
+        public static string ToCustomClothIcon(string email, string generatedClothId) =>
+            LocalPaths.CustomClothIconDir(email).AppendPath($"{generatedClothId}.png");
 
-        public static string ToCustomClothTexture(string username, string generatedClothId) =>
-            LocalPaths.CustomClothTextureDir(username).AppendPath($"{generatedClothId}.png");
+        public static string ToCustomClothTexture(string email, string generatedClothId) =>
+            LocalPaths.CustomClothTextureDir(email).AppendPath($"{generatedClothId}.png");
         
         public static string ToStandardImage(string id) =>
             LocalPaths.StandardIconDir.AppendPath($"{id}.png");
@@ -28,11 +28,11 @@ namespace Welridor
         
         public static string ToStandardEditableIcon(string id) => LocalPaths.StandardEditableIconDir.AppendPath($"{id}.png");
 
-        public static string ToTrialRoomJson(string username) => LocalPaths.Cart(username);
+        public static string ToTrialRoomJson(string email) => LocalPaths.Cart(email);
 
-        public static string ToWardrobeRoomJson(string username) => LocalPaths.Wardrobe(username);
+        public static string ToWardrobeRoomJson(string email) => LocalPaths.Wardrobe(email);
 
-        public static string ToProfileJson(string username) => LocalPaths.UserProfileJson(username);
+        public static string ToProfileJson(string email) => LocalPaths.UserProfileJson(email);
 
         public static string ToSidePhysiqueJson(string email) => LocalPaths.SidePhysiqueJson(email);
         
@@ -61,12 +61,12 @@ namespace Welridor
         }
 
         /// <summary>
-        /// The url argument becomes a file name with ".png" appended, so it must already be a plain
-        /// name without path characters.
+        /// The imageIndex argument becomes a file name with ".png" appended, so it must already be a
+        /// plain name without path characters.
         /// </summary>
-        public static string ToCogImages(string email, string genId, string url)
+        public static string ToCogImages(string email, string genId, string imageIndex)
         {
-            return ToCogFolder(email, genId).AppendPath(url + ".png");
+            return ToCogFolder(email, genId).AppendPath(imageIndex + ".png");
         }
         #endregion standard path call
 
