@@ -8,7 +8,7 @@ public class ClothUploadAnimation : MonoBehaviour
 {
     public Text text;
     public GameObject prefab;
-    private string s = "...";
+    private string dots = "...";
     private bool isCompleted;
     private Color textColor = Color.white;   // white 100%
     public void Open()
@@ -31,7 +31,7 @@ public class ClothUploadAnimation : MonoBehaviour
         {
             // Each pass starts a new 0.6 s typing coroutine but waits only 0.5 s, so passes
             // overlap and their dots can land on the text after it is reset.
-            StartCoroutine(PlayWriteAniamtion());
+            StartCoroutine(PlayWriteAnimation());
 
             yield return new WaitForSeconds(0.5f);
 
@@ -39,10 +39,9 @@ public class ClothUploadAnimation : MonoBehaviour
         }
     }
 
-    IEnumerator PlayWriteAniamtion()
+    IEnumerator PlayWriteAnimation()
     {
-        string toShow = s;
-        foreach (char letter in toShow)
+        foreach (char letter in dots)
         {
             text.text += letter;
             yield return new WaitForSeconds(.2f);  // time between

@@ -15,7 +15,7 @@ public class ResolutionManager : MonoBehaviour
         // With Scale With Screen Size, a reference equal to the screen gives a scale factor of 1.
         foreach (var item in canvasScalar)
         {
-            item.referenceResolution = new Vector2((float)res.width, (float)res.height);
+            item.referenceResolution = new Vector2(res.width, res.height);
         }
     }
 }

@@ -31,9 +31,9 @@ public class TipsLoadingPanel : MonoBehaviour
     public Text tipText;
     public Text loadingText;
     public float timeBetweenNextTip = 10.0f;
-    private float nextTip = 0.0f;
+    private float nextTipTime = 0.0f;
     private static TipsLoadingPanel instance;
-    private string s = "...";
+    private string dots = "...";
     private Coroutine writeCo;
     [SerializeField] GameObject TipPanelGo;
 
@@ -53,9 +53,9 @@ public class TipsLoadingPanel : MonoBehaviour
     {
         // This runs even while TipPanelGo is hidden, because only the child panel is toggled, not
         // this component.
-        if (Time.time > nextTip)
+        if (Time.time > nextTipTime)
         {
-            nextTip = Time.time + timeBetweenNextTip;
+            nextTipTime = Time.time + timeBetweenNextTip;
             ShowRandomTip();
         }
     }
@@ -80,16 +80,15 @@ public class TipsLoadingPanel : MonoBehaviour
                 StopCoroutine(writeCo);
                 loadingText.text = "Loading";
             }
-            writeCo = StartCoroutine(PlayWriteAniamtion());
+            writeCo = StartCoroutine(PlayWriteAnimation());
         }
 
         yield return null;
     }
 
-    IEnumerator PlayWriteAniamtion()
+    IEnumerator PlayWriteAnimation()
     {
-        string toShow = s;
-        foreach (char letter in toShow)
+        foreach (char letter in dots)
         {
             loadingText.text += letter;
             yield return new WaitForSeconds(.2f);  // time between
@@ -98,6 +97,6 @@ public class TipsLoadingPanel : MonoBehaviour
         // Restarts itself without end. The newest link is kept, so the next tip restarts this one
         // chain instead of starting another.
         loadingText.text = "Loading";
-        writeCo = StartCoroutine(PlayWriteAniamtion());
+        writeCo = StartCoroutine(PlayWriteAnimation());
     }
 }

@@ -28,9 +28,8 @@ public class UIRotation : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 
     public float GetCurrentAngle()
     {
-        float angle = 0;
         // The event reports the z angle that Update last wrote, not the live pointer angle.
-        angle = transform.localRotation.eulerAngles.z;
+        float angle = transform.localRotation.eulerAngles.z;
         if (angle < 0)
         {
             angle = 360 - angle;

@@ -19,13 +19,13 @@ namespace Welridor
         /// </summary>
         public static void SetGender(bool isFemale, string emailId, Action<bool> callback = null)
         {
-            var nw = NetworkClient.New();
+            var client = NetworkClient.New();
 
-            WWWForm joingff = new WWWForm();
+            WWWForm form = new WWWForm();
 
-            joingff.AddField("gender", isFemale ? "female" : "male");
+            form.AddField("gender", isFemale ? "female" : "male");
 
-            joingff.AddField("emailId", emailId);
+            form.AddField("emailId", emailId);
 
             Dictionary<string, string> headerValues = new Dictionary<string, string>();
 
@@ -34,7 +34,7 @@ namespace Welridor
             AppsFlyerEvents.Instance.InvokeGenderEvent(isFemale, User.Current.email);
 
             // The callback gets only the success flag; the response body is dropped.
-            nw.Post(APIGlossary.setGender, headerValues, joingff.data, (success, response) => { callback?.Invoke(success); });
+            client.Post(APIGlossary.setGender, headerValues, form.data, (success, response) => { callback?.Invoke(success); });
         }
 
         /// <summary>
@@ -43,33 +43,33 @@ namespace Welridor
         /// </summary>
         public static void SetHeightAndUsername(int height = 0, string userName = null, Action<bool> callback = null)
         {
-            var nw = NetworkClient.New();
+            var client = NetworkClient.New();
 
-            var joingff = new WWWForm();
+            var form = new WWWForm();
 
             if (height != 0)
-                joingff.AddField("height", height);
+                form.AddField("height", height);
 
             if (!userName.IsNullOrEmpty())
-                joingff.AddField("avatarName", userName);
+                form.AddField("avatarName", userName);
 
             var headerValues = new Dictionary<string, string>();
 
             headerValues.Add("Authorization", Config.Token);
 
             // The response is logged, then the callback gets the success flag.
-            nw.Post(APIGlossary.setHeightName, headerValues, joingff.data, (success, response) => { Debug.Log(Encoding.UTF8.GetString(response)); callback?.Invoke(success); });
+            client.Post(APIGlossary.setHeightName, headerValues, form.data, (success, response) => { Debug.Log(Encoding.UTF8.GetString(response)); callback?.Invoke(success); });
         }
 
         public static void GetUserInfo(Action<bool, string> callback)
         {
-            var nw = NetworkClient.New();
+            var client = NetworkClient.New();
 
             var headerValues = new Dictionary<string, string>();
 
             headerValues.Add("Authorization", Config.Token);
 
-            nw.Get(APIGlossary.isNewUser, headerValues, (success, response) =>
+            client.Get(APIGlossary.isNewUser, headerValues, (success, response) =>
             {
                 if (success)
                 {
@@ -87,17 +87,17 @@ namespace Welridor
 
         public static void CallForWelcomeEmail(string payload, Action<bool> callback)
         {
-            var nw = NetworkClient.New();
+            var client = NetworkClient.New();
 
             var headerValues = new Dictionary<string, string>();
 
             headerValues.Add("Authorization", Config.Token);
 
-            var joingff = new WWWForm();
+            var form = new WWWForm();
 
-            joingff.AddField("token", payload);
+            form.AddField("token", payload);
 
-            nw.Post(APIGlossary.callForWelcomeEmail, headerValues, joingff.data, (success, response) =>
+            client.Post(APIGlossary.callForWelcomeEmail, headerValues, form.data, (success, response) =>
             {
                 if (success)
                 {
@@ -143,18 +143,18 @@ namespace Welridor
 
         public static void EmailGif(string email, Action<bool> callback)
         {
-            var nw = NetworkClient.New();
+            var client = NetworkClient.New();
 
             var headerValues = new Dictionary<string, string>();
 
             headerValues.Add("Authorization", Config.Token);
 
-            var joingff = new WWWForm();
+            var form = new WWWForm();
 
 
-            joingff.AddField("email", email);
+            form.AddField("email", email);
 
-            nw.Post(APIGlossary.EmailGif, headerValues, joingff.data, (success, response) =>
+            client.Post(APIGlossary.EmailGif, headerValues, form.data, (success, response) =>
             {
                 if (success)
                 {

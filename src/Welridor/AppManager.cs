@@ -72,9 +72,9 @@ namespace Welridor
                              }
                              User.Current.isFemale = testFemale;
                              User.Current.height = height;
-                             Color col;
-                             ColorUtility.TryParseHtmlString("#7E631EFF", out col);
-                             User.Current.hairColor = col;
+                             Color hairColor;
+                             ColorUtility.TryParseHtmlString("#7E631EFF", out hairColor);
+                             User.Current.hairColor = hairColor;
                              User.isNew = testNew;
                              Config.Token = "COGNIT " + response;
                              BlipSystem.Publish("got-access-token");
@@ -99,7 +99,7 @@ namespace Welridor
                         {
                             User.Current.username = info.avatarName;
                             User.Current.height = (int)info.height;
-                            User.Current.isFemale = info.genderByte == 0 ? true : false;
+                            User.Current.isFemale = info.genderByte == 0;
                             API.SetGender(User.Current.isFemale, User.Current.email, null);
                         }
 
@@ -205,34 +205,33 @@ namespace Welridor
 
         void HandleLastWornClothes()
         {
-            string read = AssetReader.ReadLastWornClothes(User.Current.email);
-            Dictionary<AvatarClothType, LastWornClothModel> dict = new Dictionary<AvatarClothType, LastWornClothModel>();
-            dict = JsonConvert.DeserializeObject<Dictionary<AvatarClothType, LastWornClothModel>>(read);
+            string json = AssetReader.ReadLastWornClothes(User.Current.email);
+            Dictionary<AvatarClothType, LastWornClothModel> lastWorn = JsonConvert.DeserializeObject<Dictionary<AvatarClothType, LastWornClothModel>>(json);
 
-            foreach (var type in dict.Keys)
+            foreach (var type in lastWorn.Keys)
             {
-                if (type == AvatarClothType.Tops && dict[type].clothId == "default")
+                if (type == AvatarClothType.Tops && lastWorn[type].clothId == "default")
                 {
                     AvatarManager.Dresser.WearDefaultTop();
                 }
-                else if (type == AvatarClothType.Bottoms && dict[type].clothId == "default")
+                else if (type == AvatarClothType.Bottoms && lastWorn[type].clothId == "default")
                 {
                     AvatarManager.Dresser.WearDefaultBottom();
                 }
 
-                AssetFetcher.FetchClothBundle(dict[type].clothId, (bundle) =>
+                AssetFetcher.FetchClothBundle(lastWorn[type].clothId, (bundle) =>
                 {
                     if (bundle == null) return;
-                    var go = bundle.LoadObject(dict[type].clothId, true);
+                    var bundleObject = bundle.LoadObject(lastWorn[type].clothId, true);
 
-                    if (go == null) return;
+                    if (bundleObject == null) return;
 
-                    AssetFetcher.FetchGeneratedClothTexture(User.Current.email, dict[type].genClothId, (res) =>
+                    AssetFetcher.FetchGeneratedClothTexture(User.Current.email, lastWorn[type].genClothId, (tex) =>
                     {
-                        if (res == null) return;
+                        if (tex == null) return;
 
-                        AvatarManager.Dresser.WearCloth(dict[type].clothId, dict[type].genClothId, Instantiate((GameObject)go));
-                        AvatarManager.Dresser.SetTexture(res, type);
+                        AvatarManager.Dresser.WearCloth(lastWorn[type].clothId, lastWorn[type].genClothId, Instantiate((GameObject)bundleObject));
+                        AvatarManager.Dresser.SetTexture(tex, type);
 
                     });
                 });
@@ -249,9 +248,9 @@ namespace Welridor
 
             bool isDefaultTop = defaultClothId.Contains("_bottoms") ? false : true;
             modifyScreen.OpenWindow();
-            modifyScreen.Open(entry, isDefaultTop, (cb) =>
+            modifyScreen.Open(entry, isDefaultTop, (purchased) =>
             {
-                Debug.Log(cb);
+                Debug.Log(purchased);
 
             });
         }
@@ -291,14 +290,13 @@ namespace Welridor
                             return;
                         }
 
-                        GameObject go = (GameObject)bundleObject;
-                        GameObject instance = UnityEngine.Object.Instantiate(go);
+                        GameObject instance = UnityEngine.Object.Instantiate((GameObject)bundleObject);
 
                         if (AvatarManager.Dresser.WearCloth(clothId, entry.genClothId, instance))
                         {
                             AvatarManager.Dresser.SetTexture(tex, clothId);
-                            var clothType = ClosetHelper.GetMaterialNameFromGenClothId(entry.genClothId);
-                            var materialName = clothType.Contains("_") ? clothType.Split('_')[1] : clothType;
+                            var storedMaterialName = ClosetHelper.GetMaterialNameFromGenClothId(entry.genClothId);
+                            var materialName = storedMaterialName.Contains("_") ? storedMaterialName.Split('_')[1] : storedMaterialName;
                             AvatarManager.Dresser.SetMaterial(materialName, clothId);
                         }
                     });
@@ -426,8 +424,7 @@ namespace Welridor
                              return;
                          }
                          var clothType = Parser.GetAvatarClothTypeFromId(result.clothId);
-                         GameObject go = (GameObject)bundleObject;
-                         if (AvatarManager.Dresser.WearCloth(result.clothId, result.generatedClothId, Instantiate(go)))
+                         if (AvatarManager.Dresser.WearCloth(result.clothId, result.generatedClothId, Instantiate((GameObject)bundleObject)))
                          {
                              AvatarManager.Dresser.SetTexture(tex, result.clothId);
                              AvatarManager.Dresser.SetMaterial(@params.materialName, result.clothId);

@@ -87,14 +87,14 @@ namespace Welridor
 
                if (success)
                {
-                   string a = Encoding.UTF8.GetString(data);
-                   List<Dictionary<string, string>> b = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(a);
+                   string json = Encoding.UTF8.GetString(data);
+                   List<Dictionary<string, string>> icons = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(json);
 
                    // An empty or null array is treated the same as a failed request.
-                   if (b == null || b.Count == 0) { callback(null); return; }
+                   if (icons == null || icons.Count == 0) { callback(null); return; }
                    // A missing iconBytes key or bad base64 throws inside the callback, and the
                    // caller's callback is never called.
-                   callback(Convert.FromBase64String(b[0]["iconBytes"]));
+                   callback(Convert.FromBase64String(icons[0]["iconBytes"]));
                    return;
                }
                callback(null);
@@ -111,14 +111,14 @@ namespace Welridor
 
                 if (success)
                 {
-                    string a = Encoding.UTF8.GetString(data);
-                    List<Dictionary<string, string>> b = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(a);
-                    if (b == null || b.Count == 0)
+                    string json = Encoding.UTF8.GetString(data);
+                    List<Dictionary<string, string>> icons = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(json);
+                    if (icons == null || icons.Count == 0)
                     {
                         callback(null);
                         return;
                     }
-                    callback(Convert.FromBase64String(b[0]["iconBytes"]));
+                    callback(Convert.FromBase64String(icons[0]["iconBytes"]));
                     return;
                 }
                 callback(null);

@@ -143,9 +143,9 @@ namespace Welridor
 
         public void SignOut()
         {
-            ConfirmationBox.Instance.Show("Are you sure you want to sign out?", (response) =>
+            ConfirmationBox.Instance.Show("Are you sure you want to sign out?", (confirmed) =>
             {
-                if (response)
+                if (confirmed)
                 {
                     UserUtility.ForgetUser();
 

@@ -118,8 +118,7 @@ namespace Welridor
         {
             // Written with JsonUtility and read with Json.NET. Both use the public field names, so
             // the format round-trips.
-            string val = JsonUtility.ToJson(settings);
-            File.WriteAllText(LocalPaths.Settings, val);
+            File.WriteAllText(LocalPaths.Settings, JsonUtility.ToJson(settings));
         }
 
 		public void SendReferralCode()
@@ -135,14 +134,14 @@ namespace Welridor
 			}
 		}
 
-		string api => Config.isLocal ? Config.LocalServer + "/api/referral/add" : "https://referral.example/api/referral/add";
+		string ReferralUrl => Config.isLocal ? Config.LocalServer + "/api/referral/add" : "https://referral.example/api/referral/add";
 
 		IEnumerator SendRequest()
 		{
 			WWWForm form = new WWWForm();
 			form.AddField("referenceCode", ReferralInput.text.ToString());
 			// Any HTTP or network failure is shown to the user as an invalid code.
-			using (UnityWebRequest request = UnityWebRequest.Post(api, form))
+			using (UnityWebRequest request = UnityWebRequest.Post(ReferralUrl, form))
 			{
 				yield return request.SendWebRequest();
 

@@ -83,15 +83,13 @@ namespace Welridor
             Touch touch0 = Input.GetTouch(0);
             Touch touch1 = Input.GetTouch(1);
 
-            // Despite the names, prevTouch0 and prevTouch2 are the current positions, and
-            // prevTouch1 and prevTouch3 are last frame's.
-            Vector2 prevTouch0 = touch0.position;
-            Vector2 prevTouch1 = touch0.position - touch0.deltaPosition;
-            Vector2 prevTouch2 = touch1.position;
-            Vector2 prevTouch3 = touch1.position - touch1.deltaPosition;
+            Vector2 touch0Now = touch0.position;
+            Vector2 touch0Prev = touch0.position - touch0.deltaPosition;
+            Vector2 touch1Now = touch1.position;
+            Vector2 touch1Prev = touch1.position - touch1.deltaPosition;
 
-            float prevDiff = (prevTouch1 - prevTouch3).magnitude;
-            float diff = (prevTouch0 - prevTouch2).magnitude;
+            float prevDiff = (touch0Prev - touch1Prev).magnitude;
+            float diff = (touch0Now - touch1Now).magnitude;
 
             // A positive delta means the fingers pinched together, and it is passed on as a
             // positive distance change.

@@ -38,8 +38,7 @@ namespace Welridor.Auth
                     if (success)
                     {
                         Config.Token = "COGNIT " + token;
-                        string email = LoginEmail.text;
-                        OnSignIn(email, LoginPassword.text);
+                        OnSignIn(LoginEmail.text, LoginPassword.text);
                         
                     }
                     else
@@ -77,13 +76,13 @@ namespace Welridor.Auth
 
         public void ForgotPassword()
         {
-            string forgotEmailAdress = string.Empty;
+            string forgotEmailAddress = string.Empty;
 
             if (LoginEmail.text.IsNullOrEmpty() == false)
             {
-                forgotEmailAdress = LoginEmail.text;
+                forgotEmailAddress = LoginEmail.text;
                 Auth.Init(() => {
-                    Auth.Instance.ForgotPassword(forgotEmailAdress, res =>
+                    Auth.Instance.ForgotPassword(forgotEmailAddress, res =>
                     {
                         Debug.Log(res);
                         if (res == true)
@@ -161,7 +160,7 @@ namespace Welridor.Auth
                         {
                             User.Current.username = info.avatarName;
                             User.Current.height = (int)info.height;
-                            User.Current.isFemale = info.genderByte == 0 ? true : false;
+                            User.Current.isFemale = info.genderByte == 0;
                         }
                         else
                         {
@@ -186,7 +185,7 @@ namespace Welridor.Auth
 
         private void CallForWelcomeEmail(string idToken)
         {
-            API.CallForWelcomeEmail(idToken, (callback) =>
+            API.CallForWelcomeEmail(idToken, (success) =>
             {
 
             });
