@@ -355,20 +355,20 @@ public class AvatarDresser : MonoBehaviour
 		var rendererBones = rend.bones;
 		// This flag turns false on any missing or null bone but is never read; binding carries on
 		// either way.
-		bool createdNewMaterial = true;
+		bool allBonesBound = true;
 
 		for (var i = 0; i < rendererBones.Length; ++i)
 		{
 			if (rendererBones[i] == null)
 			{
-				createdNewMaterial = false;
+				allBonesBound = false;
 				continue;
 			}
 			var key = rendererBones[i].name;
 			if (!myBones.TryGetValue(key, out rendererBones[i]))
 			{
 				Debug.LogWarning("Failed to get bone: " + key);
-				createdNewMaterial = false;
+				allBonesBound = false;
 			}
 		}
 		
@@ -501,12 +501,12 @@ public class AvatarDresser : MonoBehaviour
 			                                                    // The loader is disposed when this block ends, and
 			                                                    // the mesh callback may run after that if
 			                                                    // FetchHeadMesh completes later.
-			                                                    using (var asl = new AssetLoader())
+			                                                    using (var assetLoader = new AssetLoader())
 			                                                    {
 				                                                    AssetFetcher.FetchHeadMesh(email,
 				                                                                                              (bytes) =>
 				                                                                                              {
-					                                                                                              var go = asl
+					                                                                                              var go = assetLoader
 						                                                                                              .LoadFromMemory(bytes,
 						                                                                                                              ".obj");
 
@@ -524,15 +524,15 @@ public class AvatarDresser : MonoBehaviour
 						                                                                                              Destroy(t.gameObject);
 					                                                                                              }
 
-					                                                                                              var starterKitHead =
+					                                                                                              var loadedHead =
 						                                                                                              go.transform; // This could be a problem since TriLib could load more that one game object.
-					                                                                                              starterKitHead.parent =
+					                                                                                              loadedHead.parent =
 						                                                                                              headRef;
-					                                                                                              starterKitHead.localScale =
+					                                                                                              loadedHead.localScale =
 						                                                                                              objLocalScale;
-					                                                                                              starterKitHead.localPosition =
+					                                                                                              loadedHead.localPosition =
 						                                                                                              objLocalPosition;
-					                                                                                              starterKitHead
+					                                                                                              loadedHead
 						                                                                                              .localEulerAngles =
 						                                                                                              Vector3.
 							                                                                                              zero;
@@ -726,9 +726,7 @@ public class AvatarDresser : MonoBehaviour
 		var materials = new List<Material>();
 		for (var i = 0; i < renderer.materials.Length; ++i)
 		{
-			var material = renderer.materials[i];
-
-				material = Instantiate(material_reference);
+				var material = Instantiate(material_reference);
 				material.color = col;
 				materials.Add(material);
 		}
@@ -800,7 +798,7 @@ public class AvatarDresser : MonoBehaviour
 						break;
 
 					case AvatarClothMaterial.polyester:
-						renderer.material = GetPolyster(renderer, GetMaterialForClothType(type));
+						renderer.material = GetPolyester(renderer, GetMaterialForClothType(type));
 						break;
 
 					case AvatarClothMaterial.velvet:
@@ -917,7 +915,7 @@ public class AvatarDresser : MonoBehaviour
 		return material;
 	}
 	
-	public Material GetPolyster(Renderer renderer, Material mat)
+	public Material GetPolyester(Renderer renderer, Material mat)
 	{
 		var material = Instantiate(mat);
 		material.mainTexture = renderer.material.mainTexture;

@@ -78,17 +78,17 @@ namespace Welridor.Avatar
         IEnumerator Start()
         {
             yield return new WaitForSeconds(5);
-            AssetFetcher.FetchFrontJson(User.Current.email, (f) =>
+            AssetFetcher.FetchFrontJson(User.Current.email, (frontJson) =>
             {
-                AssetFetcher.FetchSideJson(User.Current.email, (s) =>
+                AssetFetcher.FetchSideJson(User.Current.email, (sideJson) =>
                 {
-                    Debug.Log(f);
-                    Debug.Log(s);
-                    if (!string.IsNullOrEmpty(f) && !string.IsNullOrEmpty(s))
+                    Debug.Log(frontJson);
+                    Debug.Log(sideJson);
+                    if (!string.IsNullOrEmpty(frontJson) && !string.IsNullOrEmpty(sideJson))
                     {
                         // This goes through AvatarManager.Physique rather than this instance, so
                         // the scaling lands on whichever AvatarPhysique that property returns.
-                        AvatarManager.Physique.SetCharacterPhysique(User.Current.isFemale, f, s);
+                        AvatarManager.Physique.SetCharacterPhysique(User.Current.isFemale, frontJson, sideJson);
                     }
                 });
             });
@@ -131,14 +131,14 @@ namespace Welridor.Avatar
         }
 
         /// <summary>
-        /// Returns half of a_value minus b_value, plus 1, so a measurement equal to the standard
+        /// Returns half of measured minus standard, plus 1, so a measurement equal to the standard
         /// gives 1. For example, a measured 0.60 against a standard 0.36 gives 0.12 + 1 = 1.12,
         /// which is above 1.1 and so also gains additiveFactor.
         /// </summary>
-        float MeasureIndividual(float a_value, float b_value)
+        float MeasureIndividual(float measured, float standard)
         {
             float value = 0.0f;
-            value = (a_value - b_value) / 2;
+            value = (measured - standard) / 2;
             value = value + 1;
             // The comparison is strictly greater or less, so exactly 1.1 or 0.9 receives no
             // additive factor.
@@ -165,21 +165,21 @@ namespace Welridor.Avatar
             // empty.
             Init();
 
-            var front_m = isFemale ? FemaleStandardFrontPhysiqueModel : MaleStandardFrontPhysiqueModel;
-            var side_m = isFemale ? FemaleStandardSidePhysiqueModel : MaleStandardSidePhysiqueModel;
-            bool isfat = isCharacterFat(side, side_m["waist_side"]);
+            var standardFront = isFemale ? FemaleStandardFrontPhysiqueModel : MaleStandardFrontPhysiqueModel;
+            var standardSide = isFemale ? FemaleStandardSidePhysiqueModel : MaleStandardSidePhysiqueModel;
+            bool isfat = isCharacterFat(side, standardSide["waist_side"]);
             Debug.Log("character is Fat ? " + isfat.ToString());
             // Both branches scale the same bones; they differ only in whether each per-part
             // adjustment is added or subtracted.
             if (isfat)
             {
-                shoulder = MeasureIndividual(front.shoulder_length, front_m["shoulder_length"]);
+                shoulder = MeasureIndividual(front.shoulder_length, standardFront["shoulder_length"]);
                 shoulder = shoulder + shoulderAdj;
                 rightShoulder.localScale = new Vector3(shoulder, shoulder, shoulder);
                 leftShoulder.localScale = new Vector3(shoulder, shoulder, shoulder);
                 Debug.Log("shoulder ---" + shoulder);
 
-                arm = MeasureIndividual(front.arm_length, front_m["arm_length"]);
+                arm = MeasureIndividual(front.arm_length, standardFront["arm_length"]);
                 arm = arm + armAdj;
                 // The X axis stays at 1 so that only the thickness axes change, not the bone's
                 // length.
@@ -191,9 +191,9 @@ namespace Welridor.Avatar
                 rightForearm.localScale = rightBicep.localScale;
                 leftForearm.localScale = leftBicep.localScale;
 
-                hips = MeasureIndividual(front.hips_length, front_m["hips_length"]);
+                hips = MeasureIndividual(front.hips_length, standardFront["hips_length"]);
                 hips = hips + hipsAdj;
-                buttS = MeasureIndividual(side.butt_length, side_m["butt_length"]);
+                buttS = MeasureIndividual(side.butt_length, standardSide["butt_length"]);
                 buttS = buttS + buttAdj;
                 hipsT.localScale = new Vector3(1, hips, buttS);
                 rightButtSide.localScale = new Vector3(1, buttS, buttS);
@@ -201,9 +201,9 @@ namespace Welridor.Avatar
                 Debug.Log(hips + "---" + buttS);
                 Debug.Log(leftButtSide.localScale.ToString("F4"));
 
-                waist = MeasureIndividual(front.waist_length, front_m["waist_length"]);
+                waist = MeasureIndividual(front.waist_length, standardFront["waist_length"]);
                 waist = waist + waistAdj;
-                waistS = MeasureIndividual(side.waist_side, side_m["waist_side"]);
+                waistS = MeasureIndividual(side.waist_side, standardSide["waist_side"]);
                 // The side value reuses waistAdj; there is no separate side adjustment for this
                 // part.
                 waistS = waistS + waistAdj;
@@ -211,27 +211,27 @@ namespace Welridor.Avatar
                 Debug.Log(waist + "------" + waistS);
                 Debug.Log(waistT.localScale.ToString("F4"));
 
-                thighs = MeasureIndividual(front.thigh_length, front_m["thigh_length"]);
+                thighs = MeasureIndividual(front.thigh_length, standardFront["thigh_length"]);
                 thighs = thighs + thighsAdj;
-                thighS = MeasureIndividual(side.thigh_side, side_m["thigh_side"]);
+                thighS = MeasureIndividual(side.thigh_side, standardSide["thigh_side"]);
                 thighS = thighS + thighsAdj;
                 rightThigh.localScale = new Vector3(1, thighs, thighS);
                 leftThigh.localScale = new Vector3(1, thighs, thighS);
                 Debug.Log(thighs + "----" + thighS);
                 Debug.Log(leftThigh.localScale.ToString("F4"));
 
-                calves = MeasureIndividual(front.calf_length, front_m["calf_length"]);
+                calves = MeasureIndividual(front.calf_length, standardFront["calf_length"]);
                 calves = calves + calvesAdj;
-                calfS = MeasureIndividual(side.calf_side, side_m["calf_side"]);
+                calfS = MeasureIndividual(side.calf_side, standardSide["calf_side"]);
                 calfS = calfS + calvesAdj;
                 rightCalves.localScale = new Vector3(1, calves, calfS);
                 leftCalves.localScale = new Vector3(1, calves, calfS);
                 Debug.Log(calves + "------" + calfS);
                 Debug.Log(rightCalves.localScale.ToString("F4"));
 
-                chest = MeasureIndividual(front.chest_length, front_m["chest_length"]);
+                chest = MeasureIndividual(front.chest_length, standardFront["chest_length"]);
                 chest = chest + chestAdj;
-                chestS = MeasureIndividual(side.chest_side, side_m["chest_side"]);
+                chestS = MeasureIndividual(side.chest_side, standardSide["chest_side"]);
                 chestS = chestS + chestAdj;
                 chestT.localScale = new Vector3(1, chest, chestS);
                 Debug.Log(chest + "----" + chestS);
@@ -246,13 +246,13 @@ namespace Welridor.Avatar
             }
             else
             {
-                shoulder = MeasureIndividual(front.shoulder_length, front_m["shoulder_length"]);
+                shoulder = MeasureIndividual(front.shoulder_length, standardFront["shoulder_length"]);
                 shoulder = shoulder - shoulderAdj;
                 rightShoulder.localScale = new Vector3(shoulder, shoulder, shoulder);
                 leftShoulder.localScale = new Vector3(shoulder, shoulder, shoulder);
                 Debug.Log("shoulder ---" + shoulder);
 
-                arm = MeasureIndividual(front.arm_length, front_m["arm_length"]);
+                arm = MeasureIndividual(front.arm_length, standardFront["arm_length"]);
                 arm = arm - armAdj;
 
                 rightBicep.localScale = new Vector3(1, arm, arm);
@@ -262,9 +262,9 @@ namespace Welridor.Avatar
                 rightForearm.localScale = rightBicep.localScale;
                 leftForearm.localScale = leftBicep.localScale;
 
-                hips = MeasureIndividual(front.hips_length, front_m["hips_length"]);
+                hips = MeasureIndividual(front.hips_length, standardFront["hips_length"]);
                 hips = hips - hipsAdj;
-                buttS = MeasureIndividual(side.butt_length, side_m["butt_length"]);
+                buttS = MeasureIndividual(side.butt_length, standardSide["butt_length"]);
                 buttS = buttS - buttAdj;
                 hipsT.localScale = new Vector3(1, hips, buttS);
                 rightButtSide.localScale = new Vector3(1, buttS, buttS);
@@ -272,35 +272,35 @@ namespace Welridor.Avatar
                 Debug.Log(hips + "---" + buttS);
                 Debug.Log(leftButtSide.localScale.ToString("F4"));
 
-                waist = MeasureIndividual(front.waist_length, front_m["waist_length"]);
+                waist = MeasureIndividual(front.waist_length, standardFront["waist_length"]);
                 waist = waist - waistAdj;
-                waistS = MeasureIndividual(side.waist_side, side_m["waist_side"]);
+                waistS = MeasureIndividual(side.waist_side, standardSide["waist_side"]);
                 waistS = waistS - waistAdj;
                 waistT.localScale = new Vector3(1, waist, waistS);
                 Debug.Log(waist + "------" + waistS);
                 Debug.Log(waistT.localScale.ToString("F4"));
 
-                thighs = MeasureIndividual(front.thigh_length, front_m["thigh_length"]);
+                thighs = MeasureIndividual(front.thigh_length, standardFront["thigh_length"]);
                 thighs = thighs - thighsAdj;
-                thighS = MeasureIndividual(side.thigh_side, side_m["thigh_side"]);
+                thighS = MeasureIndividual(side.thigh_side, standardSide["thigh_side"]);
                 thighS = thighS - thighsAdj;
                 rightThigh.localScale = new Vector3(1, thighs, thighS);
                 leftThigh.localScale = new Vector3(1, thighs, thighS);
                 Debug.Log(thighs + "----" + thighS);
                 Debug.Log(leftThigh.localScale.ToString("F4"));
 
-                calves = MeasureIndividual(front.calf_length, front_m["calf_length"]);
+                calves = MeasureIndividual(front.calf_length, standardFront["calf_length"]);
                 calves = calves - calvesAdj;
-                calfS = MeasureIndividual(side.calf_side, side_m["calf_side"]);
+                calfS = MeasureIndividual(side.calf_side, standardSide["calf_side"]);
                 calfS = calfS - calvesAdj;
                 rightCalves.localScale = new Vector3(1, calves, calfS);
                 leftCalves.localScale = new Vector3(1, calves, calfS);
                 Debug.Log(calves + "------" + calfS);
                 Debug.Log(rightCalves.localScale.ToString("F4"));
 
-                chest = MeasureIndividual(front.chest_length, front_m["chest_length"]);
+                chest = MeasureIndividual(front.chest_length, standardFront["chest_length"]);
                 chest = chest - chestAdj;
-                chestS = MeasureIndividual(side.chest_side, side_m["chest_side"]);
+                chestS = MeasureIndividual(side.chest_side, standardSide["chest_side"]);
                 chestS = chestS - chestAdj;
                 chestT.localScale = new Vector3(1, chest, chestS);
 

@@ -123,7 +123,7 @@ namespace Welridor.Avatar
             }
             // The measured circumference is in the same units as the chart only if the model
             // lengths times height give those units.
-            float size = CalculateEllipseParameter(GetRadiusX("chest", frontModel), GetRadiusY("chest", sideModel));
+            float size = CalculateEllipsePerimeter(GetRadiusX("chest", frontModel), GetRadiusY("chest", sideModel));
 
             Debug.Log(size);
 
@@ -138,7 +138,7 @@ namespace Welridor.Avatar
             {
                 return null;
             }
-            float size = CalculateEllipseParameter(GetRadiusX("waist", frontModel), GetRadiusY("waist", sideModel));
+            float size = CalculateEllipsePerimeter(GetRadiusX("waist", frontModel), GetRadiusY("waist", sideModel));
 
             Debug.Log(size);
 
@@ -153,7 +153,7 @@ namespace Welridor.Avatar
             {
                 return null;
             }
-            float size = CalculateEllipseParameter(GetRadiusX("hip", frontModel), GetRadiusY("hip", sideModel));
+            float size = CalculateEllipsePerimeter(GetRadiusX("hip", frontModel), GetRadiusY("hip", sideModel));
 
             Debug.Log(size);
 
@@ -168,7 +168,7 @@ namespace Welridor.Avatar
             {
                 return null;
             }
-            float size = CalculateEllipseParameter(GetRadiusX("waist", frontModel), GetRadiusY("waist", sideModel));
+            float size = CalculateEllipsePerimeter(GetRadiusX("waist", frontModel), GetRadiusY("waist", sideModel));
 
             Dictionary<string, float> map = isFemale ? femaleBottomsWaistSizeMap : maleBottomsWaistSizeMap;
 
@@ -181,7 +181,7 @@ namespace Welridor.Avatar
             {
                 return null;
             }
-            float size = CalculateEllipseParameter(GetRadiusX("hip", frontModel), GetRadiusY("hip", sideModel));
+            float size = CalculateEllipsePerimeter(GetRadiusX("hip", frontModel), GetRadiusY("hip", sideModel));
 
             Dictionary<string, float> map = isFemale ? femaleBottomsHipSizeMap : maleBottomHipSizeMap;
 
@@ -231,7 +231,7 @@ namespace Welridor.Avatar
         /// Ramanujan's approximation of an ellipse's perimeter. With semi-axes 15 and 10 it gives
         /// about 79.3.
         /// </summary>
-        private static float CalculateEllipseParameter(float x, float y)
+        private static float CalculateEllipsePerimeter(float x, float y)
         {
             return Mathf.PI * (3 * (x + y) - Mathf.Sqrt((3 * x + y) * (x + 3 * y)));
         }
@@ -283,14 +283,14 @@ namespace Welridor.Avatar
             if (chest == null || waist == null || hip == null) return null;
             // Enum.Parse needs each chart key to be a ClothSize name.
             ClothSize chestSize = (ClothSize)Enum.Parse(typeof(ClothSize), chest);
-            ClothSize waitSize = (ClothSize)Enum.Parse(typeof(ClothSize), waist);
+            ClothSize waistSize = (ClothSize)Enum.Parse(typeof(ClothSize), waist);
 
             ClothSize hipSize = (ClothSize)Enum.Parse(typeof(ClothSize), hip);
 
-            Debug.Log(chestSize + "  " + waitSize + "\t" + hipSize);
+            Debug.Log(chestSize + "  " + waistSize + "\t" + hipSize);
             // The largest of the three sizes wins, so the top fits every measurement, assuming the
             // enum values rise with size.
-            int res = FindLargest((int)chestSize, (int)waitSize, (int)hipSize);
+            int res = FindLargest((int)chestSize, (int)waistSize, (int)hipSize);
             ClothSize enumVal = (ClothSize)res;
 
             Debug.Log(enumVal.ToString());
@@ -308,11 +308,11 @@ namespace Welridor.Avatar
 
             string waist = CalculateBottomWaistSize(isFemale), hip = CalculateBottomHipSize(isFemale);
             if (waist == null || hip == null) return null;
-            ClothSize waitSize = (ClothSize)Enum.Parse(typeof(ClothSize), waist);
+            ClothSize waistSize = (ClothSize)Enum.Parse(typeof(ClothSize), waist);
             ClothSize hipSize = (ClothSize)Enum.Parse(typeof(ClothSize), hip);
 
             // As with tops, the larger of the waist and hip sizes is chosen.
-            int res = FindLargest((int)waitSize, (int)hipSize);
+            int res = FindLargest((int)waistSize, (int)hipSize);
 
             ClothSize enumVal = (ClothSize)res;
 
