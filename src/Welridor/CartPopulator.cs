@@ -46,7 +46,7 @@ namespace Welridor
             if (isOpen) Refresh();
         }
 
-        void ClothCreatorScreen_OnCreate(ClothCreationResult arg1, ClothCreationParams arg2){
+        void ClothCreatorScreen_OnCreate(ClothCreationResult result, ClothCreationParams creationParams){
             if (isOpen) Refresh();
         }
 

@@ -14,7 +14,7 @@ namespace Welridor {
         private static bool isInitedWB = false;
 
         public static event Action OnUpdate;
-        public static event Action OnWardobeUpdate;
+        public static event Action OnWardrobeUpdate;
         public static event Action OnCartUpdate;
         public static event Action OnHairUpdate;
         public static List<CartEntry> Cart { get; private set; }
@@ -31,9 +31,9 @@ namespace Welridor {
             string result = string.Empty;
             // The callback may run after Read has reset Wardrobe; entries added through
             // AddToWardrobe then land in the new list and are written back.
-            ClothAPI.DownloadUserCloset((success , res) => {
+            ClothAPI.DownloadUserCloset((success , data) => {
                 if(success) {
-                    var wardrobeEntries = JsonConvert.DeserializeObject<List<WardrobeEntry>>(System.Text.Encoding.UTF8.GetString(res));
+                    var wardrobeEntries = JsonConvert.DeserializeObject<List<WardrobeEntry>>(System.Text.Encoding.UTF8.GetString(data));
                     foreach (var item in wardrobeEntries)
                     {
                         AddToWardrobe(item);
@@ -55,9 +55,9 @@ namespace Welridor {
             File.Delete(LocalPaths.Hairs(User.Current.email));
             string result = string.Empty;
 
-            AssetDownloader.DownloadHairJson(res => {
-                if (res != null) {
-                    foreach (var item in res) {
+            AssetDownloader.DownloadHairJson(hairIds => {
+                if (hairIds != null) {
+                    foreach (var item in hairIds) {
                         // Ids are expected to have at least four underscore parts, e.g.
                         // "female_hair_01_ff0000" gives id "female_hair_01" and color "ff0000";
                         // fewer parts throws.
@@ -157,8 +157,8 @@ namespace Welridor {
             Wardrobe.Add(entry);
 
             if (Write()) {
-                if (OnWardobeUpdate != null)
-                    OnWardobeUpdate();
+                if (OnWardrobeUpdate != null)
+                    OnWardrobeUpdate();
                 if (OnUpdate != null)
                     OnUpdate();
                 return true;

@@ -82,10 +82,10 @@ namespace Welridor {
         }
 
         public static string GetMaterialNameFromGenClothId(string genId) {
-            var id = Closet.Wardrobe.Where(x => x.genClothId == genId).Select(x => x.materialName).FirstOrDefault();
+            var materialName = Closet.Wardrobe.Where(x => x.genClothId == genId).Select(x => x.materialName).FirstOrDefault();
 
-            if (id != null) {
-                return id;
+            if (materialName != null) {
+                return materialName;
             }
 
             return null;

@@ -13,8 +13,8 @@ namespace Welridor
         public void OpenCloset()
         {
             // Opens one closet based on the current user's gender.
-            var closer = User.Current.isFemale ? femaleCloset : maleCloset;
-            closer.OpenWindow();
+            var closet = User.Current.isFemale ? femaleCloset : maleCloset;
+            closet.OpenWindow();
 
         }
     }

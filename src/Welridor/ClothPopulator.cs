@@ -34,7 +34,7 @@ namespace Welridor
                 }
 
                 // Prefix match only, so any id starting with the given text is listed.
-                var filteredIds = allIds.ToList().Where(x => x.StartsWith(partialClothId)).Select(x => x).ToList();
+                var filteredIds = allIds.Where(x => x.StartsWith(partialClothId)).ToList();
 
                 
                 foreach (var id in filteredIds)

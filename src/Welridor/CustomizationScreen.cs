@@ -101,10 +101,10 @@ namespace Welridor
             m_LoadingScreen.Open();
             // Selfie is rotated the other way from front and side, so the three photos need
             // different turns to come out upright.
-            m_UserCaptureManager.ManageSelfie(selfie == null ? null : selfie.RotateAntiClockWise(), (s) => {
+            m_UserCaptureManager.ManageSelfie(selfie == null ? null : selfie.RotateAntiClockWise(), (success) => {
                 Debug.Log("managing head");
                 // On failure the head is not set and only the loading overlay is hidden.
-                if (!s)
+                if (!success)
                 {
                     LoadingScreen.SetActive(false);
                     return;
@@ -130,11 +130,11 @@ namespace Welridor
 
             // Falls back to the first entry when the saved hair id matches none, so the list for
             // the current gender must not be empty.
-            var hairPref = Hairs[0].prefab;
+            var hairPrefab = Hairs[0].prefab;
             foreach (var entry in Hairs)
                 if (User.Current.hairId == entry.id)
-                    hairPref = entry.prefab;
-            AvatarManager.Dresser.WearHair(User.Current.hairId, Instantiate(hairPref));
+                    hairPrefab = entry.prefab;
+            AvatarManager.Dresser.WearHair(User.Current.hairId, Instantiate(hairPrefab));
             SetHairColor();
             // Listeners are added each time this runs and are never removed, so a second capture
             // adds duplicate recolour calls.
@@ -171,9 +171,9 @@ namespace Welridor
             {
                 m_Message.text = "Please Enter a userName";
             }
-            else if (int.TryParse(heightInput.text, out int tempH))
+            else if (int.TryParse(heightInput.text, out int height))
             {
-                User.Current.height = tempH;
+                User.Current.height = height;
                 User.Current.username = usernameInput.text;
                 User.Current.hairColor = GetHairColor();
                 // Alpha is forced to 1 so the stored hair colour is always opaque.
@@ -207,11 +207,11 @@ namespace Welridor
             foreach (var entry in Hairs)
             {
                 var newTile = Instantiate(hairTile, hairContainer);
-                var tileS = newTile.GetComponent<GenericTile>();
-                tileS.GetImage(0).sprite = entry.sprite;
+                var tile = newTile.GetComponent<GenericTile>();
+                tile.GetImage(0).sprite = entry.sprite;
                 // Each tile makes a fresh instance of the hair prefab and reapplies the slider
                 // colour to it.
-                tileS.GetButton(0).onClick.AddListener(() =>
+                tile.GetButton(0).onClick.AddListener(() =>
                 {
                     var prefab = Instantiate(entry.prefab);
                     AvatarManager.Dresser.WearHair(entry.id, prefab);
@@ -228,8 +228,8 @@ namespace Welridor
         Color GetHairColor()
         {
             // Hue comes from one slider and darkness from the other; both are read at call time.
-            var hue = Utilities.ColorFromFloat(hairColorSlider.value);
-            var color = Utilities.SetColorDarkness(hue, hairDarknessSlider.value);
+            var hueColor = Utilities.ColorFromFloat(hairColorSlider.value);
+            var color = Utilities.SetColorDarkness(hueColor, hairDarknessSlider.value);
             return color;
         }
     }

@@ -26,9 +26,9 @@ namespace Welridor
             }
         }
 
-        public void SetText(string price, int index = 0)
+        public void SetText(string text, int index = 0)
         {
-            this.texts[index].text = price;
+            this.texts[index].text = text;
         }
 
         public void AddListener(UnityAction action, int index = 0)

@@ -57,9 +57,7 @@ namespace Welridor
                     {
                         for (int i = 0; i < urls.Count; i++)
                         {
-                            // Copies the loop index so the value passed on matches this URL.
-                            int index = i;
-                            Populate(urls[i], genClothId, index);
+                            Populate(urls[i], genClothId, i);
                         }
                     }
                 }
@@ -76,10 +74,10 @@ namespace Welridor
         /// </summary>
         void Deinit()
         {
-            foreach (Transform go in parent.transform)
+            foreach (Transform child in parent.transform)
             {
-                if (go.gameObject != null)
-                    Destroy(go.gameObject);
+                if (child.gameObject != null)
+                    Destroy(child.gameObject);
             }
         }
 
@@ -110,9 +108,9 @@ namespace Welridor
 
                 go.GetComponent<GenericTile>().GetButton(0).onClick.AddListener(() =>
                 {
-                    string[] Url = url.Split('/');
-                    string Url_1 = Url[0] + "//" + Url[2];
-                    OnTileClickEvent(Url_1);
+                    string[] urlParts = url.Split('/');
+                    string siteUrl = urlParts[0] + "//" + urlParts[2];
+                    OnTileClickEvent(siteUrl);
                 });
 
             });
@@ -132,27 +130,27 @@ namespace Welridor
             for (int i = 0; i < urls.Length; i++)
             {
                 Debug.Log(i);
-                WWW url = new WWW(urls[i]);
-                yield return url;
-                if (url.error == null)
+                WWW request = new WWW(urls[i]);
+                yield return request;
+                if (request.error == null)
                 {
                     Texture2D texture = new Texture2D(1, 1);
-                    url.LoadImageIntoTexture(texture);
+                    request.LoadImageIntoTexture(texture);
                     yield return new WaitForSeconds(0.25f);
                     GameObject go = Instantiate(prefabTile, parent);
                     go.GetComponent<GenericTile>().GetImage(0).sprite = texture.ToSprite();
                     int index = i;
                     go.GetComponent<GenericTile>().GetButton(0).onClick.AddListener(() =>
                     {
-                        string[] Url = urls[index].Split('/');
-                        string Url_1 = Url[0] + "//" + Url[2];
-                        Debug.Log(Url[1]);
-                        OnTileClickEvent(Url_1);
+                        string[] urlParts = urls[index].Split('/');
+                        string siteUrl = urlParts[0] + "//" + urlParts[2];
+                        Debug.Log(urlParts[1]);
+                        OnTileClickEvent(siteUrl);
                     } );
                 }
                 else
                 {
-                    Debug.Log("ERROR WHILE LOADING IMAGE FROM WEB: " + url.error);
+                    Debug.Log("ERROR WHILE LOADING IMAGE FROM WEB: " + request.error);
                 }
             }
            

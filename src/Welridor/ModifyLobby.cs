@@ -25,7 +25,7 @@ namespace Welridor
         public List<ModifyScreenTileEntry> tiles;
 
         Action<bool> m_Callback;
-        string m_SetMaterial;
+        string m_SelectedMaterial;
         WardrobeEntry m_Entry;
         [Header("Cloth Sizes")][SerializeField]UnityEngine.UI.Button[] childrens; public GameObject Sizes;
         void Start()
@@ -84,7 +84,7 @@ namespace Welridor
         }
         public void SetMaterial(string material)
         {
-            m_SetMaterial = material;
+            m_SelectedMaterial = material;
             AvatarManager.Dresser.SetMaterial(material, m_Entry.defaultClothId);
 
             tiles.ForEach(x => {
@@ -99,7 +99,7 @@ namespace Welridor
         {
             // The chosen material is stored on the entry and written to the closet only on
             // Purchase.
-            m_Entry.materialName = m_SetMaterial;
+            m_Entry.materialName = m_SelectedMaterial;
             Closet.Write();
             m_Callback?.Invoke(true);
             CloseWindow();
@@ -109,15 +109,15 @@ namespace Welridor
         /// Only the button whose object name equals the size stays interactable; all others are
         /// disabled.
         /// </summary>
-        public void SetSize(string name) {
-            if (null == name) { return; }
-            foreach (UnityEngine.UI.Button canvasObject in childrens)
+        public void SetSize(string size) {
+            if (null == size) { return; }
+            foreach (UnityEngine.UI.Button button in childrens)
             {
-                UnityEngine.Debug.Log(name);
-                canvasObject.interactable = false;
-                if ( name == canvasObject.name)
+                UnityEngine.Debug.Log(size);
+                button.interactable = false;
+                if ( size == button.name)
                 {
-                    canvasObject.interactable = true;
+                    button.interactable = true;
                 }
             }
         }

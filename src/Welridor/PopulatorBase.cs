@@ -28,9 +28,9 @@ namespace Welridor
        /// </summary>
        public void Deinit()
         {
-            foreach (Transform go in content.transform)
+            foreach (Transform child in content.transform)
             {
-                Destroy(go.gameObject);
+                Destroy(child.gameObject);
             }
 
             foreach (Texture2D t in textures)
@@ -71,9 +71,8 @@ namespace Welridor
             {
                 var instance = Instantiate(prefab, content);
                 instantiatedTiles.Add(instance.GetComponent<GenericTile>());
-                int tempIndex = i;
                 // The index argument starts at 1 and is not read by InstantiateTile.
-                InstantiateTile(instance, owned[tempIndex], true, i + 1);
+                InstantiateTile(instance, owned[i], true, i + 1);
                 
 
                 for (int j = 0; j < frameDelay; j++)
@@ -90,8 +89,7 @@ namespace Welridor
             {
                 var instance = Instantiate(prefab, content);
                 instantiatedTiles.Add(instance.GetComponent<GenericTile>());
-                int tempIndex = i;
-                InstantiateTile(instance, notOwned[tempIndex], false, i + 1);
+                InstantiateTile(instance, notOwned[i], false, i + 1);
                
 
                 for (int j = 0; j < frameDelay; j++)

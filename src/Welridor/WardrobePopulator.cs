@@ -38,9 +38,9 @@ namespace Welridor
             if (coroutine != null)
                 StopCoroutine(coroutine);
 
-            foreach (Transform go in content.transform)
+            foreach (Transform child in content.transform)
             {
-                Destroy(go.gameObject);
+                Destroy(child.gameObject);
             }
 
             foreach (Texture2D t in textures)

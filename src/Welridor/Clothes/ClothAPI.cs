@@ -180,9 +180,9 @@ namespace Welridor.Clothes
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers["Authorization"] = Config.Token;
             // A failed request hands null instead of the response text.
-            client.Get(ClothAPIGlossary.GoogleVisionResults(genClothId), headers, (res, data) =>
+            client.Get(ClothAPIGlossary.GoogleVisionResults(genClothId), headers, (success, data) =>
             {
-                callback(res ? Encoding.UTF8.GetString(data) : null);
+                callback(success ? Encoding.UTF8.GetString(data) : null);
                 Debug.Log(Encoding.UTF8.GetString(data));
             });
         }
@@ -196,11 +196,11 @@ namespace Welridor.Clothes
             form.AddField("fileName", colorCode);
             Debug.Log(JsonConvert.SerializeObject(@params));
             Multipart multipart = Multipart.New();
-            multipart.Request(ClothAPIGlossary.UploadSegmentImageForProcess(), form, (success, res) =>
+            multipart.Request(ClothAPIGlossary.UploadSegmentImageForProcess(), form, (success, data) =>
             {
                 if (success)
                 {
-                    callback(Extensions.ToUTF8String(res));
+                    callback(Extensions.ToUTF8String(data));
                 }
                 else
                 {

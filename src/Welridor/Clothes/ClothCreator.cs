@@ -119,7 +119,7 @@ namespace Welridor.Clothes
                     break;
             }
 
-            // Writing an empty string here makes this field non-null, which SetVariationBool
+            // Writing an empty string here makes this field non-null, which HasVariation
             // counts as set.
             Parameters.variations.length = lengthvar;
 
@@ -265,7 +265,7 @@ namespace Welridor.Clothes
 
 
         // Checks whether any variation is set.
-        public bool SetVariationBool()
+        public bool HasVariation()
         {
             // Only null counts as unset. After any SetLength, SetNeck or SetSleeves call, even one
             // with an unknown key, the field holds at least an empty string, so this returns true.
@@ -287,9 +287,9 @@ namespace Welridor.Clothes
         {
             // hasVariation is worked out again just before each request, so variation edits made
             // after construction are reflected.
-            Parameters.hasVariation = SetVariationBool();
+            Parameters.hasVariation = HasVariation();
 
-            Debug.Log(SetVariationBool());
+            Debug.Log(HasVariation());
 
             ClothAPI.Create(Parameters, (result) =>
             {
@@ -313,9 +313,9 @@ namespace Welridor.Clothes
         // Creates the cloth from A Texture.
         public void Create(byte[] textureBytes, Action<ClothCreationResult> callback)
         {
-            Parameters.hasVariation = SetVariationBool();
+            Parameters.hasVariation = HasVariation();
 
-            Debug.Log("Has variation : " + SetVariationBool());
+            Debug.Log("Has variation : " + HasVariation());
 
             ClothAPI.UploadSelectedTexture(Parameters, textureBytes, (result) =>
             {
@@ -342,7 +342,7 @@ namespace Welridor.Clothes
         // Creates a Clothing from a texture on Where the colors are segmented.
         public void CreateSegmented(byte[] textureBytes, string colorCode, Action<ClothCreationResult> callback)
         {
-            Parameters.hasVariation = SetVariationBool();
+            Parameters.hasVariation = HasVariation();
 
             // colorCode picks which segmented colour region of the uploaded texture the server
             // uses.

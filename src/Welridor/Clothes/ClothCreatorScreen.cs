@@ -23,7 +23,7 @@ namespace Welridor.Clothes
         public ImagePicker imagePicker;
 
         ClothCreator m_Creator;
-        int m_Lobby;
+        int m_LobbyIndex;
 
         public string Id { get; private set; }
 
@@ -55,8 +55,8 @@ namespace Welridor.Clothes
                 if (mode == AddClothMode.Create)
                 {
                     // Set before opening, since a lobby with nothing to offer moves on from its open hook.
-                    m_Lobby = 0;
-                    Lobbies[m_Lobby].OpenWindow();
+                    m_LobbyIndex = 0;
+                    Lobbies[m_LobbyIndex].OpenWindow();
                 }
                 else if (mode == AddClothMode.Upload)
                 {
@@ -71,12 +71,12 @@ namespace Welridor.Clothes
 
         public void OpenNextLobby()
         {
-            Lobbies[m_Lobby].CloseWindow();
-            m_Lobby++;
+            Lobbies[m_LobbyIndex].CloseWindow();
+            m_LobbyIndex++;
 
-            if (m_Lobby < Lobbies.Length)
+            if (m_LobbyIndex < Lobbies.Length)
             {
-                Lobbies[m_Lobby].OpenWindow();
+                Lobbies[m_LobbyIndex].OpenWindow();
                 return;
             }
 

@@ -37,11 +37,11 @@ namespace Welridor.Clothes
             m_Material.SetTexture("_Secondary_Tex", secondary);
         }
 
-        public void SetColor(Color col)
+        public void SetColor(Color color)
         {
             InitMat();
 
-            m_Material.SetColor("_Color", col);
+            m_Material.SetColor("_Color", color);
         }
 
         // The copy is a runtime object, so it is released with this one.

@@ -38,16 +38,16 @@ namespace Welridor.Clothes
             ".jpg", ".jpeg"
             };
 
-            if (input.text.ToLowerInvariant().ContainsAny(exts, out int result))
+            if (input.text.ToLowerInvariant().ContainsAny(exts, out int extensionIndex))
             {
-                var txt = input.text;
+                var link = input.text;
                 // Example: "a.JPG?w=1" becomes "a" and then "a.JPG". The search and the cut are
                 // case-insensitive, and the extension is kept as typed.
-                txt = txt.Substring(0, txt.IndexOf(exts[result], StringComparison.OrdinalIgnoreCase));
-                txt = txt + input.text.Substring(txt.Length, exts[result].Length);
+                link = link.Substring(0, link.IndexOf(exts[extensionIndex], StringComparison.OrdinalIgnoreCase));
+                link = link + input.text.Substring(link.Length, exts[extensionIndex].Length);
                 if (OnValidInput != null)
                 {
-                    OnValidInput.Invoke(txt);
+                    OnValidInput.Invoke(link);
                 }
                 Close();
             }

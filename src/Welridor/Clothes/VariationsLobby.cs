@@ -19,8 +19,8 @@ namespace Welridor.Clothes
         public static event Action<string> OnClicked;
 
         private string[] sleeves;
-        private string[] neck;
-        private string[] length;
+        private string[] necks;
+        private string[] lengths;
 
         /// <summary>
         /// These lists are cleared on close with the tiles they hold, so an index is a tile's place
@@ -36,11 +36,11 @@ namespace Welridor.Clothes
         {
             string id = screen.Id;
             sleeves = VariationUtility.GetSleeves(id);
-            neck = VariationUtility.GetNecks(id);
-            length = VariationUtility.GetLength(id);
+            necks = VariationUtility.GetNecks(id);
+            lengths = VariationUtility.GetLength(id);
             // Assumes all three lookups return arrays; a null would throw here before
             // InstantiateTiles' own null check is reached.
-            int numItems = sleeves.Length + neck.Length + length.Length;
+            int numItems = sleeves.Length + necks.Length + lengths.Length;
 
             // With no variations the screen moves straight on, but the code below still runs and
             // builds nothing.
@@ -50,8 +50,8 @@ namespace Welridor.Clothes
             }
 
             InstantiateTiles(sleeves, sleevesParent, screen.SetSleves, VariationTypes.Sleeve);
-            InstantiateTiles(neck, neckParent, screen.SetNeck, VariationTypes.Neck);
-            InstantiateTiles(length, lengthParent, screen.SetLength, VariationTypes.Length);
+            InstantiateTiles(necks, neckParent, screen.SetNeck, VariationTypes.Neck);
+            InstantiateTiles(lengths, lengthParent, screen.SetLength, VariationTypes.Length);
             // Starts with no variation highlighted in any row.
             DeselectAll();
         }
