@@ -59,13 +59,13 @@ namespace Welridor
 
 
 
-                var Owned = list.Where(x => x.isOwned == true).Select(x => x.id).ToArray();
-                Debug.Log(Owned.Length);
-                var Not_Owned = list.Where(x => x.isOwned == false).Select(x => x.id).ToArray();
-                Debug.Log(Not_Owned.Length);
+                var owned = list.Where(x => x.isOwned).Select(x => x.id).ToArray();
+                Debug.Log(owned.Length);
+                var notOwned = list.Where(x => !x.isOwned).Select(x => x.id).ToArray();
+                Debug.Log(notOwned.Length);
 
                 // Owned ids are passed first, so owned tiles always come before not-owned ones.
-                Populator.CreateTiles(Owned, Not_Owned);
+                Populator.CreateTiles(owned, notOwned);
             });
         }
     }

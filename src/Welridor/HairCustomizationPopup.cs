@@ -96,13 +96,13 @@ namespace Welridor
 
             foreach (var id in freeHairIds)
             {
-                var instance = Instantiate(prefab, content).GetComponent<GenericTile>();
-                instance.name = id;
+                var tile = Instantiate(prefab, content).GetComponent<GenericTile>();
+                tile.name = id;
                 // Child 0 is hidden only on free-hair tiles and stays visible on the rest.
-                instance.GetGameObject(0).SetActive(false);
+                tile.GetGameObject(0).SetActive(false);
                 AssetFetcher.FetchHairIcon(id, tex =>
                 {
-                    instance.GetImage(0).sprite = tex.ToSprite();
+                    tile.GetImage(0).sprite = tex.ToSprite();
                 });
 
                 yield return null;
@@ -110,11 +110,11 @@ namespace Welridor
 
             foreach (var id in ids)
             {
-                var instance = Instantiate(prefab, content).GetComponent<GenericTile>();
-                instance.name = id;
+                var tile = Instantiate(prefab, content).GetComponent<GenericTile>();
+                tile.name = id;
                 AssetFetcher.FetchHairIcon(id, tex =>
                 {
-                    instance.GetImage(0).sprite = tex.ToSprite();
+                    tile.GetImage(0).sprite = tex.ToSprite();
                 });
 
                 yield return null;
@@ -142,8 +142,7 @@ namespace Welridor
         {
             // Hue comes from the colour slider first, then darkness is applied to that colour.
             var color = Utilities.ColorFromFloat(colorSlider.value);
-            var colorVal = Utilities.SetColorDarkness(color, darknessSlider.value);
-            return colorVal;
+            return Utilities.SetColorDarkness(color, darknessSlider.value);
         }
     }
 }

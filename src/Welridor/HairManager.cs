@@ -123,8 +123,7 @@ namespace Welridor
             AssetFetcher.FetchHairBundle(hair, (bundle) =>
             {
                 if (bundle == null) return;
-                var prefab = bundle.LoadObject(hair);
-                GameObject prefabGO = (GameObject)prefab;
+                GameObject prefabGO = (GameObject)bundle.LoadObject(hair);
                 AvatarManager.Dresser.WearHair(hair, Object.Instantiate(prefabGO));
                 AvatarManager.Dresser.SetColor(User.Current.hairColor, AvatarClothType.Hair);
             });

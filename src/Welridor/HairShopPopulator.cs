@@ -29,7 +29,7 @@ namespace Welridor
         public Button GreyButton;
 
         private Coroutine coroutine;
-        private List<GenericTile> instantiatingTiles;
+        private List<GenericTile> instantiatedTiles;
         private bool isGreySelected;
 
         public int frameDelay = 1;
@@ -40,9 +40,9 @@ namespace Welridor
         /// </summary>
         private void Deinit()
         {
-            foreach (Transform go in content.transform)
+            foreach (Transform child in content.transform)
             {
-                Destroy(go.gameObject);
+                Destroy(child.gameObject);
             }
 
             foreach (Texture2D t in textures)
@@ -127,7 +127,7 @@ namespace Welridor
         IEnumerator Populate(List<ItemLookupResult> result)
         {
             // Null results leave an empty tile list.
-            instantiatingTiles = new List<GenericTile>();
+            instantiatedTiles = new List<GenericTile>();
 
             if (result == null)
                 yield break;
@@ -142,7 +142,7 @@ namespace Welridor
             {
                 var go = Instantiate(prefab, content);
                 var tile = go.GetComponent<GenericTile>();
-                instantiatingTiles.Add(tile);
+                instantiatedTiles.Add(tile);
                 int tempIndex = index;
 
                 // Each tile click adds new listeners to the shared cancel and purchase buttons
@@ -205,12 +205,12 @@ namespace Welridor
         void OnSelectTile(int index)
         {
             OnDeselectTiles();
-            instantiatingTiles[index].GetImage(1).enabled = true;
+            instantiatedTiles[index].GetImage(1).enabled = true;
         }
 
         void OnDeselectTiles()
         {
-            foreach (var t in instantiatingTiles)
+            foreach (var t in instantiatedTiles)
             {
                 if (t != null)
                     t.GetImage(1).enabled = false;

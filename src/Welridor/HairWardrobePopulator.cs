@@ -20,7 +20,7 @@ namespace Welridor
         public GameObject addButton;
         public UnityEvent onAddButtonClick;
 
-        GameObject DefaultHairButton;
+        GameObject defaultHairPrefab;
         public GameObject maleDefaultHair;
         public GameObject femaleDefaultHair;
 
@@ -43,10 +43,10 @@ namespace Welridor
                 return;
             
 
-            foreach (Transform go in content.transform)
+            foreach (Transform child in content.transform)
             {
-                if (go.gameObject != null)
-                    Destroy(go.gameObject);
+                if (child.gameObject != null)
+                    Destroy(child.gameObject);
             }
 
             if (textures == null)
@@ -103,8 +103,8 @@ namespace Welridor
 
             // The default tile is tinted with the user's current hair color, and clicking it
             // reports that color.
-            DefaultHairButton = User.Current.isFemale ? femaleDefaultHair : maleDefaultHair;
-            GameObject defaultHair = Instantiate(DefaultHairButton, content);
+            defaultHairPrefab = User.Current.isFemale ? femaleDefaultHair : maleDefaultHair;
+            GameObject defaultHair = Instantiate(defaultHairPrefab, content);
             var defaultTile = defaultHair.GetComponent<GenericTile>();
             instantiatedTiles.Add(defaultTile);
             defaultTile.GetImage(0).color = User.Current.hairColor;
@@ -121,8 +121,7 @@ namespace Welridor
          for (int index = 0; index < Closet.Hairs.Count; index++)
             {
                 var instance = Instantiate(prefab, content);
-                var go = instance;
-                var tile = go.GetComponent<GenericTile>();
+                var tile = instance.GetComponent<GenericTile>();
                 instantiatedTiles.Add(tile);
                 int tempIndex = index;
                 

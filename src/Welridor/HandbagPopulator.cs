@@ -61,10 +61,10 @@ namespace Welridor
 
                 // Handbags are filtered by the gender prefix of their id, owned first, then not
                 // owned.
-                var Owned = list.Where(x => x.id.StartsWith(filter)).Where(x => x.isOwned == true).Select(x => x.id).ToArray();
-                var Not_Owned = list.Where(x => x.id.StartsWith(filter)).Where(x => x.isOwned == false).Select(x => x.id).ToArray();
+                var owned = list.Where(x => x.id.StartsWith(filter)).Where(x => x.isOwned == true).Select(x => x.id).ToArray();
+                var notOwned = list.Where(x => x.id.StartsWith(filter)).Where(x => x.isOwned == false).Select(x => x.id).ToArray();
 
-                Base.CreateTiles(Owned, Not_Owned);
+                Base.CreateTiles(owned, notOwned);
             });
         }
     }

@@ -45,17 +45,17 @@ namespace Welridor
         {
             // Prices are whole currency units: cloth 449, graphic 249, pattern 249, non-default
             // material 349. Example: graphic plus custom material gives 449 + 249 + 349 = 1047.
-            int remoteMaterialsCost = cartEntry.isUsingGraphic ? 249 : 0;
+            int graphicCost = cartEntry.isUsingGraphic ? 249 : 0;
             int patternCost = cartEntry.isUsingPattern ? 249 : 0;
 
             // A material equal to the cloth's default is free.
             int materialCost = MaterialUtility.GetDefaultMaterial(cartEntry.clothId) == cartEntry.material ? 0 : 349;
-            int cost = remoteMaterialsCost + patternCost + materialCost + 449;
+            int cost = graphicCost + patternCost + materialCost + 449;
             
             text.text = new StringBuilder()
                 .Append("Cloth: " + 449)
                 .Append(Environment.NewLine)
-                .Append("Graphic: " + remoteMaterialsCost)
+                .Append("Graphic: " + graphicCost)
                 .Append(Environment.NewLine)
                 .Append("Pattern: " + patternCost)
                 .Append(Environment.NewLine)

@@ -27,12 +27,12 @@ namespace Welridor
         /// <summary>
         /// Replaces the entry of that type and keeps the others.
         /// </summary>
-        public void WriteToItemJson(AvatarClothType type, string id)
+        public void WriteToItemJson(AvatarClothType type, string entry)
         {
-            var read = AssetReader.ReadLastUsedItems(User.Current.email);
-            var items = read == null ? new Dictionary<AvatarClothType, string>() : JsonConvert.DeserializeObject<Dictionary<AvatarClothType, string>>(read);
+            var json = AssetReader.ReadLastUsedItems(User.Current.email);
+            var items = json == null ? new Dictionary<AvatarClothType, string>() : JsonConvert.DeserializeObject<Dictionary<AvatarClothType, string>>(json);
 
-            items[type] = id;
+            items[type] = entry;
 
             File.WriteAllText(LocalPaths.LastWornItems(User.Current.email), JsonConvert.SerializeObject(items));
         }

@@ -39,7 +39,7 @@ namespace Welridor
             {
                 var splits = id.Split('_');
                 var updatedId = string.Empty;
-                var wasTryOnUsedToAquire = false;
+                var isHeeled = false;
 
                 if (User.Current.isFemale)
                 {
@@ -48,7 +48,7 @@ namespace Welridor
                     {
                         // Only an exact fifth part "high" sets the flag; any other suffix leaves
                         // it false.
-                        wasTryOnUsedToAquire = (splits[4] == "high") ? true : false;
+                        isHeeled = splits[4] == "high";
                     }
                 }
                 else
@@ -56,7 +56,7 @@ namespace Welridor
                     // Male ids pass through whole, so their flag is always false.
                     updatedId = id;
                 }
-                OnTileClick(this.gameObject, updatedId, owned, wasTryOnUsedToAquire);
+                OnTileClick(this.gameObject, updatedId, owned, isHeeled);
             });
         }
 

@@ -21,7 +21,7 @@ namespace Welridor.Gif{
         [SerializeField] private RuntimeAnimatorController maleGifAnimator;
         [SerializeField] private RuntimeAnimatorController femaleGifFlatAnimator;
 
-        private GifSceneAnimationController  GifSceneAnimationController;
+        private GifSceneAnimationController  animationController;
 
         public Animator anim;
         private GameObject m_Avatar;
@@ -33,7 +33,7 @@ namespace Welridor.Gif{
             // by then.
             yield return new WaitForSeconds(2f);
      
-             GifSceneAnimationController = new GifSceneAnimationController();
+             animationController = new GifSceneAnimationController();
 
              anim = AvatarManager.Animator.gameObject.GetComponent<Animator>();
             
@@ -55,37 +55,37 @@ namespace Welridor.Gif{
 
         IEnumerator GifLoadedCo()
         {
-            var open = SceneManager.LoadSceneAsync("GifLyf", LoadSceneMode.Additive);
+            var loadOperation = SceneManager.LoadSceneAsync("GifLyf", LoadSceneMode.Additive);
             
-            while (!open.isDone)
+            while (!loadOperation.isDone)
             {
                 yield return null;
             }
 
             // Always true after the loop; the scene must have finished loading for Instance to
             // find its controller.
-            if (open.isDone)
+            if (loadOperation.isDone)
             {
                 // Button order in the controller's array fixes which dance each button plays: 0
                 // kick, 1 punch bag, 2 silly dance, 3 macarena.
                 GifSceneAnimationController.Instance.buttons[0].onClick.AddListener(()=>
                 {
-                    GifSceneAnimationController.Playmmakick(anim , m_Avatar);
+                    animationController.Playmmakick(anim , m_Avatar);
                 });
             
                 GifSceneAnimationController.Instance.buttons[1].onClick.AddListener(()=>
                 {
-                    GifSceneAnimationController.PlayPunchbag(anim, m_Avatar);
+                    animationController.PlayPunchbag(anim, m_Avatar);
                 });
             
                 GifSceneAnimationController.Instance.buttons[2].onClick.AddListener(()=>
                 {
-                    GifSceneAnimationController.PlaySillyDance(anim , m_Avatar);
+                    animationController.PlaySillyDance(anim , m_Avatar);
                 });
             
                 GifSceneAnimationController.Instance.buttons[3].onClick.AddListener(()=>
                 {
-                    GifSceneAnimationController.PlayMacarenaDance(anim, m_Avatar);
+                    animationController.PlayMacarenaDance(anim, m_Avatar);
                 });
             }
         }

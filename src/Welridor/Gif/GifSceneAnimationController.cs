@@ -28,14 +28,14 @@ namespace Welridor.Gif
             }
         }
 
-        public void Playmmakick(Animator m_Anim , GameObject avatar)
+        public void Playmmakick(Animator animator , GameObject avatar)
         {
-            if (m_Anim != null)
+            if (animator != null)
             {
                 // Each Play method resets the avatar rotation to face forward even when the
                 // animator is null.
-                m_Anim.StopPlayback();
-                m_Anim.Play( "mmakick" );
+                animator.StopPlayback();
+                animator.Play( "mmakick" );
        
             }
          
@@ -45,12 +45,12 @@ namespace Welridor.Gif
         /// <summary>
         /// Gives Punching Bag
         /// </summary>
-        public void PlayPunchbag(Animator m_Anim, GameObject avatar)
+        public void PlayPunchbag(Animator animator, GameObject avatar)
         {
-            if (m_Anim != null)
+            if (animator != null)
             {
-                m_Anim.StopPlayback();
-                m_Anim.Play( "punchingbag" );
+                animator.StopPlayback();
+                animator.Play( "punchingbag" );
        
             }
             avatar.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
@@ -59,12 +59,12 @@ namespace Welridor.Gif
         /// <summary>
         /// Gives SillyDance
         /// </summary>
-        public void PlaySillyDance(Animator m_Anim, GameObject avatar)
+        public void PlaySillyDance(Animator animator, GameObject avatar)
         {
-            if (m_Anim != null)
+            if (animator != null)
             {
-                m_Anim.StopPlayback();
-                m_Anim.Play( "sillydance" );
+                animator.StopPlayback();
+                animator.Play( "sillydance" );
        
             }
         
@@ -74,12 +74,12 @@ namespace Welridor.Gif
         /// <summary>
         /// Gives macarena Dance
         /// </summary>
-        public void PlayMacarenaDance(Animator m_Anim, GameObject avatar)
+        public void PlayMacarenaDance(Animator animator, GameObject avatar)
         {
-            if (m_Anim != null)
+            if (animator != null)
             {
-                m_Anim.StopPlayback();
-                m_Anim.Play( "macarenadance" );
+                animator.StopPlayback();
+                animator.Play( "macarenadance" );
        
             }
             avatar.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
@@ -87,7 +87,7 @@ namespace Welridor.Gif
     }
 
     [Serializable]
-    class GifAnimationsModal
+    class GifAnimationsModel
     {
         public string animName;
         public UnityEngine.UI.Button AnimButton;

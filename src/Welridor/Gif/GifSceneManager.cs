@@ -182,10 +182,10 @@ namespace Welridor.Gif
         {
             // Cleared before the request so Update triggers only one upload per saved clip.
             isgifSaved = false;
-            API.SaveGifOnBE(bytes, User.Current.email , (bool b , string message) =>
+            API.SaveGifOnBE(bytes, User.Current.email , (bool success , string message) =>
             {
                 CloseLoading();
-                if (b)
+                if (success)
                 {
                     Debug.Log(message);
                     // Local gif and zip are removed only after the server accepted the upload.

@@ -65,8 +65,8 @@ namespace Welridor.Items
                     }
 
                     GameObject prefabGO = (GameObject)asset;
-                    var prefab = Object.Instantiate(prefabGO);
-                    AvatarManager.Dresser.WearHandbag(handbagId, prefab);
+                    var instance = Object.Instantiate(prefabGO);
+                    AvatarManager.Dresser.WearHandbag(handbagId, instance);
                     // Called before the sound plays, so the caller hears of success before the
                     // equip effect.
                     applied?.Invoke(true);

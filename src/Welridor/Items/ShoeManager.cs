@@ -71,13 +71,13 @@ namespace Welridor.Items
         }
 
         #endregion
-        public void FetchAndApplyShoe(string sid, System.Action<bool> applied = null)
+        public void FetchAndApplyShoe(string shoeId, System.Action<bool> applied = null)
         {
-            Debug.Log(sid);
-            AssetFetcher.FetchShoeBundle(sid, (bundle) =>
+            Debug.Log(shoeId);
+            AssetFetcher.FetchShoeBundle(shoeId, (bundle) =>
             {
-                GameObject shoe1 = null;
-                GameObject shoe2 = null;
+                GameObject leftShoe = null;
+                GameObject rightShoe = null;
                 bool worn = false;
                 try
                 {
@@ -88,17 +88,17 @@ namespace Welridor.Items
 
                     // The asset names are the id with "_left" and "_right" added, and the order is
                     // assumed to be left then right.
-                    var objects = bundle.LoadObjects(sid + "_left", sid + "_right");
+                    var objects = bundle.LoadObjects(shoeId + "_left", shoeId + "_right");
                     if (objects == null || objects.Length != 2)
                     {
                         throw new System.Exception("Left or/and right shoe prefabs not found");
                     }
 
-                    GameObject prefabGO1 = (GameObject)objects[0];
-                    GameObject prefabGO2 = (GameObject)objects[1];
-                    shoe1 = Object.Instantiate(prefabGO1);
-                    shoe2 = Object.Instantiate(prefabGO2);
-                    AvatarManager.Dresser.WearShoes(sid, shoe1, shoe2);
+                    GameObject leftPrefab = (GameObject)objects[0];
+                    GameObject rightPrefab = (GameObject)objects[1];
+                    leftShoe = Object.Instantiate(leftPrefab);
+                    rightShoe = Object.Instantiate(rightPrefab);
+                    AvatarManager.Dresser.WearShoes(shoeId, leftShoe, rightShoe);
                     worn = true;
                     applied?.Invoke(true);
                     AudioManager.Instance.PlaySfx(SfxType.ShoesEquipped);
@@ -108,13 +108,13 @@ namespace Welridor.Items
                     Debug.LogError(e);
                     // A half-loaded pair is destroyed so no single shoe stays in the scene; a worn
                     // pair stays, and its success is not reported again as a failure.
-                    if (shoe1 != null && !worn)
+                    if (leftShoe != null && !worn)
                     {
-                        Object.Destroy(shoe1);
+                        Object.Destroy(leftShoe);
                     }
-                    if (shoe2 != null && !worn)
+                    if (rightShoe != null && !worn)
                     {
-                        Object.Destroy(shoe2);
+                        Object.Destroy(rightShoe);
                     }
                     if (!worn) applied?.Invoke(false);
                 }
